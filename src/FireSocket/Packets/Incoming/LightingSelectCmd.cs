@@ -1,0 +1,43 @@
+using UnityEngine;
+
+namespace FireSocket.Packets.Incoming
+{
+    public class LightingSelectCmd : Message
+    {
+        public int[] lands
+        {
+            get;
+            set;
+        }
+
+        public LightingSelectCmd()
+        {
+        }
+
+        public LightingSelectCmd(int[] lands)
+        {
+            this.lands = lands;
+        }
+
+        /// <summary>
+        /// If "lands" is missing, the result is an empty array rather than null, so callers can
+        /// iterate it without a null check.
+        /// </summary>
+        public static Message Deserialize(SimpleLongJSON.JSONNode N)
+        {
+            LightingSelectCmd msg = new LightingSelectCmd();
+            msg.timeout = N["timeout"].AsInt;
+            msg.errorCode = N["errorCode"].AsInt;
+            SimpleLongJSON.JSONArray arr_1 = N["lands"].AsArray;
+            int cnt = arr_1.Count;
+            int[] arr = new int[cnt];
+            for (int i = 0; i < cnt; i++)
+            {
+                arr[i] = arr_1[i].AsInt;
+            }
+
+            msg.lands = arr;
+            return msg;
+        }
+    }
+}

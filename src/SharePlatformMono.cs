@@ -1,0 +1,30 @@
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.EventSystems;
+using System;
+
+public class SharePlatformMono : MonoBehaviour, IPointerDownHandler, IPointerUpHandler {
+	public string itemID {get;set;}
+	public Action<string> onItemClick;
+
+	void Start () { 
+
+	}
+	
+	public void OnPointerDown (PointerEventData eventData) {
+
+	}
+
+	public void OnPointerUp (PointerEventData eventData) {
+		Debug.Log ("ON POINTER UP " + this.itemID + ":" + eventData.delta.x + " <> " + eventData.delta.y);
+		// Treats a release as a click only if the pointer moved at most 2.5 units in either axis,
+		// so drags in a scroll list do not trigger a share.
+		if (Math.Abs (eventData.delta.x) <= 2.5 && Math.Abs (eventData.delta.y) <= 2.5) {
+			if (this.onItemClick == null) {
+				Utils.trace("[ERROR] cant find onItemClick for " + itemID);
+				return;
+			}
+			this.onItemClick(itemID);
+		}
+	}
+}

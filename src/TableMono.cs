@@ -1,0 +1,7 @@
+using FireSocket.Packets.Incoming;
+using UnityEngine;
+
+public class TableMono : MonoBehaviour
+{
+	public Table table { get; set; }
+}
