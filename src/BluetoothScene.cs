@@ -7,7 +7,6 @@ using Oblalin.Server;
 using Oblalin.server;
 using System;
 using Newtonsoft.Json;
-using Elnovex.iOS;
 using Elnovex;
 using System.Collections.Generic;
 using Newtonsoft.Json.Serialization;

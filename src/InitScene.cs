@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Elnovex;
-using SimpleJSON;
 using Oblalin;
 using Oblalin.Client;
 using Oblalin.server;

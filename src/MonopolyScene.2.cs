@@ -3,20 +3,14 @@ using System;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using QuizCannersUtilities;
-using ArabicSupport;
-using Monopoly;
-using FireSocket.Models;
 using Oblalin.Client;
 using System.Collections.Generic;
 using FireSocket;
 using System.Linq;
-using CustomPicker2.Build;
 using UnityEngine.EventSystems;
 using FireSocket.Packets;
 using UnityEngine.Purchasing;
 using UnityEngine.Networking;
-using UnityEngine.Purchasing.Security;
 
 public partial class MonopolyScene : OblalinMonoBehaviour
 {

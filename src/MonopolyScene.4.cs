@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using Oblalin.Client;
 using Oblalin.Model;
-using Network;
 using System.Security.AccessControl;
 
 public partial class MonopolyScene : OblalinMonoBehaviour

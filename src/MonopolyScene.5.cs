@@ -3,10 +3,7 @@ using System;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using Oblalin;
-using SimpleJson;
-using ArabicSupport;
 using Oblalin.Client;
-using Oblalin.Core;
 using Oblalin.Model;
 
 

@@ -4,17 +4,13 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Oblalin.Client;
-using Oblalin.Events;
 using Oblalin.Model;
-using Oblalin.Controller;
 using UnityEngine.SceneManagement;
 using FireSocket;
 using Newtonsoft.Json;
 using UnityEngine.UI;
-using Website.Scenes.Main;
 using FireSocket.Packets;
 using Elnovex;
-using Store;
 
 public partial class MonopolyScene : OblalinMonoBehaviour {
 	private void updatePawnView (GameObject pawn, bool is2D) {

@@ -13,8 +13,6 @@ using Newtonsoft.Json;
 using Facebook.Unity;
 using FireSocket.Packets;
 using Oblalin.Client;
-using Oblalin.Top;
-using Stores;
 
 
 public partial class MonopolyScene : OblalinMonoBehaviour

@@ -1,5 +1,4 @@
 using Oblalin.Client;
-using Elnovex.Localization;
 using System;
 using System.Collections.Generic;
 using SimpleLongJSON;

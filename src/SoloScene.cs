@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
 using UIWidgets;
-using ArabicSupport;
 using Oblalin.Client;
 
 public class SoloScene : OblalinMonoBehaviour {

@@ -2,9 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using Oblalin.Model;
 using UnityEngine.UI;
-using Oblalin.Nimbrix.Cmds;
 using System;
-using Oblalin.Nimbrix;
 using UnityEngine.EventSystems;
 using FireSocket.Packets;
 

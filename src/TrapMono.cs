@@ -3,7 +3,6 @@ using System.Collections;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using Oblalin.Model;
-using Oblalin.Nimbrix;
 
 /// <summary>
 /// Drives two hinged doors that close and open a trap, then removes the trap shortly after it

@@ -163,7 +163,7 @@ namespace FireSocket.Network
 				Utils.trace("[ERROR]Disconnect attempt exception " + e.Message);
 			}
 			if (listenThread != null)
-				listenThread.Abort ();
+				listenThread = null; // the socket closed above ends its read
 			OnDisconnected(isReconnect);
 		}
 

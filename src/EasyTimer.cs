@@ -1,0 +1,65 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Runs a callback once after a delay in milliseconds on the engine clock, from the frame loop. Callable from any
+/// thread; disposing the returned handle cancels the callback.
+/// </summary>
+public static class EasyTimer
+{
+	public static int CurrentViewIndex = 0;
+
+	static readonly List<Timeout> timeouts = new List<Timeout>();
+
+	class Timeout : IDisposable
+	{
+		public Action callback;
+		public float due;
+		public void Dispose() { lock (timeouts) timeouts.Remove(this); }
+	}
+
+	public static IDisposable SetTimeout(Action callback, int ms)
+	{
+		return SetTimeout(callback, ms, false);
+	}
+
+	public static IDisposable SetTimeout(Action callback, int ms, bool flag)
+	{
+		Timeout t = new Timeout { callback = callback, due = Time.time + ms / 1000f };
+		lock (timeouts) timeouts.Add(t);
+		return t;
+	}
+
+	[RuntimeInitializeOnLoadMethod]
+	static void CreateRunner()
+	{
+		GameObject go = new GameObject("EasyTimer");
+		UnityEngine.Object.DontDestroyOnLoad(go);
+		go.AddComponent<Runner>();
+	}
+
+	class Runner : MonoBehaviour
+	{
+		void Update()
+		{
+			List<Timeout> due = new List<Timeout>();
+			lock (timeouts)
+			{
+				foreach (Timeout t in timeouts)
+					if (t.due <= Time.time) due.Add(t);
+				foreach (Timeout t in due) timeouts.Remove(t);
+			}
+			foreach (Timeout t in due)
+			{
+				try { t.callback(); }
+				catch (Exception e) { Debug.LogException(e); }
+			}
+		}
+
+		void OnDestroy()
+		{
+			lock (timeouts) timeouts.Clear();
+		}
+	}
+}
