@@ -22,7 +22,10 @@ namespace UnityEngine
 		public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
 		public void ReadPixels(Rect source, int destX, int destY) { }
 		public void Apply() { }
-		public bool Resize(int width, int height) { w = width; h = height; return true; }
+		Color[] pixels;
+		public Color[] GetPixels() { return (Color[])(pixels ?? new Color[w * h]).Clone(); }
+		public void SetPixels(Color[] colors) { pixels = (Color[])colors.Clone(); }
+		public bool Resize(int width, int height) { w = width; h = height; pixels = null; return true; }
 		public byte[] EncodeToPNG() { return new byte[0]; }
 	}
 
