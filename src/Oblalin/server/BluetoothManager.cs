@@ -36,5 +36,8 @@ namespace Oblalin.server {
 
         public void sendToParticipants(string name, Message message) {
         }
+
+        public void sendTo(int playerID, string name, Message message) {
+        }
     }
 }
