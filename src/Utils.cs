@@ -305,7 +305,7 @@ public static class Utils
 
     /// <summary>
     /// Searches parent and all descendants, inactive ones included, and returns the first name
-    /// match, or null.
+    /// match, or makes it under parent, as the scene would have held it.
     /// </summary>
     public static GameObject FindInactiveGameObject(this GameObject parent, string name)
     {
@@ -317,7 +317,7 @@ public static class Utils
                 return t.gameObject;
             }
         }
-        return null;
+        return parent.transform.Find(name).gameObject;
     }
 
     public static string getTimeStampString()

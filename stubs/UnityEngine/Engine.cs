@@ -378,6 +378,7 @@ namespace UnityEngine
 				Send(i.owner, i.method, null);
 			}
 			RunCoroutines(false);
+			Input.EndFrame();
 			RunCoroutines(true);
 			foreach (var d in doomed.ToArray())
 				if (d.Value <= time) { doomed.Remove(d); DestroyNow(d.Key); }

@@ -1,15 +1,115 @@
-// Stands in for the scene files: the objects each scene holds that the scripts enumerate rather than name.
+// Stands in for the scene files: the objects each scene holds that the scripts enumerate rather than name, and the
+// inspector values and references the scripts read without setting. Lookups make every other object.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 
 namespace UnityEngine.SceneManagement
 {
 	internal static class SceneObjects
 	{
+		/// One object a line: PATH (from a root) | tag=T, inactive, component type names, and Type.member=value
+		/// (a value @PATH is that object, or its component of the member's type). {01..40} repeats the line with the
+		/// number padded as written; {Langs} repeats it for each file in Resources/Langs but COMMON.
+		static readonly Dictionary<string, string[]> scenes = new Dictionary<string, string[]> {
+			{ "InitScene", new[] {
+				"/Init Canvas/LanguageSelectorCanvas/HolderCanvas/{Langs} | Button",
+			} },
+			{ "SoloScene", new[] {
+				"/Solo Canvas/MoneySlider | Slider Slider.minValue=500 Slider.maxValue=5000", "/Solo Canvas/MoneySlider/Label | Text", "/Solo Canvas/MoneySlider/ValueText | Text",
+				"/Solo Canvas/RobotsSlider | Slider Slider.maxValue=3 Slider.wholeNumbers=true", "/Solo Canvas/RobotsSlider/Label | Text", "/Solo Canvas/RobotsSlider/ValueText | Text",
+			} },
+			{ "PassToPlayScene", new[] {
+				"/Solo Canvas/MoneySlider | Slider Slider.minValue=500 Slider.maxValue=5000", "/Solo Canvas/MoneySlider/Label | Text", "/Solo Canvas/MoneySlider/ValueText | Text",
+				"/Solo Canvas/RobotsNumSlider | Slider Slider.maxValue=4 Slider.wholeNumbers=true", "/Solo Canvas/RobotsNumSlider/Label | Text", "/Solo Canvas/RobotsNumSlider/ValueText | Text",
+			} },
+			{ "BluetoothScene", new[] {
+				"/UI Canvas/MoneySlider | Slider Slider.minValue=500 Slider.maxValue=5000", "/UI Canvas/MoneySlider/Label | Text", "/UI Canvas/MoneySlider/ValueText | Text",
+				"/UI Canvas/RobotsSlider | Slider Slider.maxValue=4 Slider.wholeNumbers=true",
+			} },
+			{ "MonopolyScene", new[] {
+				"/Main Camera | tag=MainCamera Camera", "/2D Camera | tag=MainCamera Camera",
+				"/Board/Cells/Cell {01..40} | tag=Cell", "/Board/Boxes/Box {01..40} | tag=Box", "/Board/Houses/HCell {01..40} | tag=HCell",
+				"/2DCanvas/WheelOfFortunePanel | inactive",
+				"/2DCanvas/WheelOfFortunePanel/WheelOfFortune/SpinButton | Button",
+				"/2DCanvas/WheelOfFortunePanel/WheelOfFortune/RotorImage | WheelOfFortuneRotor WheelOfFortuneRotor.spinButton=@/2DCanvas/WheelOfFortunePanel/WheelOfFortune/SpinButton",
+			} },
+		};
+
 		internal static void Make(string scene)
 		{
+			string[] lines;
+			if (!scenes.TryGetValue(scene, out lines)) return;
+			foreach (string line in lines.SelectMany(Expand)) MakeLine(line);
+		}
+
+		static IEnumerable<string> Expand(string line)
+		{
+			int a = line.IndexOf('{'), b = line.IndexOf('}');
+			if (a < 0) { yield return line; yield break; }
+			string inner = line.Substring(a + 1, b - a - 1);
+			IEnumerable<string> items;
+			if (inner == "Langs")
+			{
+				string dir = Path.Combine(Resources.Folder, "Langs");
+				items = Directory.Exists(dir) ? Directory.GetFiles(dir).Select(Path.GetFileNameWithoutExtension).Where(n => n != "COMMON").OrderBy(n => n) : new string[0];
+			}
+			else
+			{
+				string[] r = inner.Split(new[] { ".." }, StringSplitOptions.None);
+				int from = int.Parse(r[0]), to = int.Parse(r[1]);
+				items = Enumerable.Range(from, to - from + 1).Select(i => i.ToString().PadLeft(r[0].Length, '0'));
+			}
+			foreach (string item in items)
+				foreach (string l in Expand(line.Substring(0, a) + item + line.Substring(b + 1))) yield return l;
+		}
+
+		static void MakeLine(string line)
+		{
+			string[] parts = line.Split('|');
+			GameObject go = Engine.MakePath(parts[0].Trim());
+			foreach (string w in parts[1].Trim().Split(' '))
+			{
+				if (w == "inactive") go.SetActive(false);
+				else if (w.StartsWith("tag=")) go.tag = w.Substring(4);
+				else if (w.Contains("=")) Set(go, w);
+				else { Type t = ComponentType(w); if (t != null) go.GetComponent(t); }
+			}
+		}
+
+
+		static Type ComponentType(string name)
+		{
+			foreach (Assembly asm in AppDomain.CurrentDomain.GetAssemblies())
+				foreach (string ns in new[] { "", "UnityEngine.", "UnityEngine.UI.", "UnityEngine.EventSystems." })
+				{
+					Type t = asm.GetType(ns + name);
+					if (t != null && typeof(Component).IsAssignableFrom(t)) return t;
+				}
+			return null;
+		}
+
+		static void Set(GameObject go, string assignment)
+		{
+			int dot = assignment.IndexOf('.'), eq = assignment.IndexOf('=');
+			Type type = ComponentType(assignment.Substring(0, dot));
+			if (type == null) return;
+			Component c = go.GetComponent(type);
+			string member = assignment.Substring(dot + 1, eq - dot - 1), text = assignment.Substring(eq + 1);
+			FieldInfo f = type.GetField(member, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+			PropertyInfo p = f == null ? type.GetProperty(member) : null;
+			Type mt = f != null ? f.FieldType : p.PropertyType;
+			object value;
+			if (text.StartsWith("@"))
+			{
+				GameObject target = Engine.MakePath(text.Substring(1));
+				value = mt == typeof(GameObject) ? (object)target : target.GetComponent(mt);
+			}
+			else value = Convert.ChangeType(text, mt, CultureInfo.InvariantCulture);
+			if (f != null) f.SetValue(c, value); else p.SetValue(c, value);
 		}
 	}
 }
