@@ -30,6 +30,12 @@ namespace UnityEngine
 
 		internal static bool OnMainThread { get { return Thread.CurrentThread.ManagedThreadId == mainThread; } }
 
+		/// As in Unity, the engine's objects belong to the main thread.
+		internal static void MainThreadOnly(string what)
+		{
+			if (!OnMainThread) throw new InvalidOperationException(what + " can only be called from the main thread.");
+		}
+
 		internal static void Reset()
 		{
 			foreach (GameObject go in roots.ToArray()) DestroyNow(go);
@@ -288,6 +294,7 @@ namespace UnityEngine
 		// ---- coroutines and Invoke ----
 		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
 		{
+			MainThreadOnly("StartCoroutine");
 			var co = new Coroutine { owner = owner, routine = routine };
 			co.stack.Push(routine);
 			coroutines.Add(co);

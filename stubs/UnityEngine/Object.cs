@@ -51,6 +51,7 @@ namespace UnityEngine
 		public GameObject(string name) : this(name, Engine.creatingAsset) { }
 		internal GameObject(string name, bool asset)
 		{
+			Engine.MainThreadOnly("new GameObject");
 			this.name = name;
 			isAsset = asset;
 			transform = new RectTransform();

@@ -14,8 +14,8 @@ namespace UnityEngine
 	{
 		static readonly List<object[]> mainThreadLogs = new List<object[]>();
 
-		public static void Log(object message) { Write(message + "", null, LogType.Log); }
-		public static void LogWarning(object message) { Write(message + "", null, LogType.Warning); }
+		public static void Log(object message) { Write(message + "", "", LogType.Log); }
+		public static void LogWarning(object message) { Write(message + "", "", LogType.Warning); }
 		public static void LogError(object message) { Write(message + "", null, LogType.Error); }
 		public static void LogException(Exception e) { Write(e.GetType().Name + ": " + e.Message, e.StackTrace ?? "", LogType.Exception); }
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
@@ -47,7 +47,7 @@ namespace UnityEngine
 		public static string version { get { return "1.0"; } }
 		public static bool runInBackground { get; set; }
 		public static int targetFrameRate { get; set; }
-		public static void Quit() { Player.quitRequested = true; }
+		public static void Quit() { Player.Print("[Quit]"); Player.quitRequested = true; }
 		public static void OpenURL(string url) { Player.Print("[OpenURL] " + url); }
 
 		internal static void Raise(bool threaded, string text, string stack, LogType type)

@@ -26,14 +26,15 @@ namespace UnityEngine.SceneManagement
 			current = sceneName;
 			SceneObjects.Make(sceneName);
 			Type script = ScriptType(scripts.TryGetValue(sceneName, out string s) ? s : sceneName);
-			GameObject holder = new GameObject("Scripts", false);
-			if (script != null) holder.AddComponent(script);
+			GameObject holder = Engine.roots.FirstOrDefault(r => r.name == "Scripts" && !r.keepOnLoad && !r.destroyed) ?? new GameObject("Scripts", false);
+			if (script != null) holder.GetComponent(script);
 			else Debug.LogWarning("No script for scene " + sceneName);
 		}
 
 		internal static Type ScriptType(string name)
 		{
-			return AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name)).FirstOrDefault(t => t != null && typeof(MonoBehaviour).IsAssignableFrom(t));
+			Type t = SceneObjects.ComponentType(name);
+			return t != null && typeof(MonoBehaviour).IsAssignableFrom(t) ? t : null;
 		}
 	}
 }

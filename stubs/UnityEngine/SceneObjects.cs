@@ -6,13 +6,15 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 namespace UnityEngine.SceneManagement
 {
 	internal static class SceneObjects
 	{
 		/// One object a line: PATH (from a root) | tag=T, inactive, component type names, and Type.member=value
-		/// (a value @PATH is that object, or its component of the member's type). {01..40} repeats the line with the
+		/// (a value @PATH is that object, or its component of the member's type; [..] or {..} is JSON, no spaces). {01..40} repeats the line with the
 		/// number padded as written; {Langs} repeats it for each file in Resources/Langs but COMMON.
 		static readonly Dictionary<string, string[]> scenes = new Dictionary<string, string[]> {
 			{ "InitScene", new[] {
@@ -37,6 +39,43 @@ namespace UnityEngine.SceneManagement
 				"/2DCanvas/WheelOfFortunePanel/WheelOfFortune/SpinButton | Button",
 				"/2DCanvas/WheelOfFortunePanel/WheelOfFortune/RotorImage | WheelOfFortuneRotor WheelOfFortuneRotor.spinButton=@/2DCanvas/WheelOfFortunePanel/WheelOfFortune/SpinButton",
 			} },
+			// The UIWidgets samples' scenes.
+			{ "AccordionTest", new[] {
+				"/TestAccordion/Toggle1 | Text Text.text=First", "/TestAccordion/Content1 | Text Text.text=FirstContent",
+				"/TestAccordion/Toggle2 | Text Text.text=Second", "/TestAccordion/Content2 | Text Text.text=SecondContent",
+				"/TestAccordion | Accordion Accordion.DataSource=[{\"ToggleObject\":\"@/TestAccordion/Toggle1\",\"ContentObject\":\"@/TestAccordion/Content1\",\"Open\":true},{\"ToggleObject\":\"@/TestAccordion/Toggle2\",\"ContentObject\":\"@/TestAccordion/Content2\"}]",
+				"/Scripts | AccordionTest AccordionTest.TestAccordion=@/TestAccordion AccordionTest.ToggleGameObject=@/TestAccordion/Toggle2",
+			} },
+			{ "AutocompleteIconsHelper", new[] {
+				"/Autocomplete | InputField AutocompleteIcons AutocompleteIcons.TargetListView=@/Autocomplete/TargetListView AutocompleteIcons.DataSource=[{\"Name\":\"Austria\",\"Value\":1},{\"Name\":\"Australia\",\"Value\":2},{\"Name\":\"China\",\"Value\":3}]",
+				"/Scripts | AutocompleteIconsHelper AutocompleteIconsHelper.Autocomplete=@/Autocomplete AutocompleteIconsHelper.Input=@/Autocomplete",
+			} },
+			{ "ComboboxAutocompleteCopyData", new[] {
+				"/Scripts | InputField Autocomplete Autocomplete.DataSource=[\"Austria\",\"China\",\"Japan\"]",
+			} },
+			{ "KeyValueAutocomplete", new[] {
+				"/Scripts | InputField KeyValueAutocomplete KeyValueAutocomplete.DataSource=[{\"Key\":\"AT\",\"Value\":\"Austria\"},{\"Key\":\"CN\",\"Value\":\"China\"},{\"Key\":\"JP\",\"Value\":\"Japan\"}]",
+				"/Scripts/DisplayListView/DefaultItem/Text | Text", "/Scripts/DisplayListView/DefaultItem | inactive KeyValueListViewItem KeyValueListViewItem.Text=@/Scripts/DisplayListView/DefaultItem/Text",
+			} },
+			{ "KeyValueCombobox", new[] {
+				"/Scripts/KeyValueListView/DefaultItem/Text | Text", "/Scripts/KeyValueListView/DefaultItem | inactive KeyValueListViewItem KeyValueListViewItem.Text=@/Scripts/KeyValueListView/DefaultItem/Text",
+				"/Scripts/KeyValueListView | KeyValueListViewDataSource",
+				"/Scripts/Current/Text | Text", "/Scripts/Current | KeyValueListViewItem KeyValueListViewItem.Text=@/Scripts/Current/Text",
+			} },
+			{ "KeyValueListView", new[] {
+				"/Scripts/DefaultItem/Text | Text", "/Scripts/DefaultItem | inactive KeyValueListViewItem KeyValueListViewItem.Text=@/Scripts/DefaultItem/Text",
+				"/Scripts | KeyValueListView KeyValueListViewDataSource",
+			} },
+			{ "KeyValueListViewDataSource", new[] {
+				"/Scripts/DefaultItem/Text | Text", "/Scripts/DefaultItem | inactive KeyValueListViewItem KeyValueListViewItem.Text=@/Scripts/DefaultItem/Text",
+			} },
+			{ "KeyValueListViewItem", new[] {
+				"/Scripts/Text | Text", "/Scripts | inactive KeyValueListViewItem KeyValueListViewItem.Text=@/Scripts/Text",
+				"/List | KeyValueListView KeyValueListViewDataSource KeyValueListView.DefaultItem=@/Scripts",
+			} },
+			{ "TestColorPicker", new[] {
+				"/Image | Image", "/Scripts | TestColorPicker TestColorPicker.ColorPicker=@/ColorPicker TestColorPicker.Image=@/Image",
+			} },
 		};
 
 		internal static void Make(string scene)
@@ -49,7 +88,7 @@ namespace UnityEngine.SceneManagement
 		static IEnumerable<string> Expand(string line)
 		{
 			int a = line.IndexOf('{'), b = line.IndexOf('}');
-			if (a < 0) { yield return line; yield break; }
+			if (a < 0 || a > line.IndexOf('|')) { yield return line; yield break; }
 			string inner = line.Substring(a + 1, b - a - 1);
 			IEnumerable<string> items;
 			if (inner == "Langs")
@@ -81,15 +120,19 @@ namespace UnityEngine.SceneManagement
 		}
 
 
-		static Type ComponentType(string name)
+		static readonly Dictionary<string, Type> types = new Dictionary<string, Type>();
+
+		/// A component class by full or simple name, from the program's assemblies.
+		internal static Type ComponentType(string name)
 		{
-			foreach (Assembly asm in AppDomain.CurrentDomain.GetAssemblies())
-				foreach (string ns in new[] { "", "UnityEngine.", "UnityEngine.UI.", "UnityEngine.EventSystems." })
-				{
-					Type t = asm.GetType(ns + name);
-					if (t != null && typeof(Component).IsAssignableFrom(t)) return t;
-				}
-			return null;
+			Type found;
+			lock (types)
+				if (!types.TryGetValue(name, out found))
+					types[name] = found = AppDomain.CurrentDomain.GetAssemblies()
+						.Where(a => !a.IsDynamic && !a.FullName.StartsWith("System") && !a.FullName.StartsWith("Microsoft") && !a.FullName.StartsWith("xunit"))
+						.SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); } })
+						.FirstOrDefault(t => (t.FullName == name || t.Name == name) && typeof(Component).IsAssignableFrom(t));
+			return found;
 		}
 
 		static void Set(GameObject go, string assignment)
@@ -108,8 +151,35 @@ namespace UnityEngine.SceneManagement
 				GameObject target = Engine.MakePath(text.Substring(1));
 				value = mt == typeof(GameObject) ? (object)target : target.GetComponent(mt);
 			}
+			else if (text.StartsWith("[") || text.StartsWith("{")) value = FromJson(text, mt, f != null ? f.GetValue(c) : p.GetValue(c));
 			else value = Convert.ChangeType(text, mt, CultureInfo.InvariantCulture);
 			if (f != null) f.SetValue(c, value); else p.SetValue(c, value);
+		}
+
+		/// Inspector lists and objects; a string "@PATH" where an object goes is that object. A list type is filled by Add.
+		static object FromJson(string text, Type type, object current)
+		{
+			JsonSerializer ser = JsonSerializer.Create(new JsonSerializerSettings { Converters = { new ObjectPath() } });
+			JToken tok = JToken.Parse(text);
+			MethodInfo add = type.GetMethod("Add");
+			if (tok is JArray && !type.IsArray && add != null && add.GetParameters().Length == 1)
+			{
+				object list = current ?? Activator.CreateInstance(type);
+				foreach (JToken item in tok) add.Invoke(list, new[] { item.ToObject(add.GetParameters()[0].ParameterType, ser) });
+				return list;
+			}
+			return tok.ToObject(type, ser);
+		}
+
+		class ObjectPath : JsonConverter
+		{
+			public override bool CanConvert(Type t) { return typeof(Object).IsAssignableFrom(t); }
+			public override object ReadJson(JsonReader reader, Type t, object existing, JsonSerializer serializer)
+			{
+				GameObject go = Engine.MakePath(((string)reader.Value).Substring(1));
+				return t == typeof(GameObject) ? (object)go : go.GetComponent(t);
+			}
+			public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer) { throw new NotSupportedException(); }
 		}
 	}
 }
