@@ -156,7 +156,7 @@ public partial class MonopolyScene: OblalinMonoBehaviour {
 				}
 			}
 
-			int numRobots = isRobots ? SinglePlayerServer.robotLevels.Length : ptpAddRobots;
+			int numRobots = isRobots ? (robotLevels ?? SinglePlayerServer.robotLevels).Length : ptpAddRobots;
 
 			// CHOOSE THE CONFIGURATION
 			if (restore) {

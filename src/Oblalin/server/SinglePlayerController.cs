@@ -11,6 +11,10 @@ namespace Oblalin.Server
 {
     public partial class SinglePlayerController : SinglePlayerServer
     {
+		public SinglePlayerController(bool isPassToPlayer, bool isBluetooth, Oblalin.Client.CommandHandler handler, int numPlayers, int numRobots, int startMoney,
+			bool rentInJail, bool parkingPays, bool preboughtLands, bool fastMode, bool speedDice, bool auctionMode, bool strategyCards, int capitalWin, int rentalWin)
+			: base(isPassToPlayer, isBluetooth, handler, numPlayers, numRobots, startMoney, rentInJail, parkingPays, preboughtLands,
+				fastMode, speedDice, auctionMode, strategyCards, capitalWin, rentalWin) { }
 		
         public void handleCommand(int clientID, string name, OutPacketMessage cmdData )
 		{
@@ -168,7 +172,7 @@ namespace Oblalin.Server
 				} else {
 					Utils.trace("[ERROR] bid not found #1 :: "+ landObj.landID);
 				}
-				sendToParticipants("player_bid", new PlayerBidCmd(landObj.landID, curBid, clientID, currentBidderID ));
+				sendToParticipants("player_bid", new PlayerBidCmd(landObj.landID, curBid, clientID, currentBidderID, highestBid == 0 ));
 
 			} else if (name == "give_land") {
 				GiveLandRequestCmd landObj     = (GiveLandRequestCmd)cmdData;
@@ -243,7 +247,7 @@ namespace Oblalin.Server
 					currentBidderID            = nextBidder;
 					if ( isPassToPlayer )  passToPlayer (currentBidderID);
 					log ("[INFO] auction continues for:" + landObj.landID+ " next bidder is:" + currentBidderID);
-					sendToParticipants( "player_bid", new PlayerBidCmd(landObj.landID, -1, clientID, currentBidderID ) );
+					sendToParticipants( "player_bid", new PlayerBidCmd(landObj.landID, -1, clientID, currentBidderID, false ) );
 				} else {
 					log ("[ERROR] give_land : BIDS ARE EMPTY. PLR:"+clientID);
 					currentBidderID = 0;
@@ -757,7 +761,7 @@ namespace Oblalin.Server
 
 				plrData.traveled = true;
 
-				GoToLandCmd goToCmd     = new GoToLandCmd(clientID, landObj.landID);
+				GoToLandCmd goToCmd     = new GoToLandCmd(clientID, landObj.landID, false);
 				goToCmd.timeout         = 0;
 				sendToParticipants ("goto_land", goToCmd);
 				plrData.placeIndex = landObj.landID;
