@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
@@ -15,7 +16,7 @@ namespace Elnovex {
 		private Text messageText;
 		private InputField input;
 		private Button[] buttons;
-		private UnityAction<string, int> onButton;
+		private Action<string, int> onButton;
 
 		public void ShowPopup(string text) {
 			ShowPopup(text, Texts.inst.get("OK"), null);
@@ -26,18 +27,18 @@ namespace Elnovex {
 		}
 
 		public void ShowPopup(string text, string button0, UnityAction<int> callback) {
-			show(text, false, string.Empty, new string[] { button0 }, callback == null ? null : (UnityAction<string, int>)((s, i) => callback(i)));
+			show(text, false, string.Empty, new string[] { button0 }, callback == null ? null : (Action<string, int>)((s, i) => callback(i)));
 		}
 
 		public void ShowPopup(string text, string button0, string button1, UnityAction<int> callback) {
-			show(text, false, string.Empty, new string[] { button0, button1 }, callback == null ? null : (UnityAction<string, int>)((s, i) => callback(i)));
+			show(text, false, string.Empty, new string[] { button0, button1 }, callback == null ? null : (Action<string, int>)((s, i) => callback(i)));
 		}
 
-		public void ShowInputPopup(string text, string inputText, string placeholder, string okText, UnityAction<string, int> callback) {
+		public void ShowInputPopup(string text, string inputText, string placeholder, string okText, Action<string, int> callback) {
 			show(text, true, inputText, new string[] { okText }, callback);
 		}
 
-		public void ShowInputPopup2(string text, string inputText, string placeholder, string button0, string button1, UnityAction<string, int> callback) {
+		public void ShowInputPopup2(string text, string inputText, string placeholder, string button0, string button1, Action<string, int> callback) {
 			show(text, true, inputText, new string[] { button0, button1 }, callback);
 		}
 
@@ -46,7 +47,7 @@ namespace Elnovex {
 				panel.SetActive(false);
 		}
 
-		private void show(string text, bool withInput, string inputText, string[] labels, UnityAction<string, int> callback) {
+		private void show(string text, bool withInput, string inputText, string[] labels, Action<string, int> callback) {
 			build();
 			panel.SetActive(true);
 			messageText.text = text;
@@ -60,7 +61,7 @@ namespace Elnovex {
 		}
 
 		private void onClick(int index) {
-			UnityAction<string, int> callback = onButton;
+			Action<string, int> callback = onButton;
 			onButton = null;
 			HidePopup();
 			if (callback != null)

@@ -34,14 +34,16 @@ public class iTween : MonoBehaviour {
 
 	/// <summary>Ends every tween of the target where it stands, with no callback.</summary>
 	public static void Stop(GameObject target) {
-		foreach (iTween t in target.GetComponents<iTween>())
-			Destroy(t);
+		foreach (iTween t in target.GetComponentsInChildren<iTween>(true)) {
+			if (t.gameObject == target)
+				Destroy(t);
+		}
 	}
 
 	private static void launch(GameObject target, Kind kind, Hashtable args) {
 		// A new tween of a kind replaces the running one, as in the library.
-		foreach (iTween old in target.GetComponents<iTween>()) {
-			if (old.kind == kind)
+		foreach (iTween old in target.GetComponentsInChildren<iTween>(true)) {
+			if (old.gameObject == target && old.kind == kind)
 				Destroy(old);
 		}
 		iTween t = target.AddComponent<iTween>();
