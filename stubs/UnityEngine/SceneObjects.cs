@@ -23,10 +23,14 @@ namespace UnityEngine.SceneManagement
 			{ "SoloScene", new[] {
 				"/Solo Canvas/MoneySlider | Slider Slider.minValue=500 Slider.maxValue=5000", "/Solo Canvas/MoneySlider/Label | Text", "/Solo Canvas/MoneySlider/ValueText | Text",
 				"/Solo Canvas/RobotsSlider | Slider Slider.maxValue=3 Slider.wholeNumbers=true", "/Solo Canvas/RobotsSlider/Label | Text", "/Solo Canvas/RobotsSlider/ValueText | Text",
+				"/Solo Canvas/CapitalsComboBox/ComboboxIconsBackground/ListViewIcons | ListViewIcons ListViewIcons.DataSource=[{\"Name\":\"Off\",\"Value\":0},{\"Name\":\"\",\"Value\":1000},{\"Name\":\"\",\"Value\":2000},{\"Name\":\"\",\"Value\":3000}] ListViewIcons.SelectedIndex=0", "/Solo Canvas/CapitalsComboBox/ComboboxIconsBackground/ComboboxIcons | ComboboxIcons",
+				"/Solo Canvas/WinRentalsComboBox/ComboboxIconsBackground/ListViewIcons | ListViewIcons ListViewIcons.DataSource=[{\"Name\":\"Off\",\"Value\":0},{\"Name\":\"$1000\",\"Value\":1000},{\"Name\":\"$2000\",\"Value\":2000},{\"Name\":\"$3000\",\"Value\":3000}] ListViewIcons.SelectedIndex=0", "/Solo Canvas/WinRentalsComboBox/ComboboxIconsBackground/ComboboxIcons | ComboboxIcons",
 			} },
 			{ "PassToPlayScene", new[] {
 				"/Solo Canvas/MoneySlider | Slider Slider.minValue=500 Slider.maxValue=5000", "/Solo Canvas/MoneySlider/Label | Text", "/Solo Canvas/MoneySlider/ValueText | Text",
 				"/Solo Canvas/RobotsNumSlider | Slider Slider.maxValue=4 Slider.wholeNumbers=true", "/Solo Canvas/RobotsNumSlider/Label | Text", "/Solo Canvas/RobotsNumSlider/ValueText | Text",
+				"/Solo Canvas/CapitalsComboBox/ComboboxIconsBackground/ListViewIcons | ListViewIcons ListViewIcons.DataSource=[{\"Name\":\"Off\",\"Value\":0},{\"Name\":\"\",\"Value\":1000},{\"Name\":\"\",\"Value\":2000},{\"Name\":\"\",\"Value\":3000}] ListViewIcons.SelectedIndex=0", "/Solo Canvas/CapitalsComboBox/ComboboxIconsBackground/ComboboxIcons | ComboboxIcons",
+				"/Solo Canvas/WinRentalsComboBox/ComboboxIconsBackground/ListViewIcons | ListViewIcons ListViewIcons.DataSource=[{\"Name\":\"Off\",\"Value\":0},{\"Name\":\"$1000\",\"Value\":1000},{\"Name\":\"$2000\",\"Value\":2000},{\"Name\":\"$3000\",\"Value\":3000}] ListViewIcons.SelectedIndex=0", "/Solo Canvas/WinRentalsComboBox/ComboboxIconsBackground/ComboboxIcons | ComboboxIcons",
 			} },
 			{ "BluetoothScene", new[] {
 				"/UI Canvas/MoneySlider | Slider Slider.minValue=500 Slider.maxValue=5000", "/UI Canvas/MoneySlider/Label | Text", "/UI Canvas/MoneySlider/ValueText | Text",
