@@ -24,7 +24,8 @@ namespace UnityEngine
 		internal static List<Task> webTasks = new List<Task>();
 		static Stopwatch real = Stopwatch.StartNew();
 		static TimeSpan lastFrame;
-		static Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
+		static Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
+		static readonly object[] noArgs = new object[0];
 
 		class InvokeItem { public MonoBehaviour owner; public string method; public float due, rate; }
 
@@ -167,7 +168,7 @@ namespace UnityEngine
 		// ---- lifecycle ----
 		static MethodInfo Method(Type type, string name, int args)
 		{
-			string key = type.FullName + "." + name + "/" + args;
+			var key = (type, name, args);
 			MethodInfo m;
 			lock (methods)
 			{
@@ -180,7 +181,9 @@ namespace UnityEngine
 			return m;
 		}
 
-		internal static object Call(Component c, string name, params object[] args)
+		internal static object Call(Component c, string name) { return Call(c, name, noArgs); }
+
+		internal static object Call(Component c, string name, object[] args)
 		{
 			MethodInfo m = Method(c.GetType(), name, args.Length);
 			if (m == null) return null;
@@ -199,7 +202,7 @@ namespace UnityEngine
 				Type pt = m.GetParameters()[0].ParameterType;
 				if (arg != null && !pt.IsInstanceOfType(arg))
 					try { arg = Convert.ChangeType(arg, pt, System.Globalization.CultureInfo.InvariantCulture); } catch (Exception) { }
-				Call(c, name, arg);
+				Call(c, name, new[] { arg });
 				return true;
 			}
 			if (Method(c.GetType(), name, 0) == null) return false;
