@@ -5,13 +5,13 @@ public class Config{
     /// Static initializers run in textual order, so GS and HOST must stay above this line; moving
     /// them below would leave BGO_HOST built from nulls, giving just an empty string.
     /// </summary>
-    public static string BGO_HOST = Config.GS + Config.HOST;
+    public static string BGO_HOST = System.Environment.GetEnvironmentVariable("GAME_SERVER_HOST") ?? Config.GS + Config.HOST;
     
     /// <summary>
     /// Every *_URL below concatenates WEB_URL at type initialization, so changing HOST at runtime
     /// does not update any of them.
     /// </summary>
-    public static string WEB_URL = "https://"+Config.HOST;
+    public static string WEB_URL = System.Environment.GetEnvironmentVariable("GAME_WEB_URL") ?? "https://"+Config.HOST;
 	public static string CHINA_HOST = "203.0.113.10";
 	public static string CHINA_WEBHOST = "http://"+Config.CHINA_HOST;
 	public static string NOTIFICATION_SERVER = "http://play-hub.example:8080";
@@ -26,7 +26,7 @@ public class Config{
 	/// <summary>
 	/// Port for the game socket connection, separate from the HTTPS web host.
 	/// </summary>
-	public static int GAME_PORT = 16100;
+	public static int GAME_PORT = int.TryParse(System.Environment.GetEnvironmentVariable("GAME_SERVER_PORT"), out int port) ? port : 16100;
 	public static string ANDROID_STORE = "google";
 	public static string PRESELECTED_LANG = "";
 	public static string GAME_ID = "monopoli";

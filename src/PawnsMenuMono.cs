@@ -12,7 +12,7 @@ internal class PawnsMenuMono : MonoBehaviour
 	{
 		if (this.closeImage != null)
 		{
-			Utils.addEventListener<Image>(this.closeImage.GetComponent<Image>(), new Action<Image>(this.onClose), EventTriggerType.PointerClick);
+			Utils.addEventListener(this.closeImage.GetComponent<Image>(), new Action<Image>(this.onClose), EventTriggerType.PointerClick);
 		}
 		if (base.transform == null)
 		{
@@ -66,7 +66,7 @@ internal class PawnsMenuMono : MonoBehaviour
 					if (gameObject3 != null)
 					{
 						gameObject3.SetActive(gameObject.name != this._model.selectedPawn);
-						Utils.addEventListener<Image>(gameObject3.GetComponent<Image>(), new Action<Image>(this.onGetClick), EventTriggerType.PointerClick);
+						Utils.addEventListener(gameObject3.GetComponent<Image>(), new Action<Image>(this.onGetClick), EventTriggerType.PointerClick);
 					}
 					gameObject.transform.SetParent(this.holder.transform, false);
 				}
@@ -172,7 +172,7 @@ internal class PawnsMenuMono : MonoBehaviour
 		{
 			this._model.selectedPawn = pawnID;
 			PlayerPrefs.SetString("selectedPawn", this._model.selectedPawn);
-			using (IEnumerator enumerator = this.holder.transform.GetEnumerator())
+			IEnumerator enumerator = this.holder.transform.GetEnumerator();
 			{
 				while (enumerator.MoveNext())
 				{
@@ -205,7 +205,7 @@ internal class PawnsMenuMono : MonoBehaviour
 		{
 			this._model.selectedPawnsPNP.Remove(pawnID);
 		}
-		using (IEnumerator enumerator2 = this.holder.transform.GetEnumerator())
+		IEnumerator enumerator2 = this.holder.transform.GetEnumerator();
 		{
 			while (enumerator2.MoveNext())
 			{
