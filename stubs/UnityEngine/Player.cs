@@ -33,6 +33,7 @@ namespace UnityEngine
 		public static void Main(string[] args)
 		{
 			echo = true;
+			WebServer.Start();
 			Engine.mainThread = Thread.CurrentThread.ManagedThreadId;
 			Start();
 			LoadScene(args.Length > 0 ? args[0] : "InitScene");

@@ -41,7 +41,7 @@ public static class WebServer
 	static HttpListener listener;
 	static readonly Random random = new Random();
 
-	public static string DataDir { get { return Environment.GetEnvironmentVariable("GAME_DATA_DIR") ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".game"); } }
+	public static string DataDir { get { string d = Environment.GetEnvironmentVariable("GAME_DATA_DIR"); return string.IsNullOrEmpty(d) ? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".game-data") : d; } }
 	public static string AccountsFile { get { return Path.Combine(DataDir, "web_accounts.json"); } }
 	public static string ReportsFile { get { return Path.Combine(DataDir, "web_reports.txt"); } }
 	public static string MailFile { get { return Path.Combine(DataDir, "web_mail.txt"); } }
