@@ -1,5 +1,4 @@
-// Stands in for the scene files: the objects each scene holds that the scripts enumerate rather than name, and the
-// inspector values and references the scripts read without setting. Lookups make every other object.
+// Stands in for the scene files: the objects the scripts enumerate rather than name, and inspector values they read.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
