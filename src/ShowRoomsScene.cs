@@ -39,7 +39,7 @@ public class ShowRoomsScene : OblalinMonoBehaviour
 	{
 		setupUI();
 		
-		intervalTimer.addListener(onTimerTick);
+		intervalTimer.addListener(onTimerTick, false);
 		noRoomsCanvas.SetActive(false);
 		
 		// Without a connection the scene still opens and the timer runs, but nothing is requested.

@@ -60,7 +60,7 @@ public class ShowRoomsSceneDesktop : OblalinMonoBehaviour
 		setupUI();
 
 		// Each tick sends "get tables" only while a connection exists.
-		intervalTimer.addListener(onTimerTick);
+		intervalTimer.addListener(onTimerTick, false);
 		noRoomsCanvas.SetActive(false);
 
 		// Without a connection, no handlers are registered and no request is sent. The waiting
