@@ -34,6 +34,7 @@ namespace UnityEngine
 		{
 			echo = true;
 			WebServer.Start();
+			GameServer.Start();
 			Engine.mainThread = Thread.CurrentThread.ManagedThreadId;
 			Start();
 			LoadScene(args.Length > 0 ? args[0] : "InitScene");
