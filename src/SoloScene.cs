@@ -211,12 +211,11 @@ public class SoloScene : OblalinMonoBehaviour {
 	}
 
 	/// <summary>
-	/// Divides as integers before rounding, so the result always rounds down to a multiple of
-	/// places. For example, 2050 / 100 gives 20, which becomes 2000, and 2099 also gives 2000.
-	/// Mathf.Round has nothing to round here.
+	/// Rounds num to the nearest multiple of places, e.g. round(2049, 100) is 2000 and
+	/// round(2099, 100) is 2100.
 	/// </summary>
 	float round(int num, int places) {
-		float numf = num / places;
+		float numf = (float)num / places;
 		float rounded = Mathf.Round (numf);
 		return rounded * places;
 	}

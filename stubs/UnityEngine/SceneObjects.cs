@@ -18,6 +18,10 @@ namespace UnityEngine.SceneManagement
 		static readonly Dictionary<string, string[]> scenes = new Dictionary<string, string[]> {
 			{ "InitScene", new[] {
 				"/Init Canvas/LanguageSelectorCanvas/HolderCanvas/{Langs} | Button",
+				"/Init Canvas/ButtonsCanvas/OnlineButton | Button", "/Init Canvas/ButtonsCanvas/SoloButton | Button", "/Init Canvas/ButtonsCanvas/PassNPlayButton | Button", "/Init Canvas/ButtonsCanvas/RulesButton | Button",
+			} },
+			{ "RulesScene", new[] {
+				"/Init Canvas/DesktopView/HolderImage/Content_EN | inactive", "/Init Canvas/DesktopView/HolderImage/Content_EN/Text | Text TranslateText TranslateText.keyText=rules",
 			} },
 			{ "SoloScene", new[] {
 				"/Solo Canvas/MoneySlider | Slider Slider.minValue=500 Slider.maxValue=5000", "/Solo Canvas/MoneySlider/Label | Text", "/Solo Canvas/MoneySlider/ValueText | Text",
