@@ -333,7 +333,7 @@ namespace Oblalin.Server
             }
         }
 
-        void sendOpening(PawnCmd[] pawns)
+        protected void sendOpening(PawnCmd[] pawns)
         {
             PlayerInfo[] infos = players.Select(p => new PlayerInfo(p.id, p.nickname, string.Empty, string.Empty, false, string.Empty, string.Empty, p.extras, 0)).ToArray();
             sendToParticipants("players_info", new PlayersInfoCmd(infos, mapName));
@@ -486,7 +486,7 @@ namespace Oblalin.Server
             return p.hasHotel ? 5 : p.numHouses;
         }
 
-        bool somebodyInJail()
+        protected bool somebodyInJail()
         {
             return places.Any(id => getPlrData(id).jailNumTurnsSkip > 0);
         }
@@ -1045,12 +1045,17 @@ namespace Oblalin.Server
             int robotID = cmd == "current_player_turn" ? ((CurrentPlayerCmd)msg).currentPlayerID
                 : cmd == "player_bid" ? ((PlayerBidCmd)msg).currentBidderID
                 : cmd == "offer" ? ((OfferCmd)msg).toPlayer : toID;
-            if (robotID >= 0 || Array.IndexOf(ROBOT_CMDS, cmd) < 0)
+            if (!isRobot(robotID) || Array.IndexOf(ROBOT_CMDS, cmd) < 0)
                 return;
             EasyTimer.SetTimeout(() => {
                 if (!stopped && !gameIsOver && _getPlayerByID(robotID) != null)
                     robotAct(robotID, cmd, msg);
             }, msg.timeout + ROBOT_DELAY, true);
+        }
+
+        protected virtual bool isRobot(int playerID)
+        {
+            return playerID < 0;
         }
 
         void robotAct(int id, string cmd, Message msg)
