@@ -38,9 +38,6 @@ public class CreateRoomScene : OblalinMonoBehaviour
 		}
 
 		moneySlider = GameObject.Find("MoneySlider").GetComponent<Slider>();
-		moneySlider.minValue = 500;
-		moneySlider.maxValue = 5000;
-		moneySlider.value = 2000;
 		rentToggle = GameObject.Find("RentImprovedToggle").GetComponent<Slider>();
 		preboughtToggle = GameObject.Find("PreboughtImprovedToggle").GetComponent<Slider>();
 		fastToggle = GameObject.Find("FastToggle").GetComponent<Slider>();

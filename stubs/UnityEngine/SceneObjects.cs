@@ -39,6 +39,7 @@ namespace UnityEngine.SceneManagement
 				"/UI Canvas/MoneySlider | Slider Slider.minValue=500 Slider.maxValue=5000", "/UI Canvas/MoneySlider/Label | Text", "/UI Canvas/MoneySlider/ValueText | Text",
 				"/UI Canvas/RobotsSlider | Slider Slider.maxValue=4 Slider.wholeNumbers=true",
 			} },
+			{ "CreateRoomScene", new[] { "/UI Canvas/MoneySlider | Slider Slider.minValue=500 Slider.maxValue=5000 Slider.value=2000" } },
 			{ "MonopolyScene", new[] {
 				"/Main Camera | tag=MainCamera Camera", "/2D Camera | tag=MainCamera Camera",
 				"/Board/Cells/Cell {01..40} | tag=Cell", "/Board/Boxes/Box {01..40} | tag=Box", "/Board/Houses/HCell {01..40} | tag=HCell",
