@@ -40,9 +40,8 @@ public class InitScene : OblalinMonoBehaviour {
 	public static int loginToRoomID = 0;
 
 	private void OnEnable() {
-		// The same handler is attached to both the threaded and the main-thread log events, so one
-		// exception can reach it more than once.
-		Application.logMessageReceivedThreaded += handleUnityLog;
+		// Attached once, to the main-thread log event, so each exception is reported once.
+		Application.logMessageReceived -= handleUnityLog;
 		Application.logMessageReceived += handleUnityLog;
 	}
 	protected override void Awake() {

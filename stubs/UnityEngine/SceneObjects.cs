@@ -40,6 +40,15 @@ namespace UnityEngine.SceneManagement
 				"/UI Canvas/RobotsSlider | Slider Slider.maxValue=4 Slider.wholeNumbers=true",
 			} },
 			{ "CreateRoomScene", new[] { "/UI Canvas/MoneySlider | Slider Slider.minValue=500 Slider.maxValue=5000 Slider.value=2000" } },
+			{ "RegisterScene", new[] { "/UI Canvas/TermsToggle | Toggle Toggle.isOn=false", "/UI Canvas/ConsentToggle | Toggle Toggle.isOn=false" } },
+			{ "LoggedLobbyScene", new[] {
+				"/UI Canvas/RanksPanel/YellowPanel | Top100Mono Top100Mono.closeImage=@/UI Canvas/RanksPanel/YellowPanel/CloseImage",
+				"/UI Canvas/RanksPanel/YellowPanel/Top100Button | ToggleButtonMono ToggleButtonMono.closeParentOnClick=false", "/UI Canvas/RanksPanel/YellowPanel/TopDailyButton | ToggleButtonMono ToggleButtonMono.closeParentOnClick=false",
+				"/UI Canvas/RanksPanel/YellowPanel/TopWeeklyButton | ToggleButtonMono ToggleButtonMono.closeParentOnClick=false", "/UI Canvas/RanksPanel/YellowPanel/TopMonthlyButton | ToggleButtonMono ToggleButtonMono.closeParentOnClick=false",
+				"/UI Canvas/CoinsPanel/YellowPanel | CoinsMenuMono", "/UI Canvas/CoinsPanel/YellowPanel/Content/ItemCanvas0/CodeInputField | InputField",
+				"/UI Canvas/DicesImagePanel/DicesMenu/Content/HolderImage/default | Image", "/UI Canvas/DicesImagePanel/DicesMenu/Content/HolderImage/DiceBlack | Image", "/UI Canvas/DicesImagePanel/DicesMenu/Content/HolderImage/DiceBlue | Image", "/UI Canvas/DicesImagePanel/DicesMenu/Content/HolderImage/DiceGreen | Image", "/UI Canvas/DicesImagePanel/DicesMenu/Content/HolderImage/DicePink | Image",
+				"/UI Canvas/DicesImagePanel/DicesMenu/Content/HolderImage/DicePurple | Image", "/UI Canvas/DicesImagePanel/DicesMenu/Content/HolderImage/DiceOrange | Image", "/UI Canvas/DicesImagePanel/DicesMenu/Content/HolderImage/DiceRed | Image", "/UI Canvas/DicesImagePanel/DicesMenu/Content/HolderImage/DiceYellow | Image",
+			} },
 			{ "MonopolyScene", new[] {
 				"/Main Camera | tag=MainCamera Camera", "/2D Camera | tag=MainCamera Camera",
 				"/Board/Cells/Cell {01..40} | tag=Cell", "/Board/Boxes/Box {01..40} | tag=Box", "/Board/Houses/HCell {01..40} | tag=HCell",
