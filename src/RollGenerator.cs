@@ -8,6 +8,7 @@ using System.Collections.Generic;
 public static class RollGenerator
 {
     public static Dictionary<int, int> tutorialDiceIndexes = new Dictionary<int, int>();
+    public static System.Random random = new System.Random();
 
     static readonly Dictionary<int, int[][]> tutorialDice = new Dictionary<int, int[][]>()
     {
@@ -26,6 +27,6 @@ public static class RollGenerator
         int turn;
         if (tutorialMode && tutorialDice.ContainsKey(playerID) && tutorialDiceIndexes.TryGetValue(playerID, out turn) && turn < tutorialDice[playerID].Length)
             return (int[])tutorialDice[playerID][turn].Clone();
-        return new int[] { Utils.randRange(1, 6), Utils.randRange(1, 6) };
+        return new int[] { random.Next(1, 7), random.Next(1, 7) };
     }
 }

@@ -164,9 +164,8 @@ namespace Oblalin.Server
             properties = props.ToArray();
             chanceCards = CARDS.Keys.Where(k => k.StartsWith("chance")).ToArray();
             communityCards = CARDS.Keys.Where(k => k.StartsWith("chest")).ToArray();
-            System.Random rnd = new System.Random();
-            rnd.Shuffle(chanceCards);
-            rnd.Shuffle(communityCards);
+            RollGenerator.random.Shuffle(chanceCards);
+            RollGenerator.random.Shuffle(communityCards);
 
             int humans = isBluetooth ? numPlayers : numPlayers - numRobots;
             for (int i = 0; i < humans + numRobots; i++)
@@ -175,7 +174,7 @@ namespace Oblalin.Server
                 int r = i - humans;
                 string name = isPassToPlayer && i < playerNames.Length ? playerNames[i] : robot ? Texts.inst.get("Robot") + " " + (r + 1) : soloPlayerName;
                 players.Add(new ServerPlayer(robot ? -(r + 1) : PLAYER_ID + i, name, COLORS[i % COLORS.Length],
-                    robot && r < robotLevels.Length ? robotLevels[r] : 2, startMoney));
+                    !robot ? 0 : r < robotLevels.Length ? robotLevels[r] : 2, startMoney));
             }
             self = players.Count > 0 ? players[0] : null;
         }
@@ -224,11 +223,10 @@ namespace Oblalin.Server
             startTime = DateTime.Now.ToString("o");
             places = players.Select(p => p.id).ToList();
             initPlaces();
-            System.Random rnd = new System.Random();
             if (preboughtLands)
             {
                 ServerProperty[] deal = (ServerProperty[])properties.Clone();
-                rnd.Shuffle(deal);
+                RollGenerator.random.Shuffle(deal);
                 for (int i = 0; i < players.Count * 2 && i < deal.Length; i++)
                     deal[i].ownerID = players[i % players.Count].id;
             }
@@ -549,7 +547,7 @@ namespace Oblalin.Server
                 int[] dice = RollGenerator.roll(playerID, tutorialMode);
                 dice1Value = dice[0];
                 dice2Value = dice[1];
-                dice3Value = speedDice ? Utils.randRange(1, 6) : 0;
+                dice3Value = speedDice ? RollGenerator.random.Next(1, 7) : 0;
             }
             bool inJail = d.jailNumTurnsSkip > 0;
             if (!chosen && speedDice && !inJail && dice3Value == 6)
