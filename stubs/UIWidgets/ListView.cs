@@ -27,6 +27,7 @@ namespace UIWidgets
 
 	public class ListViewCustom<TComponent, TItem> : MonoBehaviour where TComponent : ListViewItem
 	{
+		public TComponent DefaultItem;
 		ObservableList<TItem> dataSource;
 		int selectedIndex = -1;
 		readonly List<TComponent> rows = new List<TComponent>();
@@ -68,18 +69,23 @@ namespace UIWidgets
 
 		public TItem SelectedItem { get { return selectedIndex >= 0 ? DataSource[selectedIndex] : default(TItem); } }
 
-		// Shows every item in its row (rows are made as needed, spare ones hidden) and marks the selected row.
+		// Shows every item in its row (copies of DefaultItem made as needed, spare ones hidden) and marks the selected row.
 		public void UpdateView()
 		{
 			if (selectedIndex >= DataSource.Count)
 				selectedIndex = -1;
+			if (DefaultItem == null && DataSource.Count > 0)
+			{
+				DefaultItem = transform.Find("DefaultItem").GetComponent<TComponent>();
+				DefaultItem.gameObject.SetActive(false);
+			}
 			for (int i = rows.Count; i < DataSource.Count; i++)
 			{
-				var row = new GameObject("Item" + i);
-				row.transform.SetParent(transform);
+				var row = Instantiate(DefaultItem, transform);
+				row.name = "Item" + i;
 				int index = i;
-				rows.Add(row.AddComponent<TComponent>());
-				rows[i].OnClick = () => SelectedIndex = index;
+				row.OnClick = () => SelectedIndex = index;
+				rows.Add(row);
 			}
 			for (int i = 0; i < rows.Count; i++)
 			{
