@@ -20,7 +20,7 @@ namespace UIWidgets
 				var name = typeof(TListView).Name;
 				var holder = transform.parent != null ? transform.parent : transform;
 				foreach (var t in holder.gameObject.GetComponentsInChildren<Transform>(true))
-					if (t.name == name)
+					if (t.name == name && ListView == null)
 						ListView = t.GetComponent<TListView>();
 				if (ListView == null)
 					ListView = transform.Find(name).GetComponent<TListView>();
