@@ -19,6 +19,7 @@ namespace UnityEngine.SceneManagement
 			{ "InitScene", new[] {
 				"/Init Canvas/LanguageSelectorCanvas/HolderCanvas/{Langs} | Button",
 				"/Init Canvas/ButtonsCanvas/OnlineButton | Button", "/Init Canvas/ButtonsCanvas/SoloButton | Button", "/Init Canvas/ButtonsCanvas/PassNPlayButton | Button", "/Init Canvas/ButtonsCanvas/RulesButton | Button",
+				"/Init Canvas/BugReportPanel/YellowPanel/EmailInputField | InputField",
 			} },
 			{ "RulesScene", new[] {
 				"/Init Canvas/DesktopView/HolderImage/Content_EN | inactive", "/Init Canvas/DesktopView/HolderImage/Content_EN/Text | Text TranslateText TranslateText.keyText=rules",
@@ -51,6 +52,7 @@ namespace UnityEngine.SceneManagement
 			} },
 			{ "MonopolyScene", new[] {
 				"/Main Camera | tag=MainCamera Camera", "/2D Camera | tag=MainCamera Camera",
+				"/2DCanvas/BugReportPanel/YellowPanel/EmailInputField | InputField",
 				"/Board/Cells/Cell {01..40} | tag=Cell", "/Board/Boxes/Box {01..40} | tag=Box", "/Board/Houses/HCell {01..40} | tag=HCell",
 				"/2DCanvas/WheelOfFortunePanel | inactive",
 				"/2DCanvas/WheelOfFortunePanel/WheelOfFortune/SpinButton | Button",
