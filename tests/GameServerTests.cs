@@ -1,7 +1,11 @@
+using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
 using System.Net.Sockets;
 using System.Text;
 using Newtonsoft.Json.Linq;
+using UnityEngine;
 using Xunit;
 
 /// The game-server stand-in's handling of each lobby command, through raw sockets.
@@ -36,11 +40,17 @@ public class GameServerTests
 			Send("game", new { name = name, message = msg ?? new object(), to_room_id = roomID });
 		}
 
-		/// The next frame of that name (others skipped); a game packet by its inner name.
+		/// The next frame of that name (others skipped); a game packet by its inner name. Runs engine frames meanwhile.
 		public JObject Next(string name)
 		{
+			var sw = Stopwatch.StartNew();
 			while (true)
 			{
+				while (!s.DataAvailable)
+				{
+					if (sw.ElapsedMilliseconds > 15000) throw new TimeoutException(name);
+					Player.Frames(1);
+				}
 				var bytes = new List<byte>();
 				int b;
 				while ((b = s.ReadByte()) > 0) bytes.Add((byte)b);
@@ -162,5 +172,56 @@ public class GameServerTests
 		Assert.Equal(19, (int)w.Next("watch_response")["errorCode"]);
 		a.Game(room, "get_log", null);
 		Assert.Contains("game starting", (string)a.Next("room_log")["log"]);
+	}
+
+	[Fact]
+	public void TableGamePlaysOnTheProjectsRulesSeatsOutRejoinsAndIsWatched()
+	{
+		Player.Reset();
+		var a = new Raw("gamer");
+		var b = new Raw("gamer2");
+		int room = a.NewTable(3);
+		a.Send("add robot", new { roomID = room });
+		Assert.Equal(0, b.Join(room));
+		a.Next("game starting");
+		a.Send("ready", new { to_room_id = room, extras = new { pawn = "devil", dice = "DiceRed" } });
+		b.Send("ready", new { to_room_id = room, extras = new { pawn = "", dice = "" } });
+		JObject info = a.Next("players_info");
+		Assert.Equal(new[] { a.id, b.id, -1 }, info["playersInfo"].Select(p => (int)p["id"]).ToArray());
+		Assert.Equal("devil", (string)info["playersInfo"][0]["extras"]["pawn"]);
+		Assert.Equal(room, (int)info["targetRoomID"]);
+		Assert.Equal(1500, (int)a.Next("start")["startMoney"]);
+		Assert.Equal(a.id, (int)a.Next("current_player_turn")["currentPlayerID"]);
+
+		b.Game(room, "roll_dices_request", null); // not b's turn
+		Assert.Equal(1, (int)b.Next("roll_dices_response")["errorCode"]);
+		a.Game(room, "roll_dices_request", null);
+		Assert.Equal(a.id, (int)b.Next("player_rolled")["playerID"]);
+		b.Game(room, "room_message", new { message = "hi" });
+		JObject chat = a.Next("chat room msg");
+		Assert.Equal(new object[] { b.id, "hi" }, new object[] { (int)chat["sender"], (string)chat["message"] });
+
+		// a does nothing more: seated out, a robot ends a's turn; b's turn comes.
+		a.Next("seat_out");
+		Assert.Equal(b.id, (int)a.Next("current_player_turn")["currentPlayerID"]);
+		a.Game(room, "seat_in", null);
+
+		// Rejoin and watch: the game as it is, to that socket only.
+		a.Send("ready", new { to_room_id = room, roomID = room, extras = new { } });
+		Assert.NotNull(a.Next("players_info"));
+		Assert.Equal(3, a.Next("start")["pawns"].Count());
+		Assert.Equal(b.id, (int)a.Next("current_player_turn")["currentPlayerID"]);
+		Assert.NotNull(a.Next("restore_player"));
+		var w = new Raw("viewer");
+		w.Send("add_watcher", new { to_room_id = room, roomID = room });
+		Assert.Equal(0, (int)w.Next("watch_response")["errorCode"]);
+		Assert.Equal(3, w.Next("players_info")["playersInfo"].Count());
+
+		b.Send("leave", new { to_room_id = room });
+		JObject left = a.Next("user_left");
+		Assert.Equal(new object[] { b.id, "left" }, new object[] { (int)left["playerID"], (string)left["reason"] });
+		a.Send("leave", new { to_room_id = room });
+		a.Sync();
+		Assert.Null(w.Table(room));
 	}
 }

@@ -95,9 +95,8 @@ public partial class GameServer
 		readonly GameServer server;
 		readonly Table table;
 		readonly HashSet<int> away = new HashSet<int>();
-		readonly Dictionary<int, int> lastTurnActive = new Dictionary<int, int>();
 		Session only;
-		int turn;
+		int idle, waitingOn;
 		string lastCmd;
 		Message lastMsg;
 
@@ -144,29 +143,31 @@ public partial class GameServer
 			{
 				lastCmd = cmd;
 				lastMsg = msg;
+				watchIdle(cmd == "current_player_turn" ? ((CurrentPlayerCmd)msg).currentPlayerID : cmd == "player_bid" ? ((PlayerBidCmd)msg).currentBidderID
+					: cmd == "offer" ? ((OfferCmd)msg).toPlayer : toID);
 			}
-			if (cmd == "current_player_turn")
-				watchIdle(((CurrentPlayerCmd)msg).currentPlayerID, ++turn);
 			if (cmd == "game_over")
 				finished((GameOverCmd)msg);
 		}
 
 		public void Command(int playerID, string name, OutPacketMessage cmd)
 		{
-			lastTurnActive[playerID] = turn;
+			if (playerID == waitingOn)
+				watchIdle(playerID);
 			handleCommand(playerID, name, cmd);
 		}
 
-		/// A human who does nothing for a whole turn is seated out; a robot plays the seat until seat_in.
-		void watchIdle(int playerID, int thisTurn)
+		/// A human the game waits on who does nothing for IDLE_MS is seated out; a robot plays the seat until seat_in.
+		void watchIdle(int playerID)
 		{
+			int mine = ++idle;
+			waitingOn = playerID;
 			if (playerID <= 0 || away.Contains(playerID))
 				return;
 			EasyTimer.SetTimeout(() => {
 				lock (server.sync)
 				{
-					int active;
-					if (turn == thisTurn && !gameIsOver && !(lastTurnActive.TryGetValue(playerID, out active) && active == thisTurn))
+					if (idle == mine && !gameIsOver && !away.Contains(playerID))
 					{
 						Session s = server.SessionOf(playerID);
 						if (s != null)
@@ -202,7 +203,6 @@ public partial class GameServer
 		{
 			if (!table.gone.Contains(playerID))
 				away.Remove(playerID);
-			lastTurnActive[playerID] = turn;
 		}
 
 		public void Rejoin(Session s)
