@@ -77,7 +77,11 @@ namespace UnityEngine
 				if (file == null) return null;
 				o = new TextAsset { text = File.ReadAllText(file) };
 			}
-			else if (type == typeof(GameObject)) o = new GameObject(path.Substring(path.LastIndexOf('/') + 1), true);
+			else if (type == typeof(GameObject))
+			{
+				o = new GameObject(path.Substring(path.LastIndexOf('/') + 1), true);
+				SceneManagement.SceneObjects.Make(path, (GameObject)o);
+			}
 			else o = (Object)Activator.CreateInstance(type, true);
 			o.name = path.Substring(path.LastIndexOf('/') + 1);
 			cache[key] = o;

@@ -12,7 +12,7 @@ namespace UnityEngine.SceneManagement
 {
 	internal static class SceneObjects
 	{
-		/// One object a line: PATH (from a root) | tag=T, inactive, component type names, and Type.member=value
+		/// Scenes and prefabs ("Prefabs/Name", paths from "Name"). One object a line: PATH (from a root) | tag=T, inactive, component type names, and Type.member=value
 		/// (a value @PATH is that object, or its component of the member's type; [..] or {..} is JSON, no spaces). {01..40} repeats the line with the
 		/// number padded as written; {Langs} repeats it for each file in Resources/Langs but COMMON.
 		static readonly Dictionary<string, string[]> scenes = new Dictionary<string, string[]> {
@@ -59,6 +59,9 @@ namespace UnityEngine.SceneManagement
 				"/2DCanvas/WheelOfFortunePanel/WheelOfFortune/SpinButton | Button",
 				"/2DCanvas/WheelOfFortunePanel/WheelOfFortune/RotorImage | WheelOfFortuneRotor WheelOfFortuneRotor.spinButton=@/2DCanvas/WheelOfFortunePanel/WheelOfFortune/SpinButton",
 			} },
+			{ "Prefabs/BoardMenu", new[] {
+				"BoardMenu/CloseImage | Image", "BoardMenu | BoardsMenuMono BoardsMenuMono.closeImage=@BoardMenu/CloseImage",
+			} },
 			// The UIWidgets samples' scenes.
 			{ "AccordionTest", new[] {
 				"/TestAccordion/Toggle1 | Text Text.text=First", "/TestAccordion/Content1 | Text Text.text=FirstContent",
@@ -98,11 +101,23 @@ namespace UnityEngine.SceneManagement
 			} },
 		};
 
-		internal static void Make(string scene)
+		static GameObject prefab;
+
+		/// A scene's objects, or a prefab's (key "Prefabs/Name", paths from the prefab's root "Name/...").
+		internal static void Make(string key, GameObject prefabRoot = null)
 		{
 			string[] lines;
-			if (!scenes.TryGetValue(scene, out lines)) return;
-			foreach (string line in lines.SelectMany(Expand)) MakeLine(line);
+			if (!scenes.TryGetValue(key, out lines)) return;
+			prefab = prefabRoot;
+			try { foreach (string line in lines.SelectMany(Expand)) MakeLine(line); }
+			finally { prefab = null; }
+		}
+
+		static GameObject PathObject(string path)
+		{
+			if (prefab == null) return Engine.MakePath(path);
+			string rest = path.Trim('/').Substring(prefab.name.Length).TrimStart('/');
+			return rest.Length == 0 ? prefab : prefab.transform.Find(rest).gameObject;
 		}
 
 		static IEnumerable<string> Expand(string line)
@@ -129,7 +144,7 @@ namespace UnityEngine.SceneManagement
 		static void MakeLine(string line)
 		{
 			string[] parts = line.Split('|');
-			GameObject go = Engine.MakePath(parts[0].Trim());
+			GameObject go = PathObject(parts[0].Trim());
 			foreach (string w in parts[1].Trim().Split(' '))
 			{
 				if (w == "inactive") go.SetActive(false);
@@ -168,7 +183,7 @@ namespace UnityEngine.SceneManagement
 			object value;
 			if (text.StartsWith("@"))
 			{
-				GameObject target = Engine.MakePath(text.Substring(1));
+				GameObject target = PathObject(text.Substring(1));
 				value = mt == typeof(GameObject) ? (object)target : target.GetComponent(mt);
 			}
 			else if (text.StartsWith("[") || text.StartsWith("{")) value = FromJson(text, mt, f != null ? f.GetValue(c) : p.GetValue(c));
@@ -196,7 +211,7 @@ namespace UnityEngine.SceneManagement
 			public override bool CanConvert(Type t) { return typeof(Object).IsAssignableFrom(t); }
 			public override object ReadJson(JsonReader reader, Type t, object existing, JsonSerializer serializer)
 			{
-				GameObject go = Engine.MakePath(((string)reader.Value).Substring(1));
+				GameObject go = PathObject(((string)reader.Value).Substring(1));
 				return t == typeof(GameObject) ? (object)go : go.GetComponent(t);
 			}
 			public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer) { throw new NotSupportedException(); }
