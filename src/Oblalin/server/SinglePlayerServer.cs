@@ -164,8 +164,8 @@ namespace Oblalin.Server
             properties = props.ToArray();
             chanceCards = CARDS.Keys.Where(k => k.StartsWith("chance")).ToArray();
             communityCards = CARDS.Keys.Where(k => k.StartsWith("chest")).ToArray();
-            RollGenerator.random.Shuffle(chanceCards);
-            RollGenerator.random.Shuffle(communityCards);
+            Utils.Shuffle(RollGenerator.random, chanceCards);
+            Utils.Shuffle(RollGenerator.random, communityCards);
 
             int humans = isBluetooth ? numPlayers : numPlayers - numRobots;
             for (int i = 0; i < humans + numRobots; i++)
@@ -226,7 +226,7 @@ namespace Oblalin.Server
             if (preboughtLands)
             {
                 ServerProperty[] deal = (ServerProperty[])properties.Clone();
-                RollGenerator.random.Shuffle(deal);
+                Utils.Shuffle(RollGenerator.random, deal);
                 for (int i = 0; i < players.Count * 2 && i < deal.Length; i++)
                     deal[i].ownerID = players[i % players.Count].id;
             }
@@ -304,7 +304,10 @@ namespace Oblalin.Server
                 sendTo(self.id, "restore_player", new RestorePlayerCmd(0, self.data.hasImmunity, somebodyInJail()));
             sendStrategyCards(currentPlayerID);
             if (!d.rolled)
+            {
+                sendPlayOptions(currentPlayerID, getPlayOptions(currentPlayerID));
                 return;
+            }
             ServerProperty land = getLandByID(getPropertyNameByIndex(d.placeIndex));
             if (land != null && land.ownerID == 0 && robotFinishTurnPending == null)
                 sendTo(currentPlayerID, "buy_auction_please", new BuyAuctionCmd(d.placeIndex));
@@ -531,6 +534,7 @@ namespace Oblalin.Server
             if (isPassToPlayer)
                 passToPlayer(playerID);
             sendToParticipants("current_player_turn", new CurrentPlayerCmd(playerID, !skip, d.jailNumTurnsSkip > 0, d.hasJailCard));
+            sendPlayOptions(playerID, getPlayOptions(playerID));
             sendStrategyCards(playerID);
             if (skip)
                 sendFinishTurnCmd(playerID, d.money >= 0, 1000);
