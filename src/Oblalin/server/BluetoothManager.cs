@@ -104,7 +104,7 @@ namespace Oblalin.server {
                 Utils.trace("[ERROR][BT] CMD NOT FOUND : " + name);
                 return;
             }
-            object message = WrapSerializer.DeserializeCommand(name, true, types[name], packet["message"]);
+            object message = packet["message"] == null ? null : WrapSerializer.DeserializeCommand(name, true, types[name], packet["message"]);
 
             if (isHost) {
                 if (name == JoinBluetoothGame.name) {
