@@ -38,7 +38,9 @@ namespace UnityEngine.SceneManagement
 			} },
 			{ "BluetoothScene", new[] {
 				"/UI Canvas/MoneySlider | Slider Slider.minValue=500 Slider.maxValue=5000", "/UI Canvas/MoneySlider/Label | Text", "/UI Canvas/MoneySlider/ValueText | Text",
-				"/UI Canvas/RobotsSlider | Slider Slider.maxValue=4 Slider.wholeNumbers=true",
+				"/UI Canvas/RobotsSlider | Slider Slider.maxValue=4 Slider.wholeNumbers=true", "/UI Canvas/RobotsText | Text", "/UI Canvas/PlayersText | Text", "/UI Canvas/BoardButton | Button",
+				"/UI Canvas/CapitalsComboBox/ComboboxIconsBackground/ListViewIcons | ListViewIcons ListViewIcons.DataSource=[{\"Name\":\"Off\",\"Value\":0},{\"Name\":\"\",\"Value\":1000},{\"Name\":\"\",\"Value\":2000},{\"Name\":\"\",\"Value\":3000}] ListViewIcons.SelectedIndex=0", "/UI Canvas/CapitalsComboBox/ComboboxIconsBackground/ComboboxIcons | ComboboxIcons",
+				"/UI Canvas/WinRentalsComboBox/ComboboxIconsBackground/ListViewIcons | ListViewIcons ListViewIcons.DataSource=[{\"Name\":\"Off\",\"Value\":0},{\"Name\":\"$1000\",\"Value\":1000},{\"Name\":\"$2000\",\"Value\":2000},{\"Name\":\"$3000\",\"Value\":3000}] ListViewIcons.SelectedIndex=0", "/UI Canvas/WinRentalsComboBox/ComboboxIconsBackground/ComboboxIcons | ComboboxIcons",
 			} },
 			{ "DesktopRoomsScene", new[] { "/UI Canvas/BoardsComboBox/ComboboxIconsBackground/ListViewIcons | ListViewIcons ListViewIcons.DataSource=[{\"Name\":\"All\",\"Value\":-1},{\"Name\":\"regular\",\"Value\":0},{\"Name\":\"HelloweenBoard\",\"Value\":1},{\"Name\":\"ChristmasBoard\",\"Value\":2},{\"Name\":\"MonopolyBoard\",\"Value\":3},{\"Name\":\"FancyBoard\",\"Value\":4},{\"Name\":\"MessyBoard\",\"Value\":5},{\"Name\":\"SpilledBoard\",\"Value\":6},{\"Name\":\"CrossBoard\",\"Value\":7}]", "/UI Canvas/PlayersComboBox/ComboboxIconsBackground/ListViewIcons | ListViewIcons ListViewIcons.DataSource=[{\"Name\":\"All\",\"Value\":0},{\"Name\":\"2\",\"Value\":2},{\"Name\":\"3\",\"Value\":3},{\"Name\":\"4\",\"Value\":4},{\"Name\":\"5\",\"Value\":5},{\"Name\":\"6\",\"Value\":6}]", "/UI Canvas/PasswordComboBox/ComboboxIconsBackground/ListViewIcons | ListViewIcons ListViewIcons.DataSource=[{\"Name\":\"All\",\"Value\":0},{\"Name\":\"Without password\",\"Value\":1},{\"Name\":\"With password\",\"Value\":2}]" } },
 			{ "CreateRoomScene", new[] { "/UI Canvas/MoneySlider | Slider Slider.minValue=500 Slider.maxValue=5000 Slider.value=2000" } },
@@ -55,6 +57,7 @@ namespace UnityEngine.SceneManagement
 				"/Main Camera | tag=MainCamera Camera", "/2D Camera | tag=MainCamera Camera",
 				"/2DCanvas/BugReportPanel/YellowPanel/EmailInputField | InputField",
 				"/Board/Cells/Cell {01..40} | tag=Cell", "/Board/Boxes/Box {01..40} | tag=Box", "/Board/Houses/HCell {01..40} | tag=HCell",
+				"/2DCanvas/ChatPanel/YellowPanel/InputField | InputField",
 				"/2DCanvas/WheelOfFortunePanel | inactive",
 				"/2DCanvas/WheelOfFortunePanel/WheelOfFortune/SpinButton | Button",
 				"/2DCanvas/WheelOfFortunePanel/WheelOfFortune/RotorImage | WheelOfFortuneRotor WheelOfFortuneRotor.spinButton=@/2DCanvas/WheelOfFortunePanel/WheelOfFortune/SpinButton",
