@@ -172,6 +172,23 @@ public class WebJobTests
 	}
 
 	[Fact]
+	public void CoinShop_BoardAndNameSetAreBoughtAfterConfirmation_AndSelected()
+	{
+		Lobby("rae_1", 45);
+		Assert.Contains("CoinsButton: 45", Screen("CoinsButton: 45"));
+		string tabs = "/UI Canvas/BoardsImagePanel/BoardMenu(Clone)/TabsIcons/";
+		Do("click BoardButtonImage", "wait 0.5", "click " + tabs + "Tab1/Content/HolderImage/FancyBoard");
+		Assert.Contains("PopupText: Are you sure ?", Screen("PopupText"));
+		Player.Command("click PopupButton0");
+		Assert.Contains("CoinsButton: 30", Screen("CoinsButton: 30"));
+		Assert.Equal("FancyBoard", ModelLocator.getInstance().gameType);
+		Do("click " + tabs + "Tab2/NamesContent/HolderImage/usa", "wait 0.5", "click PopupButton0");
+		Assert.Contains("CoinsButton: 1", Screen("CoinsButton: 1"));
+		Assert.Equal("usa", PlayerPrefs.GetString("current_name_type"));
+		Assert.Equal("200 1", WebServerTests.Post("/Users/mobilecoins", "userID", "1"));
+	}
+
+	[Fact]
 	public void CoinShop_TooFewCoinsOpenTheCoinsPanel_APromoCodeIsRefused()
 	{
 		Lobby("quin_1");
