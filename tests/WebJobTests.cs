@@ -130,6 +130,8 @@ public class WebJobTests
 		Assert.Contains("DurationText: 25min", s);
 		Assert.Contains("DurationText: Under 1min", s);
 		Assert.Equal(2, GameObject.Find("UI Canvas").transform.Find("LastGamesList/HolderImage").childCount);
+		LoadImage avatar = GameObject.Find("UI Canvas").transform.Find("AvatarCanvas/AvatarImage").GetComponent<LoadImage>();
+		Assert.True(Player.RunUntil(() => avatar.sprite != null, 2));
 	}
 
 	[Fact]
