@@ -368,14 +368,14 @@ public class PassToPlayScene : OblalinMonoBehaviour
 
 
 		addNumRobots = (int)this.numRobotsSlider.value;
-		// Robots fill seats 3 and 4 only; seats 5 and 6 never get robot labels.
+		// Robots take the last seats.
 		if (addNumRobots == 1 && selectedNumPlayers == 4) {
 			player4.GetComponent<InputField>().text = Texts.inst.get ("Robot") + " 1";
 		}
 		if (addNumRobots == 1 && selectedNumPlayers == 3) {
 			player3.GetComponent<InputField>().text = Texts.inst.get ("Robot") + " 1";
 		}
-		if (addNumRobots == 2) {
+		if (addNumRobots == 2 && selectedNumPlayers == 4) {
 			player3.GetComponent<InputField>().text = Texts.inst.get ("Robot") + " 1";
 			player4.GetComponent<InputField>().text = Texts.inst.get ("Robot") + " 2";
 		}
@@ -390,6 +390,15 @@ public class PassToPlayScene : OblalinMonoBehaviour
 		}
 		if (selectedNumPlayers == 4 && addNumRobots == 1) {
 			player3.GetComponent<InputField>().text = Texts.inst.get ("Player") + " 3";
+		}
+		GameObject[] seats = { player3, player4, player5, player6 };
+		for (int seat = 3; selectedNumPlayers > 4 && seat <= selectedNumPlayers; seat++) {
+			int robot = seat - (selectedNumPlayers - addNumRobots);
+			InputField field = seats[seat - 3].GetComponent<InputField>();
+			if (robot > 0)
+				field.text = Texts.inst.get ("Robot") + " " + robot;
+			else if (field.text.StartsWith (Texts.inst.get ("Robot")))
+				field.text = Texts.inst.get ("Player") + " " + seat;
 		}
 	}
 	

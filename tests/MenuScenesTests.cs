@@ -221,6 +221,26 @@ public class MenuScenesTests
 	}
 
 	[Fact]
+	public void PassToPlayRobotsTakeTheLastSeatsWithFiveOrSixPlayers()
+	{
+		Menu();
+		Go("PassNPlayButton", "PassToPlayScene");
+		Player.Command("click 6Players");
+		Player.Command("type Name3InputField Cy");
+		Player.Command("slide RobotsNumSlider 2");
+		Player.Command("send /Scripts NumRobotsSliderChange 2");
+		string s = Show();
+		Assert.Contains("Name3InputField [input]: Cy", s);
+		Assert.Contains("Name5InputField [input]: Robot 1", s);
+		Assert.Contains("Name6InputField [input]: Robot 2", s);
+		Player.Command("slide RobotsNumSlider 1");
+		Player.Command("send /Scripts NumRobotsSliderChange 1");
+		Go("StartButton", "MonopolyScene");
+		Assert.Equal("1", Scenes.getParam("ptpAddRobots"));
+		Assert.Equal(new[] { "Player 1", "Player 2", "Cy", "Player 4", "Player 5", "Robot 1" }, SinglePlayerServer.playerNames);
+	}
+
+	[Fact]
 	public void RulesShowTheTextOfTheLanguageAndStartTheTutorial()
 	{
 		Menu();
