@@ -14,7 +14,7 @@ public partial class GameServer
 	public readonly object sync = new object();
 	public readonly List<Session> sessions = new List<Session>();
 	public readonly Dictionary<int, Table> tables = new Dictionary<int, Table>();
-	readonly List<Session> seekers = new List<Session>();
+	public readonly List<Session> seekers = new List<Session>();
 	TcpListener listener;
 	int nextRoomID = 1;
 	int nextRobotID = -1;

@@ -1,0 +1,125 @@
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+/// The online jobs through the player: a guest logs in on the web stand-in, the lobby talks to the game stand-in;
+/// other players are bare sockets (GameServerTests.Raw).
+public class OnlineTests
+{
+	static ModelLocator model { get { return ModelLocator.getInstance(); } }
+
+	static string Show() { return Player.Command("show"); }
+
+	static bool Until(System.Func<bool> done, float seconds = 10) { return Player.RunUntil(done, seconds); }
+
+	/// Until done, in real time (the socket client's own timers run on the wall clock).
+	static bool Real(System.Func<bool> done, int ms = 8000)
+	{
+		var sw = System.Diagnostics.Stopwatch.StartNew();
+		while (!done())
+		{
+			if (sw.ElapsedMilliseconds > ms) return false;
+			Player.Frames(1);
+			System.Threading.Thread.Sleep(3);
+		}
+		return true;
+	}
+
+	static GameServer.Session Me() { lock (GameServer.instance.sync) return GameServer.instance.SessionOf(model.selfPlayerInfo.id); }
+
+	/// A new guest in the lobby, connected and known to the game server.
+	static void Login()
+	{
+		WebServer.Start();
+		GameServer.Start();
+		model.logout();
+		Harness.Start("OnlineScene");
+		Player.Command("click GuestButton");
+		Assert.True(Until(() => Scenes.currentSceneName == "LoggedLobbyScene" && model.connection != null && Me() != null));
+	}
+
+	[Fact]
+	public void LobbyConnectsShowsAdminMessagesReconnectsAndIsOverridden()
+	{
+		Login();
+		Assert.Equal(model.selfPlayerInfo.nickname, Me().nickname);
+		string screen = Show();
+		Assert.Contains("/NicknameText: " + model.selfPlayerInfo.nickname, screen);
+		Assert.Contains("/StartButton [button]", screen);
+		Assert.Contains("/CoinsButton: 0", screen);
+
+		Me().Send("message", new { message = "Server restarts soon" });
+		Assert.True(Until(() => Show().Contains("Server restarts soon")));
+
+		Me().client.Close(); // a dropped connection: the lobby reconnects with "reconnect player"
+		Assert.True(Real(() => Me() != null && model.connection.isConnected));
+
+		new GameServerTests.Raw("twin").Send("new player", new { nickname = model.selfPlayerInfo.nickname, id = model.selfPlayerInfo.id });
+		Assert.True(Until(() => Scenes.currentSceneName == "OnlineScene"));
+		Assert.Null(model.connection);
+	}
+
+	/// A click that loads a scene, then frames until that scene has started.
+	static void Go(string click, string scene)
+	{
+		Player.Command("click " + click);
+		Assert.True(Until(() => Scenes.currentSceneName == scene));
+		Player.Frames(2);
+	}
+
+	static bool Seeking() { lock (GameServer.instance.sync) return GameServer.instance.seekers.Contains(Me()); }
+
+	static void ClearTables() { lock (GameServer.instance.sync) GameServer.instance.tables.Clear(); }
+
+	[Fact]
+	public void QuickMatchSeeksCancelsAndAFoundTableOpensTheWaitingRoom()
+	{
+		Login();
+		ClearTables();
+		Player.Command("click StartButton");
+		Assert.Contains("/UI Canvas/StartGameCanvas/CancelButton [button]", Show());
+		Assert.True(Real(Seeking));
+		Player.Command("click CancelButton");
+		Assert.True(Real(() => !Seeking()));
+		Assert.Contains("/StartButton [button]", Show());
+
+		var host = new GameServerTests.Raw("host");
+		int room = host.NewTable(4);
+		Player.Command("click StartButton");
+		Assert.True(Until(() => Scenes.currentSceneName == "WaitingOpenScene"));
+		Assert.True(Real(() => Show().Contains("Player 2: " + model.selfPlayerInfo.nickname)));
+		Assert.Equal(room, Utils.parseInt(Scenes.getParam("roomID")));
+	}
+
+	[Fact]
+	public void CreateTableWaitAddRobotInviteLeaveAndStartWhenFull()
+	{
+		Login();
+		Go("CreateRoomButton", "CreateRoomScene");
+		Player.Command("click 3Players");
+		Player.Command("slide MoneySlider 3000");
+		Player.Command("slide SpeedDiceToggle 1");
+		Player.Command("click CreateButton");
+		Assert.True(Real(() => Scenes.currentSceneName == "WaitingOpenScene"));
+		Assert.Equal("true", Scenes.getParam("justCreated"));
+		Assert.True(Real(() => Show().Contains("Money: $3000")));
+		Assert.Contains("Player 3: WAITING", Show());
+		int room = Utils.parseInt(Scenes.getParam("roomID"));
+
+		Player.Command("click AddRobotButton");
+		Assert.True(Real(() => Show().Contains("Player 2: Robot"), 10000));
+		Player.Command("click InviteFriendsButton");
+		Assert.Contains("InvitePanel", Show());
+		Player.Command("click BackButton");
+		Assert.True(Until(() => Scenes.currentSceneName == "LoggedLobbyScene"));
+		Assert.True(Real(() => { lock (GameServer.instance.sync) return !GameServer.instance.tables.ContainsKey(room); }));
+
+		Go("CreateRoomButton", "CreateRoomScene");
+		Player.Command("click 2Players");
+		Player.Command("click CreateButton");
+		Assert.True(Real(() => Scenes.currentSceneName == "WaitingOpenScene"));
+		Assert.Equal(0, new GameServerTests.Raw("joiner").Join(Utils.parseInt(Scenes.getParam("roomID"))));
+		Assert.True(Real(() => Scenes.currentSceneName == "MonopolyScene"));
+	}
+}
