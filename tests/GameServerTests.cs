@@ -138,6 +138,7 @@ public class GameServerTests
 	{
 		var a = new Raw("seeker");
 		var b = new Raw("host");
+		lock (GameServer.instance.sync) GameServer.instance.tables.Clear();
 		var c = new Raw("canceller");
 		a.Send("find room", null);
 		c.Send("find room", null);
@@ -221,7 +222,6 @@ public class GameServerTests
 		JObject left = a.Next("user_left");
 		Assert.Equal(new object[] { b.id, "left" }, new object[] { (int)left["playerID"], (string)left["reason"] });
 		a.Send("leave", new { to_room_id = room });
-		a.Sync();
-		Assert.Null(w.Table(room));
+		Assert.True(Player.RunUntil(() => { lock (GameServer.instance.sync) return !GameServer.instance.tables.ContainsKey(room); }, 5));
 	}
 }

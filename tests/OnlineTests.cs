@@ -11,8 +11,6 @@ public class OnlineTests
 
 	static string Show() { return Player.Command("show"); }
 
-	static bool Until(System.Func<bool> done, float seconds = 10) { return Player.RunUntil(done, seconds); }
-
 	/// Until done, in real time (the socket client's own timers run on the wall clock).
 	static bool Real(System.Func<bool> done, int ms = 8000)
 	{
@@ -36,7 +34,7 @@ public class OnlineTests
 		model.logout();
 		Harness.Start("OnlineScene");
 		Player.Command("click GuestButton");
-		Assert.True(Until(() => Scenes.currentSceneName == "LoggedLobbyScene" && model.connection != null && Me() != null));
+		Assert.True(Real(() => Scenes.currentSceneName == "LoggedLobbyScene" && model.connection != null && Me() != null));
 	}
 
 	[Fact]
@@ -50,13 +48,14 @@ public class OnlineTests
 		Assert.Contains("/CoinsButton: 0", screen);
 
 		Me().Send("message", new { message = "Server restarts soon" });
-		Assert.True(Until(() => Show().Contains("Server restarts soon")));
+		Assert.True(Real(() => Show().Contains("Server restarts soon")));
 
-		Me().client.Close(); // a dropped connection: the lobby reconnects with "reconnect player"
-		Assert.True(Real(() => Me() != null && model.connection.isConnected));
+		GameServer.Session first = Me();
+		first.client.Close(); // a dropped connection: the lobby reconnects with "reconnect player"
+		Assert.True(Real(() => Me() != null && Me() != first && model.connection.isConnected));
 
 		new GameServerTests.Raw("twin").Send("new player", new { nickname = model.selfPlayerInfo.nickname, id = model.selfPlayerInfo.id });
-		Assert.True(Until(() => Scenes.currentSceneName == "OnlineScene"));
+		Assert.True(Real(() => Scenes.currentSceneName == "OnlineScene"));
 		Assert.Null(model.connection);
 	}
 
@@ -64,7 +63,7 @@ public class OnlineTests
 	static void Go(string click, string scene)
 	{
 		Player.Command("click " + click);
-		Assert.True(Until(() => Scenes.currentSceneName == scene));
+		Assert.True(Real(() => Scenes.currentSceneName == scene));
 		Player.Frames(2);
 	}
 
@@ -87,7 +86,7 @@ public class OnlineTests
 		var host = new GameServerTests.Raw("host");
 		int room = host.NewTable(4);
 		Player.Command("click StartButton");
-		Assert.True(Until(() => Scenes.currentSceneName == "WaitingOpenScene"));
+		Assert.True(Real(() => Scenes.currentSceneName == "WaitingOpenScene"));
 		Assert.True(Real(() => Show().Contains("Player 2: " + model.selfPlayerInfo.nickname)));
 		Assert.Equal(room, Utils.parseInt(Scenes.getParam("roomID")));
 	}
@@ -112,7 +111,7 @@ public class OnlineTests
 		Player.Command("click InviteFriendsButton");
 		Assert.Contains("InvitePanel", Show());
 		Player.Command("click BackButton");
-		Assert.True(Until(() => Scenes.currentSceneName == "LoggedLobbyScene"));
+		Assert.True(Real(() => Scenes.currentSceneName == "LoggedLobbyScene"));
 		Assert.True(Real(() => { lock (GameServer.instance.sync) return !GameServer.instance.tables.ContainsKey(room); }));
 
 		Go("CreateRoomButton", "CreateRoomScene");
