@@ -590,6 +590,7 @@ public class OnlineScene : OblalinMonoBehaviour
 		else if (cancelled) 
 		{
 			logginIn = false;
+			facebookLoginButton.interactable = true;
 		}
 		else if (!string.IsNullOrEmpty (rawResult)) 
 		{

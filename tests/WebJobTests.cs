@@ -106,7 +106,7 @@ public class WebJobTests
 		Assert.Contains("Your new password for lee_1", File.ReadAllText(WebServer.MailFile));
 		Do("click PopupButton0", "click FacebookLoginButton", "wait 0.5");
 		string s = Player.Command("show");
-		Assert.Contains("FacebookLoginButton [button, disabled]", s);
+		Assert.Contains("FacebookLoginButton [button]", s);
 		Assert.DoesNotContain("PopupText", s);
 		Assert.False(GameObject.Find("UI Canvas").transform.Find("WaitingCanvas").gameObject.activeSelf);
 		Player.Command("click GuestButton");
