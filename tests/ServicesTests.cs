@@ -1,0 +1,139 @@
+using System;
+using System.Text;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using Xunit;
+
+/// Issue 9's jobs through the player: the coin store, removing ads, sharing, push registration.
+public class ServicesTests
+{
+	static void Do(params string[] lines)
+	{
+		foreach (string l in lines)
+			Player.Command(l);
+	}
+
+	/// The screen once it shows the text (or after five engine seconds).
+	static string Screen(string text)
+	{
+		string s = "";
+		for (int i = 0; i < 50 && !(s = Player.Command("show")).Contains(text); i++)
+			Player.Command("wait 0.1");
+		return s;
+	}
+
+	static int Count(string text)
+	{
+		return Player.Output.Split(text).Length - 1;
+	}
+
+	static void Menu()
+	{
+		WebServer.Start();
+		GameServer.Start();
+		ModelLocator.getInstance().logout();
+		InitScene.firstGameOpen = true;
+		Harness.Start("InitScene");
+		Do("click en");
+	}
+
+	/// From the menu, a registered player logged in through the form, in the lobby.
+	static void Login(string nick)
+	{
+		WebServerTests.Register(nick, "pass1", nick + "@x.org");
+		Do("click OnlineButton", "wait 0.2", "click LoginRegisterButton", "type UsernameInput " + nick, "type PasswordInput pass1", "click LoginButton");
+		Assert.Contains("NicknameText: " + nick, Screen("NicknameText"));
+	}
+
+	static string Balance()
+	{
+		return WebServerTests.Post("/Users/mobilecoins", "userID", ModelLocator.getInstance().selfPlayerInfo.id + "");
+	}
+
+	[Fact]
+	public void BuyCoins_PriceListShows_AnUnpaidPurchaseChangesNothing_APaidOneCreditsTheCoins()
+	{
+		Menu();
+		Login("buyer_" + Environment.TickCount % 100000);
+		Player.Command("click CoinsButton");
+		string s = Screen("BUY FOR");
+		Assert.Contains("ItemCanvas1/coins_50: BUY FOR $0.99", s);
+		Assert.Contains("ItemCanvas3/coins_700: BUY FOR $9.99", s);
+		Do("click coins_50", "wait 1");
+		Assert.Contains("[Store] purchase coins_50: unpaid", Player.Output);
+		Assert.Contains("CoinsButton: 0", Player.Command("show"));
+		Assert.Equal("200 0", Balance());
+		try {
+			Store.paid = true;
+			Do("click CoinsButton", "click coins_300");
+			Assert.Contains("CoinsButton: 300", Screen("CoinsButton: 300"));
+			Assert.Equal("200 300", Balance());
+		} finally {
+			Store.paid = false;
+		}
+	}
+
+	[Fact]
+	public void RemoveAds_UnpaidLeavesThemOn_AnAdAskedForAfterAGameShowsNothing_PaidTurnsThemOff()
+	{
+		Menu();
+		Do("click SoloButton", "wait 0.2", "click RemoveADSButton", "wait 1.1");
+		Assert.Contains("[Store] purchase remove_ads: unpaid", Player.Output);
+		Assert.Contains("/RemoveADSButton [button]", Player.Command("show"));
+		Do("click StartButton", "wait 1", "click ExitButton", "click PopupButton0");
+		Assert.True(Player.RunUntil(() => Count("[Appodeal] show 3: no ad") == 1, 3));
+		try {
+			Store.paid = true;
+			Do("click SoloButton", "wait 0.2", "click RemoveADSButton", "wait 1.1");
+			Assert.DoesNotContain("RemoveADSButton", Player.Command("show"));
+			Do("click StartButton", "wait 1", "click ExitButton", "click PopupButton0", "wait 1");
+			Assert.Contains("[SCENE] InitScene", Player.Output.Substring(Player.Output.LastIndexOf("[SCENE]")));
+			Assert.Equal(1, Count("[Appodeal] show"));
+		} finally {
+			Store.paid = false;
+			Billing.getInstance().adsDisabled = false;
+		}
+	}
+
+	[Fact]
+	public void Share_FromTheMenu_AndFromTheWaitingRoomWithTheRoomsInviteCode()
+	{
+		Menu();
+		Player.Command("click ShareButton");
+		Assert.Contains("SharePanel/Panel/Holder/Share/Text: Share", Player.Command("show"));
+		Assert.Contains("[NativeShare] Come to play Oblalin https://game.example/inv/\n", Player.Command("click SharePanel/Panel/Holder/Share"));
+		Assert.DoesNotContain("SharePanel", Player.Command("show"));
+
+		Login("host_" + Environment.TickCount % 100000);
+		Do("click CreateRoomButton", "wait 0.2", "click CreateButton");
+		Assert.Contains("InviteFriendsButton", Screen("InviteFriendsButton"));
+		Do("click InviteFriendsButton");
+		string shared = Player.Command("click InvitePanel/Panel/Holder/Share");
+		string code = shared.Substring(shared.IndexOf("/inv/") + 5).Trim().Replace('-', '+').Replace('_', '/');
+		code = Encoding.UTF8.GetString(Convert.FromBase64String(code.PadRight((code.Length + 3) / 4 * 4, '=')));
+		Assert.Equal("room" + Scenes.getParam("roomID"), code);
+		Assert.NotEqual("room0", code);
+	}
+
+	[Fact]
+	public void Push_RegistersThePlayerAtTheLobby_AsAGuestToo()
+	{
+		Menu();
+		Login("push_" + Environment.TickCount % 100000);
+		Assert.Contains("[UTNotifications] register " + ModelLocator.getInstance().selfPlayerInfo.id + "\n", Player.Output);
+		Do("click BackButton", "wait 0.2", "click GuestButton");
+		Assert.Contains("NicknameText: Guest", Screen("NicknameText: Guest"));
+		Assert.Contains("[UTNotifications] register " + ModelLocator.getInstance().selfPlayerInfo.id + " guest", Player.Output);
+	}
+
+	[Fact]
+	public void TextureScaler_BlendsNeighboursWhenBilinear_TakesTheNearestWhenPoint()
+	{
+		var tex = new Texture2D(2, 1);
+		tex.SetPixels(new[] { Color.black, Color.white });
+		TextureScaler.scale(tex, 4, 1, FilterMode.Bilinear);
+		Assert.Equal(new[] { 0f, 0.25f, 0.75f, 1f }, Array.ConvertAll(tex.GetPixels(), c => c.r));
+		TextureScaler.scale(tex, 2, 1, FilterMode.Point);
+		Assert.Equal(new[] { 0f, 0.75f }, Array.ConvertAll(tex.GetPixels(), c => c.r));
+	}
+}
