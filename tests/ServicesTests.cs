@@ -113,6 +113,7 @@ public class ServicesTests
 		code = Encoding.UTF8.GetString(Convert.FromBase64String(code.PadRight((code.Length + 3) / 4 * 4, '=')));
 		Assert.Equal("room" + Scenes.getParam("roomID"), code);
 		Assert.NotEqual("room0", code);
+		Do("click BackButton", "wait 0.5");
 	}
 
 	[Fact]
