@@ -1,3 +1,4 @@
+using System.Linq;
 using UIWidgets;
 using UIWidgetsSamples;
 using UnityEngine;
@@ -132,5 +133,19 @@ public class UIWidgetsSamplesTests
 		Player.Command("send /Scripts SetColorAlpha");
 		Player.Command("send /Scripts UpdateColor");
 		Assert.Equal(128f / 255f, GameObject.Find("/Image").GetComponent<Image>().color.a, 3);
+	}
+
+	[Fact]
+	public void SoloSceneCombosShowTheirTranslatedFirstItemAndThePickedTarget()
+	{
+		Harness.Start("SoloScene");
+		const string capitals = "/Solo Canvas/CapitalsComboBox/ComboboxIconsBackground/";
+		Assert.Contains("/Solo Canvas/WinRentalsComboBox/ComboboxIconsBackground/ComboboxIcons/Current: OFF", Show());
+		Player.Command("click " + capitals + "ComboboxIcons");
+		string row = Show().Split('\n').First(l => l.StartsWith(capitals + "ListViewIcons/Item2: "));
+		Player.Command("click " + capitals + "ListViewIcons/Item2");
+		string shown = Show();
+		Assert.Contains(capitals + "ComboboxIcons/Current: " + row.Substring(row.IndexOf(": ") + 2), shown);
+		Assert.DoesNotContain("ListViewIcons/Item", shown);
 	}
 }

@@ -26,6 +26,7 @@ namespace UIWidgets
 					ListView = transform.Find(name).GetComponent<TListView>();
 			}
 			ListView.OnSelectChanged += OnCustomDeselect;
+			ListView.OnUpdate += ShowCurrent;
 			OnCustomDeselect(null);
 		}
 
@@ -39,7 +40,6 @@ namespace UIWidgets
 		{
 			ListView.gameObject.SetActive(false);
 			ListView.UpdateView();
-			ShowCurrent();
 		}
 
 		void OnCustomDeselect()

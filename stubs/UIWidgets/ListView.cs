@@ -1,6 +1,7 @@
 // Stands in for UIWidgets' list views: one row object per data item; a click on a row selects its item.
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -33,6 +34,7 @@ namespace UIWidgets
 		readonly List<TComponent> rows = new List<TComponent>();
 
 		public event Action OnSelectChanged;
+		internal event Action OnUpdate;
 
 		public ObservableList<TItem> DataSource
 		{
@@ -96,6 +98,8 @@ namespace UIWidgets
 				foreach (var graphic in rows[i].GraphicsForeground)
 					graphic.color = i == selectedIndex ? Color.white : Color.black;
 			}
+			if (OnUpdate != null)
+				OnUpdate();
 		}
 	}
 
@@ -112,10 +116,23 @@ namespace UIWidgets
 	}
 
 	[Serializable]
-	public class ListViewIconsItemDescription
+	public class ListViewIconsItemDescription : INotifyPropertyChanged
 	{
-		public string Name;
+		string name;
 		public int Value;
+
+		public event PropertyChangedEventHandler PropertyChanged;
+
+		public string Name
+		{
+			get { return name; }
+			set
+			{
+				name = value;
+				if (PropertyChanged != null)
+					PropertyChanged(this, new PropertyChangedEventArgs("Name"));
+			}
+		}
 	}
 
 	public class ListViewIconsItemComponent : ListViewItem, IViewData<ListViewIconsItemDescription>

@@ -1,13 +1,16 @@
-// Stands in for UIWidgets' ObservableList: a list that tells its views once per change or per BeginUpdate/EndUpdate group.
+// Stands in for UIWidgets' ObservableList: a list that tells its views once per change or per BeginUpdate/EndUpdate group,
+// a change of an item's properties included.
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.ComponentModel;
 
 namespace UIWidgets
 {
 	public class ObservableList<T> : IEnumerable<T>
 	{
 		readonly List<T> items;
+		readonly bool observeItems = true;
 		int updating;
 		bool changed;
 
@@ -18,10 +21,11 @@ namespace UIWidgets
 			items = new List<T>();
 		}
 
-		// Items here raise no change events of their own, so observeItems has nothing to watch.
 		public ObservableList(IEnumerable<T> source, bool observeItems)
 		{
 			items = new List<T>(source);
+			this.observeItems = observeItems;
+			items.ForEach(item => Observe(item, true));
 		}
 
 		public int Count { get { return items.Count; } }
@@ -29,17 +33,25 @@ namespace UIWidgets
 		public T this[int index]
 		{
 			get { return items[index]; }
-			set { items[index] = value; Changed(); }
+			set
+			{
+				Observe(items[index], false);
+				items[index] = value;
+				Observe(value, true);
+				Changed();
+			}
 		}
 
 		public void Add(T item)
 		{
 			items.Add(item);
+			Observe(item, true);
 			Changed();
 		}
 
 		public void Clear()
 		{
+			items.ForEach(item => Observe(item, false));
 			items.Clear();
 			Changed();
 		}
@@ -58,6 +70,22 @@ namespace UIWidgets
 		{
 			if (--updating == 0 && changed)
 				Changed();
+		}
+
+		void Observe(T item, bool on)
+		{
+			var notifying = item as INotifyPropertyChanged;
+			if (!observeItems || notifying == null)
+				return;
+			if (on)
+				notifying.PropertyChanged += ItemChanged;
+			else
+				notifying.PropertyChanged -= ItemChanged;
+		}
+
+		void ItemChanged(object sender, PropertyChangedEventArgs e)
+		{
+			Changed();
 		}
 
 		void Changed()
