@@ -124,7 +124,8 @@ public class LoggedLobbyScene : OblalinMonoBehaviour
     }
 
     /// <summary>
-    /// Only stores the room id when there is no error and the server answered "waiting". The scene
+    /// Only stores the room id when there is no error, the server answered "waiting" and the lobby is
+    /// the current scene (a room list handles its own joins). The scene
     /// switch happens later in OblalinUpdate.
     /// </summary>
     public void onJoinTableResponse(Packet packet)
@@ -132,7 +133,7 @@ public class LoggedLobbyScene : OblalinMonoBehaviour
         String packetName = packet.name;
         Message packetData = packet.message;
         JoinTableResponseCmd message = (JoinTableResponseCmd)packetData;
-        if (message.errorCode == BaseErrorCodes.ERRCODE_NO_ERROR && message.joined == "waiting")
+        if (message.errorCode == BaseErrorCodes.ERRCODE_NO_ERROR && message.joined == "waiting" && Scenes.currentSceneName == "LoggedLobbyScene")
         {
             pendingJoinedRoomID = message.roomID;
 

@@ -60,9 +60,9 @@ public class GameServerTests
 			}
 		}
 
-		public int NewTable(int players, string password = "")
+		public int NewTable(int players, string password = "", bool auction = true)
 		{
-			Send("new table", new { gameType = "regular", numPlayers = players, password = password, customData = new { startMoney = 1500, auctionMode = true } });
+			Send("new table", new { gameType = "regular", numPlayers = players, password = password, customData = new { startMoney = 1500, auctionMode = auction } });
 			return (int)Next("new table response")["roomID"];
 		}
 

@@ -55,7 +55,7 @@ public class OnlineTests
 		Assert.True(Real(() => Me() != null && Me() != first && model.connection.isConnected));
 
 		new GameServerTests.Raw("twin").Send("new player", new { nickname = model.selfPlayerInfo.nickname, id = model.selfPlayerInfo.id });
-		Assert.True(Real(() => Scenes.currentSceneName == "OnlineScene"));
+		At("OnlineScene");
 		Assert.Null(model.connection);
 	}
 
@@ -63,6 +63,11 @@ public class OnlineTests
 	static void Go(string click, string scene)
 	{
 		Player.Command("click " + click);
+		At(scene);
+	}
+
+	static void At(string scene)
+	{
 		Assert.True(Real(() => Scenes.currentSceneName == scene));
 		Player.Frames(2);
 	}
@@ -86,7 +91,7 @@ public class OnlineTests
 		var host = new GameServerTests.Raw("host");
 		int room = host.NewTable(4);
 		Player.Command("click StartButton");
-		Assert.True(Real(() => Scenes.currentSceneName == "WaitingOpenScene"));
+		At("WaitingOpenScene");
 		Assert.True(Real(() => Show().Contains("Player 2: " + model.selfPlayerInfo.nickname)));
 		Assert.Equal(room, Utils.parseInt(Scenes.getParam("roomID")));
 	}
@@ -100,7 +105,7 @@ public class OnlineTests
 		Player.Command("slide MoneySlider 3000");
 		Player.Command("slide SpeedDiceToggle 1");
 		Player.Command("click CreateButton");
-		Assert.True(Real(() => Scenes.currentSceneName == "WaitingOpenScene"));
+		At("WaitingOpenScene");
 		Assert.Equal("true", Scenes.getParam("justCreated"));
 		Assert.True(Real(() => Show().Contains("Money: $3000")));
 		Assert.Contains("Player 3: WAITING", Show());
@@ -111,14 +116,69 @@ public class OnlineTests
 		Player.Command("click InviteFriendsButton");
 		Assert.Contains("InvitePanel", Show());
 		Player.Command("click BackButton");
-		Assert.True(Real(() => Scenes.currentSceneName == "LoggedLobbyScene"));
+		At("LoggedLobbyScene");
 		Assert.True(Real(() => { lock (GameServer.instance.sync) return !GameServer.instance.tables.ContainsKey(room); }));
 
 		Go("CreateRoomButton", "CreateRoomScene");
 		Player.Command("click 2Players");
 		Player.Command("click CreateButton");
-		Assert.True(Real(() => Scenes.currentSceneName == "WaitingOpenScene"));
+		At("WaitingOpenScene");
 		Assert.Equal(0, new GameServerTests.Raw("joiner").Join(Utils.parseInt(Scenes.getParam("roomID"))));
-		Assert.True(Real(() => Scenes.currentSceneName == "MonopolyScene"));
+		At("MonopolyScene");
+	}
+
+	static int Rows() { return Show().Split('\n').Count(l => l.EndsWith("/JoinButton [button]")); }
+
+	[Fact]
+	public void RoomListShowsFiltersJoinsAsksPasswordsAndRejoinsARunningGame()
+	{
+		Login();
+		ClearTables();
+		var host = new GameServerTests.Raw("host");
+		int open = host.NewTable(3);
+		int locked = new GameServerTests.Raw("host2").NewTable(3, "pw", false);
+		Go("ShowRoomsButton", "DesktopRoomsScene");
+		Assert.True(Real(() => Rows() == 2));
+		Player.Command("click AuctionSwitch");
+		Assert.Equal(1, Rows());
+		Player.Command("click AuctionSwitch");
+		Assert.Equal(2, Rows());
+
+		Player.Command("click /UI Canvas/PasswordComboBox/ComboboxIconsBackground/ListViewIcons/Item2");
+		Player.Command("send /Scripts Filter");
+		Assert.Equal(1, Rows());
+		Player.Command("click JoinButton");
+		Player.Command("type PopupInput wrong");
+		Player.Command("click PopupButton0");
+		Assert.True(Real(() => Show().Contains("Wrong password")));
+		Player.Command("click PopupButton0");
+		Player.Command("click JoinButton");
+		Player.Command("type PopupInput pw");
+		Player.Command("click PopupButton0");
+		At("WaitingOpenScene");
+		Assert.Equal(locked, Utils.parseInt(Scenes.getParam("roomID")));
+		Go("BackButton", "LoggedLobbyScene");
+		Player.Frames(60);
+		Assert.Equal("LoggedLobbyScene", Scenes.currentSceneName);
+
+		Go("ShowRoomsButton", "DesktopRoomsScene");
+		Assert.True(Real(() => Rows() == 2));
+		Player.Command("click AuctionSwitch");
+		Player.Command("click JoinButton");
+		At("WaitingOpenScene");
+		host.Send("add robot", new { roomID = open });
+		At("MonopolyScene");
+		host.Send("ready", new { to_room_id = open, extras = new { } });
+		Assert.True(Real(() => Show().Contains("/UsernameText: host")));
+		Player.Command("click ExitButton");
+		Player.Command("click PopupButton0");
+		At("LoggedLobbyScene");
+
+		Go("ShowRoomsButton", "DesktopRoomsScene");
+		Assert.True(Real(() => Show().Contains("JoinButton: REJOIN")));
+		Player.Command("click JoinButton");
+		At("MonopolyScene");
+		Assert.Equal("true", Scenes.getParam("isRestore"));
+		Assert.True(Real(() => Show().Contains("/UsernameText: " + model.selfPlayerInfo.nickname)));
 	}
 }
