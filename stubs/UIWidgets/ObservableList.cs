@@ -30,17 +30,7 @@ namespace UIWidgets
 
 		public int Count { get { return items.Count; } }
 
-		public T this[int index]
-		{
-			get { return items[index]; }
-			set
-			{
-				Observe(items[index], false);
-				items[index] = value;
-				Observe(value, true);
-				Changed();
-			}
-		}
+		public T this[int index] { get { return items[index]; } }
 
 		public void Add(T item)
 		{
