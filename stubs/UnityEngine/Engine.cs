@@ -159,10 +159,28 @@ namespace UnityEngine
 				{
 					if (f.IsNotSerialized || f.IsInitOnly) continue;
 					Type ft = f.FieldType;
-					object v = f.GetValue(from);
-					if (v is Object) { Object o; f.SetValue(to, map.TryGetValue((Object)v, out o) ? o : v); }
-					else if (ft.IsValueType || ft == typeof(string)) f.SetValue(to, v);
+					if (ft.IsValueType || ft == typeof(string) || typeof(Object).IsAssignableFrom(ft) || ft.IsArray || ft.IsSerializable)
+						f.SetValue(to, CopyValue(f.GetValue(from), map));
 				}
+		}
+
+		// A serialized value as Unity copies it: objects of the copied tree point at their copies, arrays and
+		// [Serializable] classes are copied with their contents.
+		static object CopyValue(object v, Dictionary<Object, Object> map)
+		{
+			Object o;
+			if (v is Object) return map.TryGetValue((Object)v, out o) ? o : v;
+			if (v is Array)
+			{
+				Array a = (Array)((Array)v).Clone();
+				for (int i = 0; i < a.Length; i++) a.SetValue(CopyValue(a.GetValue(i), map), i);
+				return a;
+			}
+			if (v == null || v is string || v.GetType().IsValueType || !v.GetType().IsSerializable || v is System.Collections.IEnumerable) return v;
+			object copy = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(v, null);
+			foreach (FieldInfo f in v.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+				if (!f.IsInitOnly) f.SetValue(copy, CopyValue(f.GetValue(v), map));
+			return copy;
 		}
 
 		// ---- lifecycle ----

@@ -64,6 +64,7 @@ namespace UnityEngine.SceneManagement
 			} },
 			{ "Prefabs/BoardMenu", new[] {
 				"BoardMenu/CloseImage | Image", "BoardMenu | BoardsMenuMono BoardsMenuMono.closeImage=@BoardMenu/CloseImage",
+				"BoardMenu/TabsIcons | TabsIcons TabsIcons.TabObjects=[{\"TabObject\":\"@BoardMenu/TabsIcons/Tab1\"},{\"TabObject\":\"@BoardMenu/TabsIcons/Tab2\"}]",
 			} },
 			// The UIWidgets samples' scenes.
 			{ "AccordionTest", new[] {
