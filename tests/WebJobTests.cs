@@ -184,7 +184,7 @@ public class WebJobTests
 		Player.Command("click PopupButton0");
 		Assert.Contains("CoinsButton: 30", Screen("CoinsButton: 30"));
 		Assert.Equal("FancyBoard", ModelLocator.getInstance().gameType);
-		Do("click " + tabs + "Tab2/NamesContent/HolderImage/usa", "wait 0.5", "click PopupButton0");
+		Do("click " + tabs + "TabButton1", "click " + tabs + "Tab2/NamesContent/HolderImage/usa", "wait 0.5", "click PopupButton0");
 		Assert.Contains("CoinsButton: 1", Screen("CoinsButton: 1"));
 		Assert.Equal("usa", PlayerPrefs.GetString("current_name_type"));
 		Assert.Equal("200 1", WebServerTests.Post("/Users/mobilecoins", "userID", "1"));
