@@ -17,6 +17,7 @@ public class GameServerTests
 	public class Raw
 	{
 		public readonly int id;
+		public string last;
 		readonly NetworkStream s;
 
 		public Raw(string nick)
@@ -40,7 +41,7 @@ public class GameServerTests
 			Send("game", new { name = name, message = msg ?? new object(), to_room_id = roomID });
 		}
 
-		/// The next frame of that name (others skipped); a game packet by its inner name. Runs engine frames meanwhile.
+		/// The next frame of that name or of one of the names a|b (others skipped); a game packet by its inner name. Runs engine frames meanwhile.
 		public JObject Next(string name)
 		{
 			var sw = Stopwatch.StartNew();
@@ -56,7 +57,11 @@ public class GameServerTests
 				while ((b = s.ReadByte()) > 0) bytes.Add((byte)b);
 				JObject f = JObject.Parse(Encoding.UTF8.GetString(bytes.ToArray()));
 				if ((string)f["name"] == "game") f = (JObject)f["message"];
-				if ((string)f["name"] == name) return (JObject)f["message"];
+				if (name.Split('|').Contains((string)f["name"]))
+				{
+					last = (string)f["name"];
+					return (JObject)f["message"];
+				}
 			}
 		}
 

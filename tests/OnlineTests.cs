@@ -181,4 +181,69 @@ public class OnlineTests
 		Assert.Equal("true", Scenes.getParam("isRestore"));
 		Assert.True(Real(() => Show().Contains("/UsernameText: " + model.selfPlayerInfo.nickname)));
 	}
+
+	/// Dice that always show 2 and 4.
+	class Dice : System.Random
+	{
+		int n;
+		public override int Next(int min, int max) { return System.Math.Max(min, System.Math.Min(max - 1, n++ % 2 == 0 ? 2 : 4)); }
+	}
+
+	/// The rival's turn: roll, buy what it lands on, then end it (declaring bankruptcy when told to).
+	static void RivalTurn(GameServerTests.Raw rival, int room, bool bankrupt)
+	{
+		while ((int)rival.Next("current_player_turn")["currentPlayerID"] != rival.id) { }
+		rival.Game(room, "roll_dices_request", null);
+		if (rival.Next("buy_auction_please|finish_round_please") != null && rival.last == "buy_auction_please")
+		{
+			rival.Game(room, "buy_land", null);
+			rival.Next("finish_round_please");
+		}
+		rival.Game(room, "complete_round", new { success = !bankrupt });
+	}
+
+	[Fact]
+	public void OnlineGameTurnsRollBuyRentChatSeatOutAndTheEnd()
+	{
+		Login();
+		ClearTables();
+		RollGenerator.random = new Dice();
+		var rival = new GameServerTests.Raw("rival");
+		int room = rival.NewTable(2, "", false);
+		Player.Command("click StartButton");
+		At("MonopolyScene");
+		rival.Send("ready", new { to_room_id = room, extras = new { } });
+		int me = model.selfPlayerInfo.id;
+		MonopolyScene view = model.view;
+		Assert.True(Real(() => view.currentPlayerID == me && view.rollButtonImage.activeSelf));
+		string screen = Show();
+		Assert.Contains("/UsernameText: rival", screen);
+		Assert.Contains("/UsernameText: " + model.selfPlayerInfo.nickname, screen);
+
+		// My turn: 2+4 takes me to the first brown land ($80 of $1500), which I buy; then the rival pays me its rent.
+		Player.Command("click RollButtonImage");
+		Assert.True(Real(() => view.forSalePanel.activeSelf));
+		Player.Command("click ForSalePanel/Panel/BuyButton");
+		Assert.True(Real(() => Show().Contains("MoneyText: 1420") && view.finishTurnButton.activeSelf));
+		Player.Command("click FinishTurnButton");
+		RivalTurn(rival, room, false);
+		Assert.True(Real(() => Show().Contains("MoneyText: 1424") && Show().Contains("MoneyText: 1496")));
+
+		Player.Command("click ChatButton");
+		Player.Command("type ChatPanel/YellowPanel/InputField hello");
+		Player.Command("click ChatPanel/YellowPanel/SendButton");
+		Assert.Equal("hello", (string)rival.Next("chat room msg")["message"]);
+		rival.Game(room, "room_message", new { message = "hi there" });
+		Assert.True(Real(() => view.chatMessages.Any(m => m.Contains("hi there"))));
+
+		// I do nothing on my turn: seated out, a robot plays it; the rejoin button seats me in.
+		Assert.True(Real(() => Show().Contains("SeatOut/Panel/RejoinButton [button]"), 30000));
+		Player.Command("click SeatOut/Panel/RejoinButton");
+		Assert.False(model.seatedOut);
+		RivalTurn(rival, room, true);
+		Assert.True(Real(() => view.gameOverPanel.activeSelf));
+		Player.Command("click GameOverPanel/Panel/LobbyButton");
+		At("LoggedLobbyScene");
+		Assert.False(GameServer.instance.tables.ContainsKey(room));
+	}
 }
