@@ -208,6 +208,11 @@ public class OnlineTests
 		Login();
 		ClearTables();
 		RollGenerator.random = new Dice();
+		try { PlayUntilTheEnd(); } finally { RollGenerator.random = new System.Random(); }
+	}
+
+	static void PlayUntilTheEnd()
+	{
 		var rival = new GameServerTests.Raw("rival");
 		int room = rival.NewTable(2, "", false);
 		Player.Command("click StartButton");

@@ -145,7 +145,7 @@ public partial class GameServer
 		t.seats.Add(new Seat { id = s.id, nickname = s.nickname });
 		t.Log(s.nickname + " joined");
 		if (reply)
-			s.Send("join table response", new { errorCode = 0, joined = "waiting", roomID = t.id });
+			s.Send("join table response", new { errorCode = 0, joined = t.seats.Count < t.maxPlayers ? "waiting" : "playing", roomID = t.id });
 		StartIfFull(t);
 	}
 
