@@ -14,7 +14,7 @@ namespace UnityEngine.SceneManagement
 	{
 		/// Scenes and prefabs ("Prefabs/Name", paths from "Name"). One object a line: PATH (from a root) | tag=T, inactive, component type names, and Type.member=value
 		/// (a value @PATH is that object, or its component of the member's type; [..] or {..} is JSON, no spaces). {01..40} repeats the line with the
-		/// number padded as written; {Langs} repeats it for each file in Resources/Langs but COMMON.
+		/// number padded as written, {a,b} for each name listed; {Langs} repeats it for each file in Resources/Langs but COMMON.
 		static readonly Dictionary<string, string[]> scenes = new Dictionary<string, string[]> {
 			{ "InitScene", new[] {
 				"/Init Canvas/LanguageSelectorCanvas/HolderCanvas/{Langs} | Button",
@@ -25,18 +25,21 @@ namespace UnityEngine.SceneManagement
 				"/Init Canvas/DesktopView/HolderImage/Content_EN | inactive", "/Init Canvas/DesktopView/HolderImage/Content_EN/Text | Text TranslateText TranslateText.keyText=rules",
 			} },
 			{ "SoloScene", new[] {
+				"/Solo Canvas/DicesImagePanel/DicesMenu/Content/HolderImage/{default,DiceBlack,DiceBlue,DiceGreen,DicePink,DicePurple,DiceOrange,DiceRed,DiceYellow} | Image",
 				"/Solo Canvas/MoneySlider | Slider Slider.minValue=500 Slider.maxValue=5000", "/Solo Canvas/MoneySlider/Label | Text", "/Solo Canvas/MoneySlider/ValueText | Text",
 				"/Solo Canvas/RobotsSlider | Slider Slider.maxValue=3 Slider.wholeNumbers=true", "/Solo Canvas/RobotsSlider/Label | Text", "/Solo Canvas/RobotsSlider/ValueText | Text",
 				"/Solo Canvas/CapitalsComboBox/ComboboxIconsBackground/ListViewIcons | ListViewIcons ListViewIcons.DataSource=[{\"Name\":\"Off\",\"Value\":0},{\"Name\":\"\",\"Value\":1000},{\"Name\":\"\",\"Value\":2000},{\"Name\":\"\",\"Value\":3000}] ListViewIcons.SelectedIndex=0", "/Solo Canvas/CapitalsComboBox/ComboboxIconsBackground/ComboboxIcons | ComboboxIcons",
 				"/Solo Canvas/WinRentalsComboBox/ComboboxIconsBackground/ListViewIcons | ListViewIcons ListViewIcons.DataSource=[{\"Name\":\"Off\",\"Value\":0},{\"Name\":\"$1000\",\"Value\":1000},{\"Name\":\"$2000\",\"Value\":2000},{\"Name\":\"$3000\",\"Value\":3000}] ListViewIcons.SelectedIndex=0", "/Solo Canvas/WinRentalsComboBox/ComboboxIconsBackground/ComboboxIcons | ComboboxIcons",
 			} },
 			{ "PassToPlayScene", new[] {
+				"/Solo Canvas/DicesImagePanel/DicesMenu/Content/HolderImage/{default,DiceBlack,DiceBlue,DiceGreen,DicePink,DicePurple,DiceOrange,DiceRed,DiceYellow} | Image",
 				"/Solo Canvas/MoneySlider | Slider Slider.minValue=500 Slider.maxValue=5000", "/Solo Canvas/MoneySlider/Label | Text", "/Solo Canvas/MoneySlider/ValueText | Text",
 				"/Solo Canvas/RobotsNumSlider | Slider Slider.maxValue=4 Slider.wholeNumbers=true", "/Solo Canvas/RobotsNumSlider/Label | Text", "/Solo Canvas/RobotsNumSlider/ValueText | Text",
 				"/Solo Canvas/CapitalsComboBox/ComboboxIconsBackground/ListViewIcons | ListViewIcons ListViewIcons.DataSource=[{\"Name\":\"Off\",\"Value\":0},{\"Name\":\"\",\"Value\":1000},{\"Name\":\"\",\"Value\":2000},{\"Name\":\"\",\"Value\":3000}] ListViewIcons.SelectedIndex=0", "/Solo Canvas/CapitalsComboBox/ComboboxIconsBackground/ComboboxIcons | ComboboxIcons",
 				"/Solo Canvas/WinRentalsComboBox/ComboboxIconsBackground/ListViewIcons | ListViewIcons ListViewIcons.DataSource=[{\"Name\":\"Off\",\"Value\":0},{\"Name\":\"$1000\",\"Value\":1000},{\"Name\":\"$2000\",\"Value\":2000},{\"Name\":\"$3000\",\"Value\":3000}] ListViewIcons.SelectedIndex=0", "/Solo Canvas/WinRentalsComboBox/ComboboxIconsBackground/ComboboxIcons | ComboboxIcons",
 			} },
 			{ "BluetoothScene", new[] {
+				"/UI Canvas/DicesImagePanel/DicesMenu/Content/HolderImage/{default,DiceBlack,DiceBlue,DiceGreen,DicePink,DicePurple,DiceOrange,DiceRed,DiceYellow} | Image",
 				"/UI Canvas/MoneySlider | Slider Slider.minValue=500 Slider.maxValue=5000", "/UI Canvas/MoneySlider/Label | Text", "/UI Canvas/MoneySlider/ValueText | Text",
 				"/UI Canvas/RobotsSlider | Slider Slider.maxValue=4 Slider.wholeNumbers=true", "/UI Canvas/RobotsText | Text", "/UI Canvas/PlayersText | Text", "/UI Canvas/BoardButton | Button",
 				"/UI Canvas/CapitalsComboBox/ComboboxIconsBackground/ListViewIcons | ListViewIcons ListViewIcons.DataSource=[{\"Name\":\"Off\",\"Value\":0},{\"Name\":\"\",\"Value\":1000},{\"Name\":\"\",\"Value\":2000},{\"Name\":\"\",\"Value\":3000}] ListViewIcons.SelectedIndex=0", "/UI Canvas/CapitalsComboBox/ComboboxIconsBackground/ComboboxIcons | ComboboxIcons",
@@ -50,8 +53,7 @@ namespace UnityEngine.SceneManagement
 				"/UI Canvas/RanksPanel/YellowPanel/Top100Button | ToggleButtonMono ToggleButtonMono.closeParentOnClick=false", "/UI Canvas/RanksPanel/YellowPanel/TopDailyButton | ToggleButtonMono ToggleButtonMono.closeParentOnClick=false",
 				"/UI Canvas/RanksPanel/YellowPanel/TopWeeklyButton | ToggleButtonMono ToggleButtonMono.closeParentOnClick=false", "/UI Canvas/RanksPanel/YellowPanel/TopMonthlyButton | ToggleButtonMono ToggleButtonMono.closeParentOnClick=false",
 				"/UI Canvas/CoinsPanel/YellowPanel | CoinsMenuMono", "/UI Canvas/CoinsPanel/YellowPanel/Content/ItemCanvas0/CodeInputField | InputField",
-				"/UI Canvas/DicesImagePanel/DicesMenu/Content/HolderImage/default | Image", "/UI Canvas/DicesImagePanel/DicesMenu/Content/HolderImage/DiceBlack | Image", "/UI Canvas/DicesImagePanel/DicesMenu/Content/HolderImage/DiceBlue | Image", "/UI Canvas/DicesImagePanel/DicesMenu/Content/HolderImage/DiceGreen | Image", "/UI Canvas/DicesImagePanel/DicesMenu/Content/HolderImage/DicePink | Image",
-				"/UI Canvas/DicesImagePanel/DicesMenu/Content/HolderImage/DicePurple | Image", "/UI Canvas/DicesImagePanel/DicesMenu/Content/HolderImage/DiceOrange | Image", "/UI Canvas/DicesImagePanel/DicesMenu/Content/HolderImage/DiceRed | Image", "/UI Canvas/DicesImagePanel/DicesMenu/Content/HolderImage/DiceYellow | Image",
+				"/UI Canvas/DicesImagePanel/DicesMenu/Content/HolderImage/{default,DiceBlack,DiceBlue,DiceGreen,DicePink,DicePurple,DiceOrange,DiceRed,DiceYellow} | Image",
 			} },
 			{ "MonopolyScene", new[] {
 				"/Main Camera | tag=MainCamera Camera", "/2D Camera | tag=MainCamera Camera",
@@ -135,6 +137,8 @@ namespace UnityEngine.SceneManagement
 				string dir = Path.Combine(Resources.Folder, "Langs");
 				items = Directory.Exists(dir) ? Directory.GetFiles(dir).Select(Path.GetFileNameWithoutExtension).Where(n => n != "COMMON").OrderBy(n => n) : new string[0];
 			}
+			else if (inner.Contains(','))
+				items = inner.Split(',');
 			else
 			{
 				string[] r = inner.Split(new[] { ".." }, StringSplitOptions.None);
