@@ -1,5 +1,7 @@
 using System;
 using System.Text;
+using Newtonsoft.Json.Linq;
+using Oblalin.Server;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
@@ -114,6 +116,26 @@ public class ServicesTests
 		Assert.Equal("room" + Scenes.getParam("roomID"), code);
 		Assert.NotEqual("room0", code);
 		Do("click BackButton", "wait 0.5");
+	}
+
+	[Fact]
+	public void Share_FromTheGameOverPanel()
+	{
+		Harness.Start("SoloScene");
+		var server = new SinglePlayerController(false, false, null, 2, 1, 1500, true, true, false, false, false, false, false, 0, 0);
+		server.startGame();
+		JObject game = JObject.Parse(server.save());
+		server.leave();
+		game["capitalWin"] = 1600;
+		game["players"][0]["data"]["placeIndex"] = 36;
+		PlayerPrefs.SetString("savedGame1", game.ToString());
+		Player.LoadScene("SoloScene");
+		RollGenerator.random = new OfflineGameTests.Dice(2, 2);
+		Player.Command("click ResumeButton");
+		Assert.True(Player.RunUntil(() => OfflineGameTests.View != null && OfflineGameTests.View.rollButtonImage.activeInHierarchy, 60));
+		Player.Command("click RollButtonImage");
+		Assert.Contains("GameOverPanel/Panel/ShareButton [button]", Screen("GameOverPanel/Panel/ShareButton"));
+		Assert.Contains("[UniShare] screenshot", Player.Command("click GameOverPanel/Panel/ShareButton"));
 	}
 
 	[Fact]
