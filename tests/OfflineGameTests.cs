@@ -87,6 +87,7 @@ public class OfflineGameTests
 	{
 		StartSolo(2, 1500, 2, 2, 3, 3, 4, 4);
 		Roll();
+		Assert.Contains("PlayerB/MoneyText: 1500", Show());   // the tax comes when the pawn has moved
 		Until(MyTurn);
 		Assert.Equal(4, Me.placeIndex);
 		Assert.Equal(2, ModelLocator.getInstance().view.lastDice1Value);
@@ -227,6 +228,7 @@ public class OfflineGameTests
 		string s = Show();
 		Assert.Contains("PlayerB/MoneyText: 1440", s);
 		Assert.Contains("PlayerA/MoneyText: 1420", s);
+		Assert.DoesNotContain("Receiving: buy_auction_please", Player.Output);   // the robots' offers stay with the robots
 	}
 
 	[Fact]
