@@ -271,9 +271,7 @@ public partial class MonopolyScene : OblalinMonoBehaviour
 
         // choose die panel
         chooseDicePanel = Utils.FindInactiveGameObject(UICanvas, "ChooseDicePanel");
-        // This reads the title text from jailPanel, not chooseDicePanel, and so sets the same Text
-        // object as jailTitle above.
-        Text chooseDiceTitle = jailPanel.transform.Find("Panel/TitleText").GetComponent<Text>();
+        Text chooseDiceTitle = chooseDicePanel.transform.Find("Panel/TitleText").GetComponent<Text>();
         chooseDiceTitle.text = Texts.inst.get("CHOOSE DICE");
         playDice1Btn = chooseDicePanel.transform.Find("Panel/Dice1").GetComponent<Button>();
         playDice1Btn.onClick.AddListener(() => { onPlayDice(1); });

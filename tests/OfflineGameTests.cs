@@ -182,6 +182,7 @@ public class OfflineGameTests
 	public void JailPayUseCardRollDoublesOrWaitThreeTurns()
 	{
 		ResumeSolo(g => Jailed(g, 3, true), 4, 6);
+		Assert.Contains("JailPanel/Panel/TitleText: " + Texts.inst.get("YOU ARE IN JAIL"), Show());
 		Assert.Contains("JailPanel/Panel/UseCardButton [button]", Show());
 		Click("/2DCanvas/JailPanel/Panel/UseCardButton");
 		Roll();
