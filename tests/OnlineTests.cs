@@ -251,4 +251,38 @@ public class OnlineTests
 		At("LoggedLobbyScene");
 		Assert.False(GameServer.instance.tables.ContainsKey(room));
 	}
+
+	[Fact]
+	public void WatchTheCastPanelCodeInCastSceneShowsTheGameAsItIsPlayed()
+	{
+		Login();
+		ClearTables();
+		var rival = new GameServerTests.Raw("watched");
+		int room = rival.NewTable(2, "", false);
+		Player.Command("click StartButton");
+		At("MonopolyScene");
+		rival.Send("ready", new { to_room_id = room, extras = new { } });
+		Assert.True(Real(() => model.view.currentPlayerID != 0));
+		Player.Command("click OptionsButton");
+		Player.Command("click CastButton");
+		string code = "1" + room; // board "regular" is game type 1
+		Assert.Contains("CodeText: " + code, Show());
+
+		// The TV: a device with nobody logged in opens CastScene and types the code.
+		model.selfPlayerInfo = new SelfPlayerInfo();
+		model.player = new Oblalin.Model.PlayerVO();
+		Scenes.Load("CastScene");
+		At("CastScene");
+		Assert.True(Real(() => Show().Contains("WatchButton [button]")));
+		Player.Command("type CodeInputField " + code);
+		Player.Command("click WatchButton");
+		At("MonopolyScene");
+		MonopolyScene board = model.view;
+		Assert.True(Real(() => Show().Contains("/UsernameText: watched")));
+		// My seat is played by a robot once idle, then the rival rolls: the TV follows.
+		while ((int)rival.Next("current_player_turn")["currentPlayerID"] != rival.id) { }
+		rival.Game(room, "roll_dices_request", null);
+		int dice = (int)rival.Next("player_rolled")["dice1Value"];
+		Assert.True(Real(() => board.currentPlayerID == rival.id && board.lastDice1Value == dice));
+	}
 }
