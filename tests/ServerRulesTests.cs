@@ -221,4 +221,24 @@ public class ServerRulesTests
 		Assert.True(Player.RunUntil(() => (int)State(g)["currentPlayerID"] == 1, 30));
 		Assert.Equal(new[] { -1 }, State(g)["gameOverOrder"].ToObject<int[]>());
 	}
+
+	[Fact]
+	public void RobotsBuildOnTheirSetsAndPayOutOfJailFromLevelOne()
+	{
+		Harness.Start("SoloScene");
+		SinglePlayerController g = Game(s => { s["currentPlayerID"] = -1; s["players"][1]["level"] = 2; Own(s, -1, 1, 3); }, robots: 1, ptp: false, dice: new[] { 1, 3 });
+		Assert.True(Player.RunUntil(() => (int)State(g)["currentPlayerID"] == 1, 30));
+		Assert.True((bool)Land(State(g), 1)["hasHotel"] && (bool)Land(State(g), 3)["hasHotel"]);
+		Assert.Equal(800, Money(g, 1));
+
+		foreach (int level in new[] { 0, 1 })
+		{
+			g = Game(s => { s["currentPlayerID"] = -1; s["players"][1]["level"] = level; Place(s, 1, 10); s["players"][1]["data"]["jailNumTurnsSkip"] = 3; },
+				robots: 1, ptp: false, dice: new[] { 4, 6 });
+			Assert.True(Player.RunUntil(() => (int)State(g)["currentPlayerID"] == 1, 30));
+			JToken robot = State(g)["players"][1]["data"];
+			Assert.Equal(level == 0 ? 10 : 20, (int)robot["placeIndex"]);
+			Assert.Equal(level == 0 ? 2 : 0, (int)robot["jailNumTurnsSkip"]);
+		}
+	}
 }
