@@ -87,7 +87,7 @@ public class InventoryMono: MonoBehaviour
 			{
 				CompanyVO cvo1=(CompanyVO) cvo;
 				Image cardIcon=prefab.transform.Find("IconImage").GetComponent<Image>();
-				cardIcon.sprite=(cvo1.isLamp)?Resources.Load<Sprite>("Images/panels/water"):Resources.Load<Sprite>("Images/panels/lamp");
+				cardIcon.sprite=(cvo1.isLamp)?Resources.Load<Sprite>("Images/panels/lamp"):Resources.Load<Sprite>("Images/panels/water");
 			}else if(cvo.type=="station")
 			{
 				GameObject cardName=prefab.transform.Find("NameText").gameObject;

@@ -33,14 +33,13 @@ public class TrapMono : MonoBehaviour {
 	    iTween.RotateTo(transform.Find("Hinge1").gameObject, iTween.Hash("rotation", new Vector3(0, 0, 0), "isLocal", true, "time", 0.25f, "easetype", iTween.EaseType.linear));
 	    iTween.RotateTo(transform.Find("Hinge2").gameObject, iTween.Hash("rotation", new Vector3(0, 0, 0), "isLocal", true, "time", 0.25f, "easetype", iTween.EaseType.linear));
         
-        // The object is destroyed 1 s after opening starts, well after the 0.25 s swing finishes,
-        // so a trap can open only once.
+        // The object is hidden 1 s after opening starts, well after the 0.25 s swing finishes.
         StartCoroutine(CloseAfter(1.0f));
     }
 
     public IEnumerator CloseAfter(float delaySeconds)
     {
         yield return new WaitForSeconds(delaySeconds);
-        Destroy(gameObject);
+        gameObject.SetActive(false);
     }
 }

@@ -1049,6 +1049,7 @@ namespace Oblalin.Server
 					gotoPlaceTimer = EasyTimer.SetTimeout( () => {
 						ServerProperty landProp = getLandByID ( getPropertyNameByIndex (plrData.placeIndex) );
 						sendTo ( clientID, "play_options", getPlayOptions (clientID) );
+						resolveLanding ( clientID, 0 );
 
 					}, delay + timeout, true); 
 

@@ -646,7 +646,7 @@ namespace Oblalin.Server
             sendFinishTurnCmd(playerID, d.money >= 0, t + getDelayByNumMoves(getLandsDifference(from, 10, from > 10)));
         }
 
-        void resolveLanding(int playerID, int t)
+        protected void resolveLanding(int playerID, int t)
         {
             PlrData d = getPlrData(playerID);
             int place = d.placeIndex;
