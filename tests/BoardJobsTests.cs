@@ -330,13 +330,14 @@ public class BoardJobsTests
 		JObject s = Board.State();
 		Board.Own(s, -1, 1, 12);
 		Board.Resume(s);
+		bool music = SoundUtils.instance.hasMusic, mute = SoundUtils.instance.isMute;
 		Board.Click("OptionsButton");
 		Board.Click("MusicToggleButton");
-		Assert.False(SoundUtils.instance.hasMusic);
-		Assert.Equal(1, PlayerPrefs.GetInt("disabledMusic"));
+		Assert.NotEqual(music, SoundUtils.instance.hasMusic);
+		Assert.Equal(music ? 1 : 0, PlayerPrefs.GetInt("disabledMusic"));
 		Board.Click("OptionsButton");
 		Board.Click("FXToggleButton");
-		Assert.True(SoundUtils.instance.isMute);
+		Assert.NotEqual(mute, SoundUtils.instance.isMute);
 		Board.Click("ViewButton");
 		bool flat = GameObject.Find("/2D Camera") != null;
 		Board.Click("OptionsButton");
@@ -348,7 +349,7 @@ public class BoardJobsTests
 		Board.Click("InfoButton");
 		Board.Click("Box 02");
 		string screen = Board.Screen();
-		Assert.Contains("LandInfoPanel/Panel/LandCard/CardNameText: " + Texts.inst.get("red1"), screen);
+		Assert.Contains("LandInfoPanel/Panel/TitleText: " + Texts.inst.get("Regular price is") + " $60", screen);
 		Assert.Contains("LandInfoPanel/Panel/LandCard/RentText: RENT $2", screen);
 		Board.Click("LandInfoPanel/Panel/CloseImage");
 		Board.Click("PlayerB");
