@@ -166,7 +166,7 @@ public class BoardJobsTests
 	}
 
 	[Fact]
-	public void TradeLandsAndCashWithAPickedRobotWhoAccepts()
+	public void TradeLandsAndCashBothWaysWithAPickedRobotWhoAccepts()
 	{
 		JObject s = Board.State();
 		Board.Own(s, 1, 1);
@@ -179,8 +179,8 @@ public class BoardJobsTests
 		Board.Click("Player1Button");
 		Board.Click("LeftHolderImage/ContentImage/TradeLandCard(Clone)");
 		Board.Click("RightHolderImage/ContentImage/TradeLandCard(Clone)");
-		Board.Cmd("slide LeftSlider 120", "send TradePanel LeftTradeSliderChange");
-		Assert.Contains("LeftCash/ValueText:   $100", Board.Screen());
+		Board.Cmd("slide LeftSlider 120", "send TradePanel LeftTradeSliderChange", "slide RightSlider 50", "send TradePanel RightTradeSliderChange");
+		Assert.Contains("LeftCash/ValueText:   $100", Board.Screen());   // cash in steps of 50
 		Board.Click("OfferButton");
 		Board.Until(() => Board.Got("trade_over") == 1);
 		Board.Wait(0.5f);
@@ -189,8 +189,8 @@ public class BoardJobsTests
 		Assert.Contains("RightHolderImage/ContentImage/TradeLandCard(Clone)/PriceText: $80", screen);
 		Assert.Equal(-1, Board.Card(1).ownerID);
 		Assert.Equal(1, Board.Card(6).ownerID);
-		Assert.Equal("1900", Board.Money(1));
-		Assert.Equal("2100", Board.Money(-1));
+		Assert.Equal("1950", Board.Money(1));
+		Assert.Equal("2050", Board.Money(-1));
 		Board.Click("TradePanel/Panel/OKButton");
 		Assert.False(Board.On(v => v.tradePanel));
 	}
