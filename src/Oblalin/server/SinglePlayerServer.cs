@@ -255,6 +255,7 @@ namespace Oblalin.Server
                 return;
             Extras chosen = self != null ? self.extras : null;
             players = state.players.ToList();
+            robotLevels = players.Where(p => p.id < 0).Select(p => p.level).ToArray();
             properties = state.properties;
             places = state.places;
             gameOverOrder = state.gameOverOrder ?? new List<int>();
