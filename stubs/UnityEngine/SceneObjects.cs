@@ -61,6 +61,7 @@ namespace UnityEngine.SceneManagement
 				"/2DCanvas/BugReportPanel/YellowPanel/EmailInputField | InputField",
 				"/Board/Cells/Cell {01..40} | tag=Cell", "/Board/Boxes/Box {01..40} | tag=Box", "/Board/Houses/HCell {01..40} | tag=HCell",
 				"/2DCanvas/ChatPanel/YellowPanel/InputField | InputField",
+				"/2DCanvas/GreenBarImage | GreenBarMono",
 				"/2DCanvas/WheelOfFortunePanel | inactive",
 				"/2DCanvas/WheelOfFortunePanel/WheelOfFortune/SpinButton | Button",
 				"/2DCanvas/WheelOfFortunePanel/WheelOfFortune/RotorImage | WheelOfFortuneRotor WheelOfFortuneRotor.spinButton=@/2DCanvas/WheelOfFortunePanel/WheelOfFortune/SpinButton",
