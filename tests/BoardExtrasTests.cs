@@ -218,8 +218,8 @@ public class BoardExtrasTests
 		Assert.Equal(0, Board.View.achievementsHolder.transform.childCount);
 		Assert.Equal(0, PlayerPrefs.GetInt("monopoly_2_colors"));
 
-		WebServerTests.Fresh();
-		Assert.Equal("200 9", WebServerTests.Register("ach_1", "pass1", "ach@x.org"));
+		WebSite.Fresh();
+		Assert.Equal("200 9", WebSite.Register("ach_1", "pass1", "ach@x.org"));
 		SinglePlayerServer.robotLevels = new int[] { 0 };       // as at a relaunch
 		Texts.inst.Load(Resources.Load<TextAsset>("Langs/en").text, "en");
 		SecondSet(2, 1);
@@ -228,7 +228,7 @@ public class BoardExtrasTests
 		Assert.Contains("AchievementItem/TitleText: Achievement", Board.Screen());
 		Assert.Equal(1, PlayerPrefs.GetInt("monopoly_2_colors"));
 		Board.Until(() => PlayerPrefs.GetInt("coins_to_give") == 0 && ModelLocator.getInstance().numCoins == 5, 5);
-		Assert.Equal("200 5", WebServerTests.Post("/Users/mobilecoins", "userID", "1"));
+		Assert.Equal("200 5", WebSite.Post("/Users/mobilecoins", "userID", "1"));
 	}
 
 	[Fact]

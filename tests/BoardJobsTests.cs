@@ -59,14 +59,13 @@ public static class Board
 
 	public static string Screen() { return Player.Command("show"); }
 
-	public static void Until(Func<bool> done, float secs = 40) { if (!Player.RunUntil(done, secs)) { System.IO.File.WriteAllText("/tmp/board-fail.txt", Player.Output); Assert.Fail("timed out; screen:\n" + Screen()); } }
+	public static void Until(Func<bool> done, float secs = 40) { if (!Player.RunUntil(done, secs)) Assert.Fail("timed out; screen:\n" + Screen()); }
 
 	public static void Wait(float secs) { Player.RunUntil(() => false, secs); }
 
 	public static void Click(string path)
 	{
 		string o = Player.Command("click " + path);
-		if (o.Contains("not active") || o.Contains("no such")) System.IO.File.WriteAllText("/tmp/board-fail.txt", Player.Output);
 		Assert.DoesNotContain("no such object", o);
 		Assert.DoesNotContain("not active", o);
 	}

@@ -38,4 +38,19 @@ public static class Harness
 		Player.Reset();
 		Player.LoadScene(scene);
 	}
+
+	public static void Do(params string[] lines)
+	{
+		foreach (string l in lines)
+			Player.Command(l);
+	}
+
+	/// The screen once it shows the text (or after five engine seconds).
+	public static string Screen(string text)
+	{
+		string s = "";
+		for (int i = 0; i < 50 && !(s = Player.Command("show")).Contains(text); i++)
+			Player.Command("wait 0.1");
+		return s;
+	}
 }

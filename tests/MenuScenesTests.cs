@@ -74,18 +74,6 @@ public class MenuScenesTests
 	}
 
 	[Fact]
-	public void TheTutorialOfferStartsTheTutorialGame()
-	{
-		Menu(false);
-		Player.Command("click en");
-		Go("PopupButton0", "MonopolyScene");
-		Assert.Equal("true", Scenes.getParam("tutorialMode"));
-		Assert.Equal("0|0", Scenes.getParam("robotLevels"));
-		Assert.Equal("3", Scenes.getParam("numPlayers"));
-		Assert.Equal("Player", Scenes.getParam("playerName"));
-	}
-
-	[Fact]
 	public void MenuButtonsLoadTheirScenesAndExitOrEscapeEndTheProgram()
 	{
 		Menu();

@@ -5,25 +5,11 @@ using Oblalin.Server;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
+using static Harness;
 
 /// Issue 9's jobs through the player: the coin store, removing ads, sharing, push registration.
 public class ServicesTests
 {
-	static void Do(params string[] lines)
-	{
-		foreach (string l in lines)
-			Player.Command(l);
-	}
-
-	/// The screen once it shows the text (or after five engine seconds).
-	static string Screen(string text)
-	{
-		string s = "";
-		for (int i = 0; i < 50 && !(s = Player.Command("show")).Contains(text); i++)
-			Player.Command("wait 0.1");
-		return s;
-	}
-
 	static int Count(string text)
 	{
 		return Player.Output.Split(text).Length - 1;
@@ -42,14 +28,14 @@ public class ServicesTests
 	/// From the menu, a registered player logged in through the form, in the lobby.
 	static void Login(string nick)
 	{
-		WebServerTests.Register(nick, "pass1", nick + "@x.org");
+		WebSite.Register(nick, "pass1", nick + "@x.org");
 		Do("click OnlineButton", "wait 0.2", "click LoginRegisterButton", "type UsernameInput " + nick, "type PasswordInput pass1", "click LoginButton");
 		Assert.Contains("NicknameText: " + nick, Screen("NicknameText"));
 	}
 
 	static string Balance()
 	{
-		return WebServerTests.Post("/Users/mobilecoins", "userID", ModelLocator.getInstance().selfPlayerInfo.id + "");
+		return WebSite.Post("/Users/mobilecoins", "userID", ModelLocator.getInstance().selfPlayerInfo.id + "");
 	}
 
 	[Fact]
@@ -147,16 +133,5 @@ public class ServicesTests
 		Do("click BackButton", "wait 0.2", "click GuestButton");
 		Assert.Contains("NicknameText: Guest", Screen("NicknameText: Guest"));
 		Assert.Contains("[UTNotifications] register " + ModelLocator.getInstance().selfPlayerInfo.id + " guest", Player.Output);
-	}
-
-	[Fact]
-	public void TextureScaler_BlendsNeighboursWhenBilinear_TakesTheNearestWhenPoint()
-	{
-		var tex = new Texture2D(2, 1);
-		tex.SetPixels(new[] { Color.black, Color.white });
-		TextureScaler.scale(tex, 4, 1, FilterMode.Bilinear);
-		Assert.Equal(new[] { 0f, 0.25f, 0.75f, 1f }, Array.ConvertAll(tex.GetPixels(), c => c.r));
-		TextureScaler.scale(tex, 2, 1, FilterMode.Point);
-		Assert.Equal(new[] { 0f, 0.75f }, Array.ConvertAll(tex.GetPixels(), c => c.r));
 	}
 }

@@ -3,32 +3,18 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Harness;
 
 /// Issue 6's jobs through the player: accounts, profile, rankings, the coin shop, bug and exception reports, offers.
 public class WebJobTests
 {
 	static void Start(string scene)
 	{
-		WebServerTests.Fresh();
+		WebSite.Fresh();
 		GameServer.Start();
 		ModelLocator.getInstance().logout();
 		Harness.Start(scene);
 		PlayerPrefs.SetString("selLang", "en");
-	}
-
-	static void Do(params string[] lines)
-	{
-		foreach (string l in lines)
-			Player.Command(l);
-	}
-
-	/// The screen once it shows the text (or after five engine seconds).
-	static string Screen(string text)
-	{
-		string s = "";
-		for (int i = 0; i < 50 && !(s = Player.Command("show")).Contains(text); i++)
-			Player.Command("wait 0.1");
-		return s;
 	}
 
 	static bool Logged(string text, int times = 1)
@@ -53,7 +39,7 @@ public class WebJobTests
 	{
 		Start("OnlineScene");
 		PlayerPrefs.SetInt("coins_to_give", coinsToGive);
-		WebServerTests.Register(nick, "pass1", nick + "@x.org");
+		WebSite.Register(nick, "pass1", nick + "@x.org");
 		Do("click LoginRegisterButton", "type UsernameInput " + nick, "type PasswordInput pass1", "click LoginButton");
 		Assert.Contains("NicknameText: " + nick, Screen("NicknameText"));
 	}
@@ -74,7 +60,7 @@ public class WebJobTests
 		Assert.Contains("Enter only letters and digits", s);
 		Assert.Contains("Password2ErrorText: Password does not match", s);
 		Assert.DoesNotContain("TermsErrorText: Please", s);
-		WebServerTests.Register("joe_1", "pass9", "first@x.org");
+		WebSite.Register("joe_1", "pass9", "first@x.org");
 		Do("type UsernameInput joe_1", "type Password2Input pass1", "click RegisterButton");
 		Assert.Contains("UsernameErrorText: Username is taken", Screen("is taken"));
 		Do("type UsernameInput joe_2", "click RegisterButton");
@@ -98,7 +84,7 @@ public class WebJobTests
 	public void Guest_ForgotPassword_Facebook_AndBackToTheMenu()
 	{
 		Start("OnlineScene");
-		WebServerTests.Register("lee_1", "pass1", "lee@x.org");
+		WebSite.Register("lee_1", "pass1", "lee@x.org");
 		Do("click LostPasswordText", "type PopupInput who@x.org", "click PopupButton0");
 		Assert.Contains("The email does not exist", Screen("does not exist"));
 		Do("type PopupInput lee@x.org", "click PopupButton0");
@@ -138,7 +124,7 @@ public class WebJobTests
 	public void Rankings_ShowTop100AndEachPeriod()
 	{
 		Lobby("ned_1");
-		WebServerTests.Register("oli_1", "pass1", "oli@x.org");
+		WebSite.Register("oli_1", "pass1", "oli@x.org");
 		WebServer.RecordGame(new[] { "ned_1", "oli_1" }, "oli_1", 10, true);
 		WebServer.RecordGame(new[] { "ned_1", "oli_1" }, "oli_1", 10, true);
 		Player.Command("click RanksImage");
@@ -170,7 +156,7 @@ public class WebJobTests
 		Do("click DiceButtonImage", "wait 0.5", "click /UI Canvas/DicesImagePanel/DicesMenu/Content/HolderImage/DiceBlack/GetIcon");
 		Assert.Contains("CoinsButton: 3", Screen("CoinsButton: 3"));
 		Assert.Equal("DiceBlack", PlayerPrefs.GetString("selectedDice"));
-		Assert.Equal("200 3", WebServerTests.Post("/Users/mobilecoins", "userID", "1"));
+		Assert.Equal("200 3", WebSite.Post("/Users/mobilecoins", "userID", "1"));
 	}
 
 	[Fact]
@@ -187,7 +173,7 @@ public class WebJobTests
 		Do("click " + tabs + "TabButton1", "click " + tabs + "Tab2/NamesContent/HolderImage/usa", "wait 0.5", "click PopupButton0");
 		Assert.Contains("CoinsButton: 1", Screen("CoinsButton: 1"));
 		Assert.Equal("usa", PlayerPrefs.GetString("current_name_type"));
-		Assert.Equal("200 1", WebServerTests.Post("/Users/mobilecoins", "userID", "1"));
+		Assert.Equal("200 1", WebSite.Post("/Users/mobilecoins", "userID", "1"));
 	}
 
 	[Fact]
