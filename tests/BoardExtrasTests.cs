@@ -127,11 +127,7 @@ public class BoardExtrasTests
 	[Fact]
 	public void TheRouletteTakesAtMostFiveBulletsEachRaisingTheWin()
 	{
-		JObject s = Board.State();
-		Board.P(s, 1)["placeIndex"] = 31;
-		Board.Resume(s, 2, 3);
-		Board.Click("RollButtonImage");
-		Board.Until(() => Board.On(v => v.russianRoulettePanel));
+		Board.ToRoulette();
 		Assert.Contains("WinAmountText: Win Amount: $100", Board.Screen());
 		string[] wins = { "200", "400", "700", "1000" };
 		for (int i = 0; i < 4; i++)
@@ -148,17 +144,7 @@ public class BoardExtrasTests
 
 	// The fast-game timer (it runs only online)
 
-	static bool Real(System.Func<bool> done, int ms = 10000)
-	{
-		var sw = System.Diagnostics.Stopwatch.StartNew();
-		while (!done())
-		{
-			if (sw.ElapsedMilliseconds > ms) return false;
-			Player.Frames(1);
-			System.Threading.Thread.Sleep(3);
-		}
-		return true;
-	}
+	static bool Real(System.Func<bool> done, int ms = 10000) { return Harness.Real(done, ms); }
 
 	[Fact]
 	public void OnlineTheFastGameTimerRollsByItselfAndTheForSaleTimerOpensTheAuction()

@@ -79,6 +79,16 @@ public static class Board
 	/// A player's money as the players panel shows it.
 	public static string Money(int id) { return View.playerViews[Plr(id).viewID].transform.Find("MoneyText").GetComponent<Text>().text; }
 
+	/// A new game whose first roll (2 and 3) takes the human to the roulette cell.
+	public static void ToRoulette()
+	{
+		JObject s = State();
+		P(s, 1)["placeIndex"] = 31;
+		Resume(s, 2, 3);
+		Click("RollButtonImage");
+		Until(() => On(v => v.russianRoulettePanel));
+	}
+
 	/// Roll, then wait until the turn can be finished.
 	public static void RollToEnd() { Click("RollButtonImage"); Until(() => On(v => v.finishTurnButton)); }
 }
@@ -266,11 +276,7 @@ public class BoardJobsTests
 	[Fact]
 	public void RussianRouletteWithThreeBulletsShootsForFourHundred()
 	{
-		JObject s = Board.State();
-		Board.P(s, 1)["placeIndex"] = 31;
-		Board.Resume(s, 2, 3);
-		Board.Click("RollButtonImage");
-		Board.Until(() => Board.On(v => v.russianRoulettePanel));
+		Board.ToRoulette();
 		Board.Click("Barrel2/HitArea");
 		Board.Click("Barrel3/HitArea");
 		Assert.Contains("WinAmountText: Win Amount: $400", Board.Screen());

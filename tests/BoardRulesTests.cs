@@ -327,11 +327,7 @@ public class BoardRulesTests
 	[Fact]
 	public void SkippingTheRouletteEndsTheTurnWithoutMoney()
 	{
-		JObject s = Board.State();
-		Board.P(s, 1)["placeIndex"] = 31;
-		Board.Resume(s, 2, 3);
-		Board.Click("RollButtonImage");
-		Board.Until(() => Board.On(v => v.russianRoulettePanel));
+		Board.ToRoulette();
 		Board.Click("SkipButton");
 		Assert.False(Board.On(v => v.russianRoulettePanel));
 		Board.Until(() => Board.On(v => v.finishTurnButton));

@@ -53,4 +53,17 @@ public static class Harness
 			Player.Command("wait 0.1");
 		return s;
 	}
+
+	/// Until done, in real time (the socket client's own timers run on the wall clock).
+	public static bool Real(Func<bool> done, int ms)
+	{
+		var sw = System.Diagnostics.Stopwatch.StartNew();
+		while (!done())
+		{
+			if (sw.ElapsedMilliseconds > ms) return false;
+			Player.Frames(1);
+			System.Threading.Thread.Sleep(3);
+		}
+		return true;
+	}
 }

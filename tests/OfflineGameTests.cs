@@ -11,16 +11,7 @@ using Xunit;
 /// The offline game through the player: SoloScene (or PassToPlayScene) -> Start/Resume -> MonopolyScene.
 public class OfflineGameTests
 {
-	/// Dice in the order given (then random); decks stay in their listed order.
-	public class Dice : System.Random
-	{
-		readonly Queue<int> values;
-		public Dice(params int[] v) { values = new Queue<int>(v); }
-		public override int Next(int min, int max) { return values.Count > 0 ? values.Dequeue() : base.Next(min, max); }
-		public override int Next(int max) { return max - 1; }
-	}
-
-	public static MonopolyScene View { get { return ModelLocator.getInstance().view; } }
+	static MonopolyScene View { get { return Board.View; } }
 
 	/// A panel or button of the board, shown.
 	static bool Shown(Func<MonopolyScene, GameObject> part)
@@ -35,12 +26,7 @@ public class OfflineGameTests
 		Assert.True(Player.RunUntil(done, secs), "timed out; screen:\n" + Show());
 	}
 
-	static void Click(string path)
-	{
-		string o = Player.Command("click " + path);
-		Assert.DoesNotContain("no such object", o);
-		Assert.DoesNotContain("not active", o);
-	}
+	static void Click(string path) { Board.Click(path); }
 
 	static PlayerVO Me { get { return ModelLocator.getInstance().player; } }
 
@@ -52,7 +38,7 @@ public class OfflineGameTests
 	static void StartSolo(int players, int money, params int[] dice)
 	{
 		Harness.Start("SoloScene");
-		RollGenerator.random = new Dice(dice);
+		RollGenerator.random = new Board.Dice(dice);
 		Player.Command("slide MoneySlider " + money);
 		Player.Command("slide RobotsSlider 0");
 		Click(players + "Players");
@@ -165,7 +151,7 @@ public class OfflineGameTests
 		edit(game);
 		PlayerPrefs.SetString("savedGame1", game.ToString());
 		Player.LoadScene("SoloScene");
-		RollGenerator.random = new Dice(dice);
+		RollGenerator.random = new Board.Dice(dice);
 		Click("ResumeButton");
 		Until(() => View != null && View.gameStarted && View.currentPlayerID != 0);
 		Player.RunUntil(() => false, 1);
@@ -316,7 +302,7 @@ public class OfflineGameTests
 	public void PassToPlayHandsOverTurnsBidsAndTradesThenResumes()
 	{
 		Harness.Start("PassToPlayScene");
-		RollGenerator.random = new Dice(1, 2, 3, 4, 1, 3);
+		RollGenerator.random = new Board.Dice(1, 2, 3, 4, 1, 3);
 		Player.Command("slide MoneySlider 1500");
 		Click("3Players");
 		Player.Command("type Name1InputField Ann");

@@ -12,17 +12,7 @@ public class OnlineTests
 	static string Show() { return Player.Command("show"); }
 
 	/// Until done, in real time (the socket client's own timers run on the wall clock).
-	static bool Real(System.Func<bool> done, int ms = 8000)
-	{
-		var sw = System.Diagnostics.Stopwatch.StartNew();
-		while (!done())
-		{
-			if (sw.ElapsedMilliseconds > ms) return false;
-			Player.Frames(1);
-			System.Threading.Thread.Sleep(3);
-		}
-		return true;
-	}
+	static bool Real(System.Func<bool> done, int ms = 8000) { return Harness.Real(done, ms); }
 
 	static GameServer.Session Me() { lock (GameServer.instance.sync) return GameServer.instance.SessionOf(model.selfPlayerInfo.id); }
 

@@ -26,7 +26,7 @@ public class ServerRulesTests
 	/// A started game with the first player to move, its saved state edited, restored into a fresh server.
 	static Recorder Game(Action<JObject> edit, int players = 2, int robots = 0, bool rentInJail = false, bool speedDice = false, bool ptp = true, params int[] dice)
 	{
-		RollGenerator.random = new OfflineGameTests.Dice(dice);
+		RollGenerator.random = new Board.Dice(dice);
 		Recorder first = new Recorder(ptp, players, robots, rentInJail, speedDice);
 		first.startGame();
 		JObject state = JObject.Parse(first.save());

@@ -116,9 +116,9 @@ public class ServicesTests
 		game["players"][0]["data"]["placeIndex"] = 36;
 		PlayerPrefs.SetString("savedGame1", game.ToString());
 		Player.LoadScene("SoloScene");
-		RollGenerator.random = new OfflineGameTests.Dice(2, 2);
+		RollGenerator.random = new Board.Dice(2, 2);
 		Player.Command("click ResumeButton");
-		Assert.True(Player.RunUntil(() => OfflineGameTests.View != null && OfflineGameTests.View.rollButtonImage.activeInHierarchy, 60));
+		Assert.True(Player.RunUntil(() => Board.View != null && Board.View.rollButtonImage.activeInHierarchy, 60));
 		Player.Command("click RollButtonImage");
 		Assert.Contains("GameOverPanel/Panel/ShareButton [button]", Screen("GameOverPanel/Panel/ShareButton"));
 		Assert.Contains("[UniShare] screenshot", Player.Command("click GameOverPanel/Panel/ShareButton"));
