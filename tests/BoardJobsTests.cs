@@ -28,6 +28,7 @@ public static class Board
 	{
 		Harness.Start("SoloScene");
 		RollGenerator.random = new Dice();
+		SinglePlayerServer.soloPlayerName = "Player";
 		SinglePlayerServer.robotLevels = new int[players - 1];
 		var spc = new SinglePlayerController(false, false, null, players, players - 1, 2000, false, true, false, false, false, false, false, 0, 0);
 		spc.startGame();
