@@ -329,6 +329,7 @@ public partial class MonopolyScene: OblalinMonoBehaviour {
 
 				if (restore) {
 					// SAVED GAME
+					devices[SinglePlayerServer.PLAYER_ID].name = _model.selfPlayerInfo.nickname;
 
 					_singlePlayerController = new SinglePlayerController(false, true, _commandHandler, 
 						0, gameObj.numRobots, 0,

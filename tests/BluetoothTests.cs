@@ -230,8 +230,10 @@ public class BluetoothTests : IDisposable
 			Player.Command("send Scripts NumRobotsSliderChange 0");
 			Player.Command("click ResumeButton");
 			Assert.True(Until(() => Player.Output.Contains("Receiving: restore_player")));
+			Assert.Contains("\"playersInfo\":[{\"id\":1,\"nickname\":\"Alice\"", Player.Output.Substring(Player.Output.LastIndexOf("Receiving: players_info")));
 			Assert.Contains("MoneyText: 1800", Player.Command("show"));
 			Assert.True(joiner.Shows("MoneyText: 1800"));
+			Assert.True(joiner.Shows("UsernameText: Alice"));
 		}
 	}
 }
