@@ -428,6 +428,8 @@ public partial class MonopolyScene: OblalinMonoBehaviour {
 
 	IEnumerator RestoreTheGame(GameState state) {
 		yield return new WaitForSeconds(1);
+		lastDice1Value = state.dice1Value;
+		lastDice2Value = state.dice2Value;
 		_singlePlayerController.restoreGame(state);
 	}
 

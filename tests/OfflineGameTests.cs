@@ -269,7 +269,7 @@ public class OfflineGameTests
 	[Fact]
 	public void LeavingSavesAndSoloSceneResumesTheBoard()
 	{
-		StartSolo(2, 1500, 1, 2, 3, 4);
+		StartSolo(2, 1500, 1, 2, 3, 4, 1, 3);
 		Roll();
 		Until(() => Shown(v => v.forSalePanel));
 		Click("/2DCanvas/ForSalePanel/Panel/BuyButton");
@@ -288,6 +288,22 @@ public class OfflineGameTests
 		Assert.Equal(-1, View.getPropertyCardByID("land7").ownerID);
 		Assert.Equal(3, Me.placeIndex);
 		Assert.Equal(7, Plr(-1).placeIndex);
+
+		// Resumed in debt after a roll (1+3, the rent made more than the money): a mortgage brings Done back.
+		Roll();
+		Until(() => Shown(v => v.finishTurnButton));
+		Click("ExitButton");
+		Click("PopupButton0");
+		JObject g = JObject.Parse(PlayerPrefs.GetString("savedGame1"));
+		g["players"][0]["data"]["money"] = -20;
+		PlayerPrefs.SetString("savedGame1", g.ToString());
+		Player.LoadScene("SoloScene");
+		Click("ResumeButton");
+		Until(() => Shown(v => v.bankruptButton));
+		Click("/2DCanvas/ButtonsCanvas/MortgageButton");
+		Click("Box 04");
+		Done();
+		Until(() => View.currentPlayerID == -1);
 	}
 
 	static string PassedTo()
