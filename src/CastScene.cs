@@ -174,7 +174,8 @@ public class CastScene : OblalinMonoBehaviour {
     {
         if (model.watchConnection != null)
         {
-            model.watchConnection.Disconnect(false, true);
+            model.watchConnection.onDisconnectCallback = null;
+            model.watchConnection.Disconnect(false, false);
         }
 
         clientDropped = false;

@@ -441,7 +441,8 @@ public class ModelLocator
 		if (connection == null)
 			return;
 		
-		connection.Disconnect(false, true);
+		connection.onDisconnectCallback = null;
+		connection.Disconnect(false, false);
 		this.clientDropped = false;
 		
 		connection = null;

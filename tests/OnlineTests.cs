@@ -62,6 +62,8 @@ public class OnlineTests
 		Player.Frames(2);
 	}
 
+	static GameServer.Session[] Sessions() { lock (GameServer.instance.sync) return GameServer.instance.sessions.ToArray(); }
+
 	static bool Seeking() { lock (GameServer.instance.sync) return GameServer.instance.seekers.Contains(Me()); }
 
 	static void ClearTables() { lock (GameServer.instance.sync) GameServer.instance.tables.Clear(); }
@@ -258,9 +260,15 @@ public class OnlineTests
 		string code = "1" + room; // board "regular" is game type 1
 		Assert.Contains("CodeText: " + code, Show());
 
-		// The TV: a device with nobody logged in opens CastScene and types the code.
+		// The TV: a device with nobody logged in opens CastScene (Back closes its socket, found by the game server), and types the code.
 		model.selfPlayerInfo = new SelfPlayerInfo();
 		model.player = new Oblalin.Model.PlayerVO();
+		GameServer.Session[] others = Sessions(), tv = null;
+		Scenes.Load("CastScene");
+		At("CastScene");
+		Assert.True(Real(() => Show().Contains("WatchButton [button]") && (tv = Sessions().Except(others).ToArray()).Length == 1));
+		Go("BackButton", "InitScene");
+		Assert.True(Real(() => !Sessions().Contains(tv[0])));
 		Scenes.Load("CastScene");
 		At("CastScene");
 		Assert.True(Real(() => Show().Contains("WatchButton [button]")));

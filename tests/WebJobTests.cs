@@ -97,7 +97,11 @@ public class WebJobTests
 		Assert.False(GameObject.Find("UI Canvas").transform.Find("WaitingCanvas").gameObject.activeSelf);
 		Player.Command("click GuestButton");
 		Assert.Contains("NicknameText: Guest", Screen("NicknameText"));
+		int id = ModelLocator.getInstance().selfPlayerInfo.id;
+		Func<bool> connected = () => { lock (GameServer.instance.sync) return GameServer.instance.SessionOf(id) != null; };
+		Assert.True(Real(connected, 5000));
 		Do("click BackButton", "wait 0.2", "click BackButton");
+		Assert.True(Real(() => !connected(), 5000));   // Back closed the socket
 		Assert.True(Logged("[SCENE] InitScene"));
 	}
 
