@@ -1,8 +1,9 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The game's sounds and music. Nothing is heard here; it keeps what plays and the player's
-/// choices (sound effects muted, music off: PlayerPrefs "disabledMusic").
+/// The game's sounds and music, each played by its clip (Resources, by its id) on its own AudioSource; it keeps
+/// the player's choices (sound effects muted, music off: PlayerPrefs "disabledMusic").
 /// </summary>
 public class SoundUtils {
 
@@ -44,21 +45,55 @@ public class SoundUtils {
 	public bool isMute = false;
 	public bool hasMusic = true;
 	public string music = string.Empty;
+	bool active = true;
+	GameObject player;
+	readonly Dictionary<string, AudioSource> sources = new Dictionary<string, AudioSource>();
 
+	// The sound's source, on an object kept across scenes (made again after the engine destroyed it).
+	AudioSource source(string soundID) {
+		if (player == null) {
+			player = new GameObject("SoundUtils");
+			Object.DontDestroyOnLoad(player);
+			sources.Clear();
+		}
+		AudioSource s;
+		if (!sources.TryGetValue(soundID, out s)) {
+			s = player.AddComponent<AudioSource>();
+			s.clip = Resources.Load<AudioClip>(soundID);
+			sources[soundID] = s;
+		}
+		return s;
+	}
+
+	// delay in seconds; volume -1 is the full volume.
 	public void playSound(string soundID, float delay = 0, float volume = -1) {
+		if (isMute || !active) return;
+		if (delay > 0) {
+			EasyTimer.SetTimeout(() => playSound(soundID, 0, volume), (int)(delay * 1000));
+			return;
+		}
+		AudioSource s = source(soundID);
+		s.volume = volume < 0 ? 1 : volume;
+		s.Play();
 	}
 
 	public void playMusic(string musicID) {
+		if (musicID != music) stopMusic();
 		music = musicID;
+		if (hasMusic && !source(music).isPlaying) source(music).Play();
 	}
 
 	public void stopMusic() {
+		if (music != string.Empty) source(music).Stop();
 		music = string.Empty;
 	}
 
 	public void muteMusic(bool value) {
 		hasMusic = !value;
 		PlayerPrefs.SetInt("disabledMusic", value ? 1 : 0);
+		if (music == string.Empty) return;
+		if (value) source(music).Stop();
+		else if (!source(music).isPlaying) source(music).Play();
 	}
 
 	public void mute(bool value) {
@@ -66,8 +101,10 @@ public class SoundUtils {
 	}
 
 	public void activate() {
+		active = true;
 	}
 
 	public void deactivate() {
+		active = false;
 	}
 }

@@ -335,15 +335,21 @@ public class BoardJobsTests
 	{
 		JObject s = Board.State();
 		Board.Own(s, -1, 1, 12);
-		Board.Resume(s);
+		Board.Resume(s, 4, 6);
+		Assert.Contains("[Audio] my_turn", Player.Output);
 		bool music = SoundUtils.instance.hasMusic, mute = SoundUtils.instance.isMute;
 		Board.Click("OptionsButton");
-		Board.Click("MusicToggleButton");
+		Assert.Equal(!music, Player.Command("click MusicToggleButton").Contains("[Audio] music"));
 		Assert.NotEqual(music, SoundUtils.instance.hasMusic);
 		Assert.Equal(music ? 1 : 0, PlayerPrefs.GetInt("disabledMusic"));
 		Board.Click("OptionsButton");
+		Assert.Equal(music, Player.Command("click MusicToggleButton").Contains("[Audio] music"));
+		Board.Click("OptionsButton");
 		Board.Click("FXToggleButton");
 		Assert.NotEqual(mute, SoundUtils.instance.isMute);
+		int heard = Player.Output.Length;
+		Board.RollToEnd();
+		Assert.DoesNotContain("[Audio]", Player.Output.Substring(heard));
 		Board.Click("ViewButton");
 		bool flat = GameObject.Find("/2D Camera") != null;
 		Board.Click("OptionsButton");

@@ -1,4 +1,4 @@
-// Stands in for UnityEngine's assets (Resources, PlayerPrefs, textures, sprites, materials...) and its silent 3D components.
+// Stands in for UnityEngine's assets (Resources, PlayerPrefs, textures, sprites, materials...) and its 3D components (the audio prints what starts playing).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -193,10 +193,12 @@ namespace UnityEngine
 	{
 		public AudioClip clip;
 		public bool mute;
+		public float volume = 1f;
 		public bool isPlaying { get; private set; }
-		public void Play() { isPlaying = false; }
+		/// Nothing is heard: the player prints one line, "[Audio] " and the clip's name (else the object's), for what starts playing.
+		public void Play() { isPlaying = true; Player.Print("[Audio] " + (clip != null ? clip.name : name)); }
 		public void Stop() { isPlaying = false; }
-		public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { }
+		public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { Player.Print("[Audio] " + clip.name); }
 	}
 
 	public class ParticleSystem : Component
