@@ -4,7 +4,8 @@ using UnityEngine;
 
 /// <summary>
 /// Runs a callback once after a delay in milliseconds on the engine clock, from the frame loop. Callable from any
-/// thread; disposing the returned handle cancels the callback.
+/// thread; disposing the returned handle cancels the callback. A timeout set with the flag belongs to the board that
+/// was current then (CurrentViewIndex) and is dropped, not run, once that has changed.
 /// </summary>
 public static class EasyTimer
 {
@@ -16,6 +17,8 @@ public static class EasyTimer
 	{
 		public Action callback;
 		public float due;
+		public int view = -1;
+		public bool dropped { get { return view >= 0 && view != CurrentViewIndex; } }
 		public void Dispose() { lock (timeouts) timeouts.Remove(this); }
 	}
 
@@ -26,7 +29,7 @@ public static class EasyTimer
 
 	public static IDisposable SetTimeout(Action callback, int ms, bool flag)
 	{
-		Timeout t = new Timeout { callback = callback, due = Time.time + ms / 1000f };
+		Timeout t = new Timeout { callback = callback, due = Time.time + ms / 1000f, view = flag ? CurrentViewIndex : -1 };
 		lock (timeouts) timeouts.Add(t);
 		return t;
 	}
@@ -47,11 +50,12 @@ public static class EasyTimer
 			lock (timeouts)
 			{
 				foreach (Timeout t in timeouts)
-					if (t.due <= Time.time) due.Add(t);
+					if (t.due <= Time.time || t.dropped) due.Add(t);
 				foreach (Timeout t in due) timeouts.Remove(t);
 			}
 			foreach (Timeout t in due)
 			{
+				if (t.dropped) continue;
 				try { t.callback(); }
 				catch (Exception e) { Debug.LogException(e); }
 			}

@@ -275,6 +275,8 @@ public class OfflineGameTests
 		Click("/2DCanvas/ForSalePanel/Panel/BuyButton");
 		Done();
 		Until(MyTurn);
+		bool late = false;
+		EasyTimer.SetTimeout(() => late = true, 1000, true);
 		Click("ExitButton");
 		Click("PopupButton0");
 		Until(() => Player.Output.Contains("[SCENE] InitScene"));
@@ -288,6 +290,7 @@ public class OfflineGameTests
 		Assert.Equal(-1, View.getPropertyCardByID("land7").ownerID);
 		Assert.Equal(3, Me.placeIndex);
 		Assert.Equal(7, Plr(-1).placeIndex);
+		Assert.False(late);
 	}
 
 	static string PassedTo()

@@ -22,7 +22,7 @@ public partial class GameServer
 	/// The table games run in the frame loop, as the robots' and the rules' timers do.
 	void OnMain(Action a)
 	{
-		EasyTimer.SetTimeout(() => { lock (sync) a(); }, 0, true);
+		EasyTimer.SetTimeout(() => { lock (sync) a(); }, 0, false);
 	}
 
 	partial void OnTableStarted(Table t)
@@ -175,7 +175,7 @@ public partial class GameServer
 						Away(playerID, null);
 					}
 				}
-			}, IDLE_MS, true);
+			}, IDLE_MS, false);
 		}
 
 		/// The seat goes to the robots: seated out, left, or disconnected (reason for the others).
