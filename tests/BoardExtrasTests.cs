@@ -122,26 +122,6 @@ public class BoardExtrasTests
 		Assert.Equal("2000", Board.Money(1));
 	}
 
-	// Roulette
-
-	[Fact]
-	public void TheRouletteTakesAtMostFiveBulletsEachRaisingTheWin()
-	{
-		Board.ToRoulette();
-		Assert.Contains("WinAmountText: Win Amount: $100", Board.Screen());
-		string[] wins = { "200", "400", "700", "1000" };
-		for (int i = 0; i < 4; i++)
-		{
-			Board.Click("Barrel" + (i + 1) + "/HitArea");
-			Assert.Contains("WinAmountText: Win Amount: $" + wins[i], Board.Screen());
-		}
-		Board.Click("Barrel5/HitArea");                          // a sixth bullet is refused
-		Assert.False(GameObject.Find("Barrel/Barrel5").GetComponent<Image>().enabled);
-		Assert.Contains("WinAmountText: Win Amount: $1000", Board.Screen());
-		Board.Click("Barrel2/HitArea");                          // unloading one lowers the win
-		Assert.Contains("WinAmountText: Win Amount: $700", Board.Screen());
-	}
-
 	// The fast-game timer (it runs only online)
 
 	static bool Real(System.Func<bool> done, int ms = 10000) { return Harness.Real(done, ms); }
@@ -162,7 +142,7 @@ public class BoardExtrasTests
 		Board.Cmd("click 2Players", "slide FastToggle 1", "click CreateButton");
 		Assert.True(Real(() => Scenes.currentSceneName == "WaitingOpenScene"));
 		int room = Utils.parseInt(Scenes.getParam("roomID"));
-		var rival = new GameServerTests.Raw("rival");
+		var rival = new Raw("rival");
 		Assert.Equal(0, rival.Join(room));
 		Assert.True(Real(() => Scenes.currentSceneName == "MonopolyScene"));
 		RollGenerator.random = new Board.Dice(3, 6);

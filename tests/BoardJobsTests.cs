@@ -275,17 +275,26 @@ public class BoardJobsTests
 	}
 
 	[Fact]
-	public void RussianRouletteWithThreeBulletsShootsForFourHundred()
+	public void RussianRouletteTakesAtMostFiveBulletsEachRaisingTheWinAndShoots()
 	{
 		Board.ToRoulette();
-		Board.Click("Barrel2/HitArea");
-		Board.Click("Barrel3/HitArea");
-		Assert.Contains("WinAmountText: Win Amount: $400", Board.Screen());
+		Assert.Contains("WinAmountText: Win Amount: $100", Board.Screen());
+		string[] wins = { "200", "400", "700", "1000" };
+		for (int i = 0; i < 4; i++)
+		{
+			Board.Click("Barrel" + (i + 1) + "/HitArea");
+			Assert.Contains("WinAmountText: Win Amount: $" + wins[i], Board.Screen());
+		}
+		Board.Click("Barrel5/HitArea");                          // a sixth bullet is refused
+		Assert.False(GameObject.Find("Barrel/Barrel5").GetComponent<Image>().enabled);
+		Assert.Contains("WinAmountText: Win Amount: $1000", Board.Screen());
+		Board.Click("Barrel2/HitArea");                          // unloading one lowers the win
+		Assert.Contains("WinAmountText: Win Amount: $700", Board.Screen());
 		Board.Click("ShootButton");
 		Board.Until(() => Board.Got("player_shooted") == 1);
-		bool alive = Player.Output.Contains("\"isAlive\":true,\"numBullets\":\"101100\"");
+		bool alive = Player.Output.Contains("\"isAlive\":true,\"numBullets\":\"110110\"");
 		Board.Until(() => Board.On(v => v.finishTurnButton));
-		Assert.Equal(alive ? "2400" : "2000", Board.Money(1));
+		Assert.Equal(alive ? "2700" : "2000", Board.Money(1));
 	}
 
 	[Fact]

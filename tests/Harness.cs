@@ -1,8 +1,13 @@
 using System;
+using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Runtime.CompilerServices;
+using System.Text;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -65,5 +70,72 @@ public static class Harness
 			System.Threading.Thread.Sleep(3);
 		}
 		return true;
+	}
+}
+
+/// Another player at the game stand-in, as a bare client: zero-terminated JSON frames, as the game's socket client writes them.
+public class Raw
+{
+	static int nextID = 7000;
+
+	public readonly int id;
+	public string last;
+	readonly NetworkStream s;
+
+	public Raw(string nick)
+	{
+		GameServer.Start();
+		id = ++nextID;
+		s = new TcpClient("127.0.0.1", Config.GAME_PORT).GetStream();
+		s.ReadTimeout = 5000;
+		Send("new player", new { nickname = nick, id = id });
+	}
+
+	public void Send(string name, object msg)
+	{
+		byte[] b = Encoding.UTF8.GetBytes(new JObject { ["name"] = name, ["message"] = JObject.FromObject(msg ?? new object()), ["to_room_id"] = 0 }.ToString());
+		s.Write(b, 0, b.Length);
+		s.WriteByte(0);
+	}
+
+	public void Game(int roomID, string name, object msg)
+	{
+		Send("game", new { name = name, message = msg ?? new object(), to_room_id = roomID });
+	}
+
+	/// The next frame of that name or of one of the names a|b (others skipped); a game packet by its inner name. Runs engine frames meanwhile.
+	public JObject Next(string name)
+	{
+		var sw = Stopwatch.StartNew();
+		while (true)
+		{
+			while (!s.DataAvailable)
+			{
+				if (sw.ElapsedMilliseconds > 15000) throw new TimeoutException(name);
+				Player.Frames(1);
+			}
+			var bytes = new List<byte>();
+			int b;
+			while ((b = s.ReadByte()) > 0) bytes.Add((byte)b);
+			JObject f = JObject.Parse(Encoding.UTF8.GetString(bytes.ToArray()));
+			if ((string)f["name"] == "game") f = (JObject)f["message"];
+			if (name.Split('|').Contains((string)f["name"]))
+			{
+				last = (string)f["name"];
+				return (JObject)f["message"];
+			}
+		}
+	}
+
+	public int NewTable(int players, string password = "", bool auction = true)
+	{
+		Send("new table", new { gameType = "regular", numPlayers = players, password = password, customData = new { startMoney = 1500, auctionMode = auction } });
+		return (int)Next("new table response")["roomID"];
+	}
+
+	public int Join(int roomID)
+	{
+		Send("join table", new { action = "join", roomID = roomID, password = "" });
+		return (int)Next("join table response")["errorCode"];
 	}
 }

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// The online jobs through the player: a guest logs in on the web stand-in, the lobby talks to the game stand-in;
-/// other players are bare sockets (GameServerTests.Raw).
+/// other players are bare sockets (Raw).
 public class OnlineTests
 {
 	static ModelLocator model { get { return ModelLocator.getInstance(); } }
@@ -44,7 +44,7 @@ public class OnlineTests
 		first.client.Close(); // a dropped connection: the lobby reconnects with "reconnect player"
 		Assert.True(Real(() => Me() != null && Me() != first && model.connection.isConnected));
 
-		new GameServerTests.Raw("twin").Send("new player", new { nickname = model.selfPlayerInfo.nickname, id = model.selfPlayerInfo.id });
+		new Raw("twin").Send("new player", new { nickname = model.selfPlayerInfo.nickname, id = model.selfPlayerInfo.id });
 		At("OnlineScene");
 		Assert.Null(model.connection);
 	}
@@ -78,7 +78,7 @@ public class OnlineTests
 		Assert.True(Real(() => !Seeking()));
 		Assert.Contains("/StartButton [button]", Show());
 
-		var host = new GameServerTests.Raw("host");
+		var host = new Raw("host");
 		int room = host.NewTable(4);
 		Player.Command("click StartButton");
 		At("WaitingOpenScene");
@@ -113,7 +113,7 @@ public class OnlineTests
 		Player.Command("click 2Players");
 		Player.Command("click CreateButton");
 		At("WaitingOpenScene");
-		Assert.Equal(0, new GameServerTests.Raw("joiner").Join(Utils.parseInt(Scenes.getParam("roomID"))));
+		Assert.Equal(0, new Raw("joiner").Join(Utils.parseInt(Scenes.getParam("roomID"))));
 		At("MonopolyScene");
 	}
 
@@ -124,9 +124,9 @@ public class OnlineTests
 	{
 		Login();
 		ClearTables();
-		var host = new GameServerTests.Raw("host");
+		var host = new Raw("host");
 		int open = host.NewTable(3);
-		int locked = new GameServerTests.Raw("host2").NewTable(3, "pw", false);
+		int locked = new Raw("host2").NewTable(3, "pw", false);
 		Go("ShowRoomsButton", "DesktopRoomsScene");
 		Assert.True(Real(() => Rows() == 2));
 		Player.Command("click AuctionSwitch");
@@ -180,7 +180,7 @@ public class OnlineTests
 	}
 
 	/// The rival's turn: roll, buy what it lands on, then end it (declaring bankruptcy when told to).
-	static void RivalTurn(GameServerTests.Raw rival, int room, bool bankrupt)
+	static void RivalTurn(Raw rival, int room, bool bankrupt)
 	{
 		while ((int)rival.Next("current_player_turn")["currentPlayerID"] != rival.id) { }
 		rival.Game(room, "roll_dices_request", null);
@@ -203,7 +203,7 @@ public class OnlineTests
 
 	static void PlayUntilTheEnd()
 	{
-		var rival = new GameServerTests.Raw("rival");
+		var rival = new Raw("rival");
 		int room = rival.NewTable(2, "", false);
 		Player.Command("click StartButton");
 		At("MonopolyScene");
@@ -247,7 +247,7 @@ public class OnlineTests
 	{
 		Login();
 		ClearTables();
-		var rival = new GameServerTests.Raw("watched");
+		var rival = new Raw("watched");
 		int room = rival.NewTable(2, "", false);
 		Player.Command("click StartButton");
 		At("MonopolyScene");

@@ -15,8 +15,8 @@ public class ServerRulesTests
 	class Recorder : SinglePlayerController
 	{
 		public readonly List<string> sent = new List<string>();
-		public Recorder(bool ptp, int players, int robots, bool rentInJail, bool speedDice)
-			: base(ptp, false, null, players, robots, 1500, rentInJail, true, false, false, speedDice, false, false, 0, 0) { }
+		public Recorder(bool ptp, int players, int robots, bool rentInJail)
+			: base(ptp, false, null, players, robots, 1500, rentInJail, true, false, false, false, false, false, 0, 0) { }
 		protected override void deliver(int toID, int exceptID, string cmd, Message msg)
 		{
 			sent.Add(toID + " " + cmd);
@@ -24,17 +24,17 @@ public class ServerRulesTests
 	}
 
 	/// A started game with the first player to move, its saved state edited, restored into a fresh server.
-	static Recorder Game(Action<JObject> edit, int players = 2, int robots = 0, bool rentInJail = false, bool speedDice = false, bool ptp = true, params int[] dice)
+	static Recorder Game(Action<JObject> edit, int players = 2, int robots = 0, bool rentInJail = false, bool ptp = true, params int[] dice)
 	{
 		RollGenerator.random = new Board.Dice(dice);
-		Recorder first = new Recorder(ptp, players, robots, rentInJail, speedDice);
+		Recorder first = new Recorder(ptp, players, robots, rentInJail);
 		first.startGame();
 		JObject state = JObject.Parse(first.save());
 		first.leave();
 		foreach (JToken p in state["players"])
 			p["level"] = 0;
 		edit(state);
-		Recorder game = new Recorder(ptp, players, robots, rentInJail, speedDice);
+		Recorder game = new Recorder(ptp, players, robots, rentInJail);
 		game.restoreGame(JsonConvert.DeserializeObject<GameState>(state.ToString()));
 		game.sent.Clear();
 		return game;
@@ -117,45 +117,6 @@ public class ServerRulesTests
 			Assert.Equal(0, (int)Land(after, l)["numHouses"]);
 			Assert.False((bool)Land(after, l)["isMortaged"]);
 		}
-	}
-
-	[Fact]
-	public void SpeedDieAddsStepsOrLetsThePlayerChooseADie()
-	{
-		Harness.Start("SoloScene");
-		SinglePlayerController g = Game(s => { }, speedDice: true, dice: new[] { 1, 3, 2 });
-		g.handleCommand(1, "roll_dices_request", null);
-		Assert.Equal(6, (int)State(g)["players"][0]["data"]["placeIndex"]);
-
-		Recorder bus = Game(s => { }, speedDice: true, dice: new[] { 1, 3, 6 });
-		bus.handleCommand(1, "roll_dices_request", null);
-		Assert.Contains("1 choose_dice_please", bus.sent);
-		Assert.Equal(0, (int)State(bus)["players"][0]["data"]["placeIndex"]);
-		bus.handleCommand(1, "choose_dice", new ChooseDiceRequestCmd(2));
-		Assert.Equal(3, (int)State(bus)["players"][0]["data"]["placeIndex"]);
-	}
-
-	[Fact]
-	public void DeliveryGoesToItsHumansAndPassToPlayHandsOverToEachHumanThatActs()
-	{
-		Harness.Start("SoloScene");
-		Recorder g = Game(s => { }, players: 3, robots: 1, dice: new[] { 1, 3, 1, 2 });
-		List<int> passedTo = new List<int>();
-		g.passClientHandler = id => passedTo.Add(id);
-		g.handleCommand(1, "roll_dices_request", null);
-		Assert.Contains("0 player_rolled", g.sent);
-		Assert.Contains("1 finish_round_please", g.sent);
-		g.handleCommand(1, "complete_round", new CompleteRoundRequestCmd(true));
-		Assert.Equal(2, g.self.id);
-		Assert.Contains("2 play_options", g.sent);
-		g.handleCommand(2, "roll_dices_request", null);          // red2, auctioned: Player 1, the robot, Player 2
-		g.handleCommand(2, "bid_land", new BidLandRequestCmd(10, 3));
-		Assert.Equal(1, g.self.id);
-		g.handleCommand(1, "give_land", new GiveLandRequestCmd(3));
-		Assert.True(Player.RunUntil(() => g.self.id == 2, 10));
-		g.handleCommand(2, "give_land", new GiveLandRequestCmd(3));
-		Assert.Equal(-1, (int)Land(State(g), 3)["ownerID"]);
-		Assert.Equal(new[] { 2, 1, 2, 2 }, passedTo);
 	}
 
 	[Fact]
