@@ -1,5 +1,4 @@
 using System;
-using System.Text;
 using Newtonsoft.Json.Linq;
 using Oblalin.Server;
 using UnityEngine;
@@ -96,11 +95,8 @@ public class ServicesTests
 		Do("click CreateRoomButton", "wait 0.2", "click CreateButton");
 		Assert.Contains("InviteFriendsButton", Screen("InviteFriendsButton"));
 		Do("click InviteFriendsButton");
-		string shared = Player.Command("click InvitePanel/Panel/Holder/Share");
-		string code = shared.Substring(shared.IndexOf("/inv/") + 5).Trim().Replace('-', '+').Replace('_', '/');
-		code = Encoding.UTF8.GetString(Convert.FromBase64String(code.PadRight((code.Length + 3) / 4 * 4, '=')));
-		Assert.Equal("room" + Scenes.getParam("roomID"), code);
-		Assert.NotEqual("room0", code);
+		Assert.NotEqual("0", Scenes.getParam("roomID"));
+		Assert.Contains("/inv/" + SimpleCrypto.Crypt("room" + Scenes.getParam("roomID")) + "\n", Player.Command("click InvitePanel/Panel/Holder/Share"));
 		Do("click BackButton", "wait 0.5");
 	}
 
