@@ -5,6 +5,7 @@ using Oblalin.Server;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Harness;
 
 /// The rules under strategy cards, the roulette, immunity and achievements, in solo games through the player
 /// (the jobs themselves: BoardJobsTests).
@@ -38,7 +39,7 @@ public class BoardExtrasTests
 		Play("blue_avoidbankruptcy");
 		Board.Until(() => Board.On(v => v.finishTurnButton));
 		Assert.Equal("1", Board.Money(1));
-		Assert.Contains("FinishTurnButton: DONE", Board.Screen());
+		Assert.Contains("FinishTurnButton: DONE", Show());
 	}
 
 	[Fact]
@@ -83,8 +84,8 @@ public class BoardExtrasTests
 		Board.Click("Box 40");
 		Board.Until(() => Board.Got("player_bid") >= 1);
 		Assert.Contains("\"landID\":39,\"bid\":1,\"playerID\":1,\"currentBidderID\":-1", Player.Output);
-		Board.Until(() => Board.Screen().Contains("BiddingPlayerItem/LabelText: Player is bidding"));
-		Assert.Contains("BidListItem3/LabelText: Player - $1", Board.Screen());
+		Board.Until(() => Show().Contains("BiddingPlayerItem/LabelText: Player is bidding"));
+		Assert.Contains("BidListItem3/LabelText: Player - $1", Show());
 		Board.Click("AuctionPanel/Panel/CancelButton");
 		Board.Until(() => Board.Card(39).ownerID != 0);          // the robots outbid each other by $40
 		Assert.Equal(-2, Board.Card(39).ownerID);
@@ -124,27 +125,18 @@ public class BoardExtrasTests
 
 	// The fast-game timer (it runs only online)
 
-	static bool Real(System.Func<bool> done, int ms = 10000) { return Harness.Real(done, ms); }
-
 	[Fact]
 	public void OnlineTheFastGameTimerRollsByItselfAndTheForSaleTimerOpensTheAuction()
 	{
 		ModelLocator model = ModelLocator.getInstance();
-		WebServer.Start();
-		GameServer.Start();
-		model.logout();
-		Harness.Start("OnlineScene");
-		Board.Click("GuestButton");
-		Assert.True(Real(() => Scenes.currentSceneName == "LoggedLobbyScene" && model.connection != null));
-		Board.Click("CreateRoomButton");
-		Assert.True(Real(() => Scenes.currentSceneName == "CreateRoomScene"));
-		Player.Frames(2);
-		Board.Cmd("click 2Players", "slide FastToggle 1", "click CreateButton");
-		Assert.True(Real(() => Scenes.currentSceneName == "WaitingOpenScene"));
+		Login();
+		Go("CreateRoomButton", "CreateRoomScene");
+		Do("click 2Players", "slide FastToggle 1", "click CreateButton");
+		At("WaitingOpenScene");
 		int room = Utils.parseInt(Scenes.getParam("roomID"));
 		var rival = new Raw("rival");
 		Assert.Equal(0, rival.Join(room));
-		Assert.True(Real(() => Scenes.currentSceneName == "MonopolyScene"));
+		At("MonopolyScene");
 		RollGenerator.random = new Board.Dice(3, 6);
 		try
 		{
@@ -191,7 +183,7 @@ public class BoardExtrasTests
 		SecondSet(2, 1);
 		Board.Until(() => Board.View.achievementsHolder.transform.childCount > 0);
 		Board.Wait(0.1f);
-		Assert.Contains("AchievementItem/TitleText: Achievement", Board.Screen());
+		Assert.Contains("AchievementItem/TitleText: Achievement", Show());
 		Assert.Equal(1, PlayerPrefs.GetInt("monopoly_2_colors"));
 		Board.Until(() => PlayerPrefs.GetInt("coins_to_give") == 0 && ModelLocator.getInstance().numCoins == 5, 5);
 		Assert.Equal("200 5", WebSite.Post("/Users/mobilecoins", "userID", "1"));

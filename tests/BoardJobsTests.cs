@@ -8,6 +8,7 @@ using Oblalin.Server;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Harness;
 
 /// The board's tests: a game state written here and resumed through SoloScene, dice in a given order, the screen.
 public static class Board
@@ -24,13 +25,13 @@ public static class Board
 	public static MonopolyScene View { get { return ModelLocator.getInstance().view; } }
 
 	/// A new game's state as the server saves it: the human (1) to play, easy robots -1, -2, ...
-	public static JObject State(int players = 3)
+	public static JObject State(int players = 3, int money = 2000, bool rentInJail = false)
 	{
 		Harness.Start("SoloScene");
 		RollGenerator.random = new Dice();
 		SinglePlayerServer.soloPlayerName = "Player";
 		SinglePlayerServer.robotLevels = new int[players - 1];
-		var spc = new SinglePlayerController(false, false, null, players, players - 1, 2000, false, true, false, false, false, false, false, 0, 0);
+		var spc = new SinglePlayerController(false, false, null, players, players - 1, money, rentInJail, true, false, false, false, false, false, 0, 0);
 		spc.startGame();
 		spc.leave();
 		return JObject.Parse(spc.save());
@@ -58,9 +59,7 @@ public static class Board
 
 	public static bool On(Func<MonopolyScene, GameObject> part) { return View != null && part(View) != null && part(View).activeInHierarchy; }
 
-	public static string Screen() { return Player.Command("show"); }
-
-	public static void Until(Func<bool> done, float secs = 40) { if (!Player.RunUntil(done, secs)) Assert.Fail("timed out; screen:\n" + Screen()); }
+	public static void Until(Func<bool> done, float secs = 60) { if (!Player.RunUntil(done, secs)) Assert.Fail("timed out; screen:\n" + Harness.Show()); }
 
 	public static void Wait(float secs) { Player.RunUntil(() => false, secs); }
 
@@ -70,8 +69,6 @@ public static class Board
 		Assert.DoesNotContain("no such object", o);
 		Assert.DoesNotContain("not active", o);
 	}
-
-	public static void Cmd(params string[] lines) { foreach (string l in lines) Player.Command(l); }
 
 	public static CardVO Card(int land) { return View.getPropertyCardByID("land" + land); }
 
@@ -92,6 +89,12 @@ public static class Board
 
 	/// Roll, then wait until the turn can be finished.
 	public static void RollToEnd() { Click("RollButtonImage"); Until(() => On(v => v.finishTurnButton)); }
+
+	public static void Done()
+	{
+		Until(() => On(v => v.finishTurnButton));
+		Click("FinishTurnButton");
+	}
 }
 
 /// Issue 5's jobs on the board, one each, in a solo game through the player.
@@ -106,16 +109,16 @@ public class BoardJobsTests
 		Board.Until(() => Board.On(v => v.forSalePanel));
 		Board.Click("/2DCanvas/ForSalePanel/Panel/AuctionButton");
 		Board.Click("AuctionPanel/Panel/CalcImage");
-		Board.Cmd("wait 0.1", "click Calc/Buttons/2", "click Calc/Buttons/0", "click Calc/Buttons/Enter");
-		Assert.Contains("BidSlider [slider 20]", Board.Screen());
+		Do("wait 0.1", "click Calc/Buttons/2", "click Calc/Buttons/0", "click Calc/Buttons/Enter");
+		Assert.Contains("BidSlider [slider 20]", Show());
 		Board.Click("BidButton");
 		Board.Until(() => Board.Got("player_bid") == 3);  // the robots bid 30 and 40
-		string screen = Board.Screen();
+		string screen = Show();
 		Assert.Contains("BidListItem1/LabelText: Robot 2 - $40", screen);
 		Assert.Contains("BidListItem2/LabelText: Robot 1 - $30", screen);
 		Assert.Contains("BiddingPlayerItem/LabelText: Player is bidding", screen);
-		Board.Cmd("slide BidSlider 45", "send Scripts BidSliderChange");
-		Assert.Contains("BidImage/Text: $45", Board.Screen());
+		Do("slide BidSlider 45", "send Scripts BidSliderChange");
+		Assert.Contains("BidImage/Text: $45", Show());
 		Board.Click("BidButton");
 		Board.Until(() => Board.On(v => v.finishTurnButton));   // both robots folded
 		Assert.Equal(1, Board.Card(3).ownerID);
@@ -131,7 +134,7 @@ public class BoardJobsTests
 		Board.Resume(s);
 		Board.Until(() => Board.On(v => v.finishTurnButton));
 		Board.Click("/2DCanvas/ButtonsCanvas/BuildButton");
-		Assert.Contains("BuildSellPanel/Panel/TitleText: BUILDING", Board.Screen());
+		Assert.Contains("BuildSellPanel/Panel/TitleText: BUILDING", Show());
 		Board.Click("Box 02");
 		Board.Until(() => Board.Got("play_options") == 2);
 		Board.Click("Box 02");                 // a second house there would be uneven
@@ -146,7 +149,7 @@ public class BoardJobsTests
 		Board.Click("BuildSellPanel/Panel/CloseImage");
 		Board.Wait(1.1f);
 		Board.Click("/2DCanvas/ButtonsCanvas/SellButton");
-		Assert.Contains("BuildSellPanel/Panel/TitleText: SELLING", Board.Screen());
+		Assert.Contains("BuildSellPanel/Panel/TitleText: SELLING", Show());
 		Board.Click("Box 04");
 		Board.Until(() => Board.Got("sell_response") == 1);
 		Assert.Equal(0, ((LandVO)Board.Card(3)).numHouses);
@@ -185,16 +188,16 @@ public class BoardJobsTests
 		Board.Resume(s);
 		Board.Until(() => Board.On(v => v.finishTurnButton));
 		Board.Click("/2DCanvas/ButtonsCanvas/TradeButton");
-		Assert.Contains("TradeButtons/Player2Button: Robot 2", Board.Screen());
+		Assert.Contains("TradeButtons/Player2Button: Robot 2", Show());
 		Board.Click("Player1Button");
 		Board.Click("LeftHolderImage/ContentImage/TradeLandCard(Clone)");
 		Board.Click("RightHolderImage/ContentImage/TradeLandCard(Clone)");
-		Board.Cmd("slide LeftSlider 120", "send TradePanel LeftTradeSliderChange", "slide RightSlider 50", "send TradePanel RightTradeSliderChange");
-		Assert.Contains("LeftCash/ValueText:   $100", Board.Screen());   // cash in steps of 50
+		Do("slide LeftSlider 120", "send TradePanel LeftTradeSliderChange", "slide RightSlider 50", "send TradePanel RightTradeSliderChange");
+		Assert.Contains("LeftCash/ValueText:   $100", Show());   // cash in steps of 50
 		Board.Click("OfferButton");
 		Board.Until(() => Board.Got("trade_over") == 1);
 		Board.Wait(0.5f);
-		string screen = Board.Screen();
+		string screen = Show();
 		Assert.Contains("TradePanel/Panel/OKButton [button]", screen);
 		Assert.Contains("RightHolderImage/ContentImage/TradeLandCard(Clone)/PriceText: $80", screen);
 		Assert.Equal(-1, Board.Card(1).ownerID);
@@ -214,7 +217,7 @@ public class BoardJobsTests
 		Board.Resume(s);
 		Board.Until(() => Board.On(v => v.travelButton));
 		Board.Click("TravelButton");
-		Assert.Contains("TravelPanel/Panel/TitleText: TRAVEL", Board.Screen());
+		Assert.Contains("TravelPanel/Panel/TitleText: TRAVEL", Show());
 		Board.Click("Box 26");
 		Board.Until(() => Board.Got("goto_land") == 1);
 		Board.Wait(1);
@@ -231,7 +234,7 @@ public class BoardJobsTests
 		Board.Resume(s, 2, 5, 6);
 		Board.Click("RollButtonImage");
 		Board.Until(() => Board.On(v => v.chooseDicePanel));
-		Assert.Contains("ChooseDicePanel/Panel/TitleText: CHOOSE DICE", Board.Screen());
+		Assert.Contains("ChooseDicePanel/Panel/TitleText: CHOOSE DICE", Show());
 		Board.Click("ChooseDicePanel/Panel/Dice2");
 		Board.Until(() => Board.On(v => v.forSalePanel));
 		Assert.Equal(5, Board.Plr(1).placeIndex);
@@ -246,7 +249,7 @@ public class BoardJobsTests
 		Board.P(s, 1)["strategyCards"] = new JArray("purple_steal", "brown_goforward3");
 		Board.Resume(s);
 		Board.Until(() => Board.On(v => v.strategyCardsHolder));
-		string screen = Board.Screen();
+		string screen = Show();
 		Assert.Contains("StrategyCards/purple_steal/Text: " + Texts.inst.get("purple_steal"), screen);
 		Assert.Contains("StrategyCards/brown_goforward3/Text: " + Texts.inst.get("brown_goforward3"), screen);
 		Board.Click("StrategyCards/purple_steal/Image");
@@ -278,18 +281,18 @@ public class BoardJobsTests
 	public void RussianRouletteTakesAtMostFiveBulletsEachRaisingTheWinAndShoots()
 	{
 		Board.ToRoulette();
-		Assert.Contains("WinAmountText: Win Amount: $100", Board.Screen());
+		Assert.Contains("WinAmountText: Win Amount: $100", Show());
 		string[] wins = { "200", "400", "700", "1000" };
 		for (int i = 0; i < 4; i++)
 		{
 			Board.Click("Barrel" + (i + 1) + "/HitArea");
-			Assert.Contains("WinAmountText: Win Amount: $" + wins[i], Board.Screen());
+			Assert.Contains("WinAmountText: Win Amount: $" + wins[i], Show());
 		}
 		Board.Click("Barrel5/HitArea");                          // a sixth bullet is refused
 		Assert.False(GameObject.Find("Barrel/Barrel5").GetComponent<Image>().enabled);
-		Assert.Contains("WinAmountText: Win Amount: $1000", Board.Screen());
+		Assert.Contains("WinAmountText: Win Amount: $1000", Show());
 		Board.Click("Barrel2/HitArea");                          // unloading one lowers the win
-		Assert.Contains("WinAmountText: Win Amount: $700", Board.Screen());
+		Assert.Contains("WinAmountText: Win Amount: $700", Show());
 		Board.Click("ShootButton");
 		Board.Until(() => Board.Got("player_shooted") == 1);
 		bool alive = Player.Output.Contains("\"isAlive\":true,\"numBullets\":\"110110\"");
@@ -360,15 +363,15 @@ public class BoardJobsTests
 		Assert.NotEqual(flat, GameObject.Find("/2D Camera") != null);
 		Board.Click("InfoButton");
 		Board.Click("InfoMenu/fastGame");
-		Assert.Contains("InfoMenu/Subtext: " + Texts.inst.get("Fast game"), Board.Screen());
+		Assert.Contains("InfoMenu/Subtext: " + Texts.inst.get("Fast game"), Show());
 		Board.Click("InfoButton");
 		Board.Click("Box 02");
-		string screen = Board.Screen();
+		string screen = Show();
 		Assert.Contains("LandInfoPanel/Panel/TitleText: " + Texts.inst.get("Regular price is") + " $60", screen);
 		Assert.Contains("LandInfoPanel/Panel/LandCard/RentText: RENT $2", screen);
 		Board.Click("LandInfoPanel/Panel/CloseImage");
 		Board.Click("PlayerB");
-		screen = Board.Screen();
+		screen = Show();
 		Assert.Contains("InventoryPanel/TitleText: Robot 1", screen);
 		Assert.Contains("InventoryPanel/List/ContentImage/TradeLandCard(Clone)/PriceText: $60", screen);
 		Assert.Equal("lamp", GameObject.Find("TradeCompanyCard(Clone)/IconImage").GetComponent<Image>().sprite.name);
@@ -385,9 +388,9 @@ public class BoardJobsTests
 	{
 		Board.Click("/2DCanvas/ButtonsCanvas/TradeButton");
 		Board.Click(robotButton);
-		Board.Cmd("slide LeftSlider 200", "send TradePanel LeftTradeSliderChange", "click RightHolderImage/ContentImage/TradeLandCard(Clone)");
+		Do("slide LeftSlider 200", "send TradePanel LeftTradeSliderChange", "click RightHolderImage/ContentImage/TradeLandCard(Clone)");
 		Board.Click("OfferButton");
-		Board.Until(() => Board.On(v => v.tradePanel) && Board.Screen().Contains("TradePanel/Panel/OKButton [button]"));
+		Board.Until(() => Board.On(v => v.tradePanel) && Show().Contains("TradePanel/Panel/OKButton [button]"));
 		Board.Click("TradePanel/Panel/OKButton");
 	}
 
@@ -406,8 +409,7 @@ public class BoardJobsTests
 		Board.Until(() => Board.On(v => v.forSalePanel));
 		Assert.Equal(6, Board.Plr(1).placeIndex);                // 2 + 4: brown 1
 		Board.Click("BuyButton");
-		Board.Until(() => Board.On(v => v.finishTurnButton));
-		Board.Click("FinishTurnButton");
+		Board.Done();
 		Board.Until(() => Help("TradeOpen"), 60);                // the robots bought brown 2 and 3
 		Assert.Equal(-1, Board.Card(7).ownerID);
 		Assert.Equal(-2, Board.Card(9).ownerID);
@@ -431,7 +433,7 @@ public class BoardJobsTests
 		Board.Click("RollButtonImage");
 		Board.Until(() => Board.On(v => v.forSalePanel) && Help("BuyLand"));
 		Assert.Equal(11, Board.Plr(1).placeIndex);               // 1 + 4: a $100 land
-		Assert.Contains("AuctionButton [button, disabled]", Board.Screen());
+		Assert.Contains("AuctionButton [button, disabled]", Show());
 		Board.Click("BuyButton");
 		Board.Until(() => Help("TurnOver") && Board.On(v => v.finishTurnButton));
 		Board.Click("FinishTurnButton");
@@ -443,7 +445,7 @@ public class BoardJobsTests
 	{
 		Harness.Start("InitScene");
 		Board.Click("en");
-		Assert.Contains("PopupText: " + Texts.inst.get("It seems you are new. Would you like to start the tutorial?"), Board.Screen());
+		Assert.Contains("PopupText: " + Texts.inst.get("It seems you are new. Would you like to start the tutorial?"), Show());
 		Board.Click("PopupButton0");
 		Board.Until(() => Board.View != null && Board.View.tutorialMode && Help("Welcome"));
 		Assert.Equal(1, PlayerPrefs.GetInt("tutorialOffered"));
@@ -459,7 +461,7 @@ public class BoardJobsTests
 	{
 		Harness.Start("SoloScene");
 		PlayerPrefs.SetString("selLang", "en");
-		Board.Cmd("slide RobotsSlider 2");
+		Do("slide RobotsSlider 2");
 		Board.Click("3Players");
 		Board.Click("StartButton");
 		Board.Until(() => Board.On(v => v.rollButtonImage));
@@ -474,10 +476,10 @@ public class BoardJobsTests
 		Board.Until(() => Board.On(v => v.finishTurnButton));
 		Board.Click("/2DCanvas/ButtonsCanvas/TradeButton");
 		Board.Click("Player1Button");
-		Board.Cmd("slide LeftSlider 150", "send TradePanel LeftTradeSliderChange", "click RightHolderImage/ContentImage/TradeLandCard(Clone)");
+		Do("slide LeftSlider 150", "send TradePanel LeftTradeSliderChange", "click RightHolderImage/ContentImage/TradeLandCard(Clone)");
 		Board.Click("OfferButton");                              // red 2 makes the second full set
 		Board.Until(() => Board.View.achievementsHolder.transform.childCount > 0);
-		string screen = Board.Screen();
+		string screen = Show();
 		Assert.Contains("AchievementItem/Text: " + Texts.inst.get("monopoly_2_colors"), screen);
 		Assert.Contains("AchievementItem/XPText: + 250", screen);
 		Assert.Contains("AchievementItem/CashIconText: + 5", screen);
@@ -490,7 +492,7 @@ public class BoardJobsTests
 		Board.Click("PopupButton0");
 		Board.Wait(1);
 		Board.Click("AchievementsButton");
-		screen = Board.Screen();
+		screen = Show();
 		Assert.Contains("MyAchievementsPanel/TotalProgressText: " + Texts.inst.get("completed") + " 1/32", screen);
 		Assert.Contains("MyAchievementItem(Clone)/Text: " + Texts.inst.get("monopoly_2_colors"), screen);
 	}

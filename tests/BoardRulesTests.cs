@@ -6,6 +6,7 @@ using Oblalin.Server;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Harness;
 
 /// The rules, branches and error paths the board's jobs rest on, grouped by job.
 public class BoardRulesTests
@@ -24,12 +25,6 @@ public class BoardRulesTests
 
 	static GameObject Field(string name) { return (GameObject)typeof(MonopolyScene).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Board.View); }
 
-	static void Done()
-	{
-		Board.Until(() => Board.On(v => v.finishTurnButton));
-		Board.Click("FinishTurnButton");
-	}
-
 	// Auction
 
 	[Fact]
@@ -40,8 +35,8 @@ public class BoardRulesTests
 		Board.Resume(s);
 		Board.Until(() => Board.On(v => v.forSalePanel));
 		Board.Click("/2DCanvas/ForSalePanel/Panel/AuctionButton");
-		Assert.Contains("AuctionPanel/Panel/CancelButton [button, disabled]", Board.Screen());
-		Board.Cmd("slide BidSlider 20");
+		Assert.Contains("AuctionPanel/Panel/CancelButton [button, disabled]", Show());
+		Do("slide BidSlider 20");
 		Board.Click("BidButton");
 		Board.Until(() => Board.Got("player_bid") == 3);
 		Board.View.sendGame("bid_land", new BidLandRequestCmd(30, 3));
@@ -74,8 +69,8 @@ public class BoardRulesTests
 		s["currentPlayerID"] = -1;
 		Board.Resume(s, 1, 2);                                   // robot 1 lands on red 2 and opens at $30
 		Board.Until(() => Board.On(v => v.auctionPanel) && Board.Got("player_bid") == 1);
-		Assert.Contains("BidListItem1/LabelText: Robot 1 - $30", Board.Screen());
-		Board.Cmd("slide BidSlider 35");
+		Assert.Contains("BidListItem1/LabelText: Robot 1 - $30", Show());
+		Do("slide BidSlider 35");
 		Board.Click("BidButton");
 		Board.Until(() => Board.Money(1) == "1965" && Board.Card(3).ownerID == 1);
 	}
@@ -130,7 +125,7 @@ public class BoardRulesTests
 		Board.Resume(s, 2, 3, 4, 6);
 		Board.Until(() => Board.On(v => v.finishTurnButton));
 		Assert.False(Board.View.canUnmortage);                    // $110 needed
-		Assert.Contains("RedeemButton [button, disabled]", Board.Screen());
+		Assert.Contains("RedeemButton [button, disabled]", Show());
 		Board.View.sendGame("mortage_unmortage", new MortageRequestCmd(1, true));
 		Board.Wait(0.5f);
 		Assert.Equal(SinglePlayerServer.ERRCODE_MORTAGE_IMPOSSIBLE, Error("mortage_response"));
@@ -160,11 +155,11 @@ public class BoardRulesTests
 		Board.Wait(1.1f);
 		Board.Click("/2DCanvas/ButtonsCanvas/TradeButton");
 		Board.Click("Player1Button");
-		Board.Cmd("click RightHolderImage/ContentImage/TradeLandCard(Clone)", "slide LeftSlider 500", "send TradePanel LeftTradeSliderChange");
+		Do("click RightHolderImage/ContentImage/TradeLandCard(Clone)", "slide LeftSlider 500", "send TradePanel LeftTradeSliderChange");
 		Board.Click("OfferButton");
 		Board.Until(() => Board.Got("offer_response") == 1);
 		Board.Wait(0.2f);
-		string screen = Board.Screen();
+		string screen = Show();
 		Assert.Contains("PopupText: Robot 1 " + Texts.inst.get("denied your offer"), screen);
 		Assert.Contains("TradePanel/Panel/OfferButton [button]", screen);   // free to offer again
 		Assert.Equal(-1, Board.Card(6).ownerID);
@@ -182,7 +177,7 @@ public class BoardRulesTests
 		Board.P(s, -1)["rolled"] = true;
 		Board.Resume(s);
 		Board.Until(() => Board.On(v => v.tradePanel) && Board.Got("offer") == 1);
-		string screen = Board.Screen();
+		string screen = Show();
 		Assert.Contains("TradePanel/Panel/LeftUsernameHolder: Robot 1", screen);
 		Assert.Contains("TradePanel/Panel/AcceptButton [button]", screen);
 		Board.Click("AcceptButton");
@@ -247,7 +242,7 @@ public class BoardRulesTests
 		Board.Click("StrategyCards/red_put_plr_in_jail/Image");
 		Board.Wait(1);
 		Board.Click("Pawn Pink");
-		Done();
+		Board.Done();
 		Assert.Equal(10, Board.Plr(-1).placeIndex);
 		Board.Until(() => Board.On(v => v.strategyCardsHolder), 60); // robot 1 stayed in jail
 		Assert.Equal(10, Board.Plr(-1).placeIndex);
@@ -259,7 +254,7 @@ public class BoardRulesTests
 		Board.Until(() => Board.Got("build_response") == 1);
 		Board.Until(() => Board.Money(1) == "1975");             // a $50 house for $25
 		Board.Click("BuildSellPanel/Panel/CloseImage");
-		Done();
+		Board.Done();
 		Board.Until(() => Board.On(v => v.strategyCardsHolder), 60);
 		Board.Click("StrategyCards/brown_goback3/Image");
 		Board.Until(() => Board.Got("pay_rent") == 1);           // back to brown 1, robot 2's
@@ -282,11 +277,11 @@ public class BoardRulesTests
 		Board.Until(() => Board.Got("olympics_select") == 1);
 		Board.Click("Box 04");
 		Board.Until(() => Board.Got("olympics") == 1);
-		Done();
+		Board.Done();
 		Board.Until(() => Board.Got("pay_rent") == 1);
 		Assert.Contains("\"rent\":8,\"isOlympic\":true", Player.Output);
 		Board.Wait(0.5f);
-		Assert.Contains("RentPanel/Panel/OrangeImage: RENT  $8", Board.Screen());
+		Assert.Contains("RentPanel/Panel/OrangeImage: RENT  $8", Show());
 	}
 
 	[Fact]
@@ -304,7 +299,7 @@ public class BoardRulesTests
 		Board.Click("Box 04");
 		Board.Until(() => Board.Got("trap_bed") == 1);
 		Assert.True(Field("trap").activeSelf);
-		Done();
+		Board.Done();
 		Board.Until(() => Board.Got("activate_trap_bed") == 1);  // robot 1 walked into it
 		Board.Until(() => Board.On(v => v.rollButtonImage), 60);
 		Board.RollToEnd();                                        // 4 + 5: a community card

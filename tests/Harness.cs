@@ -59,8 +59,10 @@ public static class Harness
 		return s;
 	}
 
+	public static string Show() { return Player.Command("show"); }
+
 	/// Until done, in real time (the socket client's own timers run on the wall clock).
-	public static bool Real(Func<bool> done, int ms)
+	public static bool Real(Func<bool> done, int ms = 10000)
 	{
 		var sw = System.Diagnostics.Stopwatch.StartNew();
 		while (!done())
@@ -70,6 +72,41 @@ public static class Harness
 			System.Threading.Thread.Sleep(3);
 		}
 		return true;
+	}
+
+	/// A click that loads a scene, then frames until that scene has started.
+	public static void Go(string click, string scene)
+	{
+		Player.Command("click " + click);
+		At(scene);
+	}
+
+	public static void At(string scene)
+	{
+		Assert.True(Real(() => Scenes.currentSceneName == scene && Oblalin.Client.OblalinMonoBehaviour.pendingScene == ""), "no " + scene);
+		Player.Frames(2);
+	}
+
+	/// This player's session at the game stand-in.
+	public static GameServer.Session Me() { lock (GameServer.instance.sync) return GameServer.instance.SessionOf(ModelLocator.getInstance().selfPlayerInfo.id); }
+
+	/// A new guest in the lobby, connected and known to the game server.
+	public static void Login()
+	{
+		WebServer.Start();
+		GameServer.Start();
+		ModelLocator.getInstance().logout();
+		Start("OnlineScene");
+		Player.Command("click GuestButton");
+		Assert.True(Real(() => Scenes.currentSceneName == "LoggedLobbyScene" && ModelLocator.getInstance().connection != null && Me() != null));
+	}
+
+	/// From OnlineScene, a registered player logged in through the form, in the lobby.
+	public static void Login(string nick)
+	{
+		WebSite.Register(nick, "pass1", nick + "@x.org");
+		Do("click LoginRegisterButton", "type UsernameInput " + nick, "type PasswordInput pass1", "click LoginButton");
+		Assert.Contains("NicknameText: " + nick, Screen("NicknameText"));
 	}
 }
 

@@ -4,6 +4,7 @@ using System.Text.RegularExpressions;
 using Oblalin.Server;
 using UnityEngine;
 using Xunit;
+using static Harness;
 
 /// The jobs of the main menu, the solo and pass-to-play set-up, the rules and My achievements, through the player.
 public class MenuScenesTests
@@ -20,23 +21,6 @@ public class MenuScenesTests
 		}
 		Player.LoadScene("InitScene");
 	}
-
-	internal static string Show() { return Player.Command("show"); }
-
-	/// Clicks a button that loads a scene and runs until the scene is on.
-	internal static void Go(string button, string scene)
-	{
-		Player.Command("click " + button);
-		Wait(scene);
-	}
-
-	internal static void Wait(string scene)
-	{
-		Assert.True(Player.RunUntil(() => Scenes.currentSceneName == scene && OblalinPending() == "", 2), "no " + scene);
-		Player.Frames(2);
-	}
-
-	static string OblalinPending() { return Oblalin.Client.OblalinMonoBehaviour.pendingScene; }
 
 	[Fact]
 	public void FirstStartShowsTheLanguagesThenTheMenuInTheChosenOneAndKeepsIt()
@@ -83,7 +67,7 @@ public class MenuScenesTests
 		Go("PassNPlayButton", "PassToPlayScene");
 		Assert.Contains("Name1InputField [input]: Player 1", Show());
 		Player.Command("key Escape");
-		Wait("InitScene");
+		At("InitScene");
 		Go("RulesButton", "RulesScene");
 		Assert.Contains("/Init Canvas/DesktopView/TitleText: Rules", Show());
 		Go("BackButton", "InitScene");

@@ -7,30 +7,19 @@ using Oblalin.Server;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Board;
+using static Harness;
 
 /// The offline game through the player: SoloScene (or PassToPlayScene) -> Start/Resume -> MonopolyScene.
 public class OfflineGameTests
 {
-	static MonopolyScene View { get { return Board.View; } }
-
 	/// A panel or button of the board, shown.
 	static bool Shown(Func<MonopolyScene, GameObject> part)
 	{
 		return View != null && View.gameStarted && part(View) != null && part(View).activeInHierarchy;
 	}
 
-	static string Show() { return Player.Command("show"); }
-
-	static void Until(Func<bool> done, float secs = 60)
-	{
-		Assert.True(Player.RunUntil(done, secs), "timed out; screen:\n" + Show());
-	}
-
-	static void Click(string path) { Board.Click(path); }
-
 	static PlayerVO Me { get { return ModelLocator.getInstance().player; } }
-
-	static PlayerVO Plr(int id) { return ModelLocator.getInstance().view.getPlayerByID(id); }
 
 	static bool MyTurn() { return Shown(v => v.rollButtonImage); }
 
@@ -95,12 +84,6 @@ public class OfflineGameTests
 		return View.playerViews[panel].transform.Find("MoneyText").GetComponent<Text>().text;
 	}
 
-	static void Done()
-	{
-		Until(() => Shown(v => v.finishTurnButton));
-		Click("FinishTurnButton");
-	}
-
 	[Fact]
 	public void LandingBuysPaysRentDrawsCardsPaysTaxAndGoesToJail()
 	{
@@ -141,20 +124,10 @@ public class OfflineGameTests
 
 	static void ResumeSolo(int players, Action<JObject> edit, params int[] dice)
 	{
-		Harness.Start("SoloScene");
-		SinglePlayerController server = new SinglePlayerController(false, false, null, players, players - 1, 1500, true, true, false, false, false, false, false, 0, 0);
-		server.startGame();
-		JObject game = JObject.Parse(server.save());
-		server.leave();
-		foreach (JToken p in game["players"])
-			p["level"] = 0;
+		JObject game = State(players, 1500, true);
 		edit(game);
-		PlayerPrefs.SetString("savedGame1", game.ToString());
-		Player.LoadScene("SoloScene");
-		RollGenerator.random = new Board.Dice(dice);
-		Click("ResumeButton");
-		Until(() => View != null && View.gameStarted && View.currentPlayerID != 0);
-		Player.RunUntil(() => false, 1);
+		Resume(game, dice);
+		Wait(1);
 	}
 
 	static void Jailed(JObject g, int turns, bool card)

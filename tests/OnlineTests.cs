@@ -2,30 +2,13 @@ using System.Linq;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
+using static Harness;
 
 /// The online jobs through the player: a guest logs in on the web stand-in, the lobby talks to the game stand-in;
 /// other players are bare sockets (Raw).
 public class OnlineTests
 {
 	static ModelLocator model { get { return ModelLocator.getInstance(); } }
-
-	static string Show() { return Player.Command("show"); }
-
-	/// Until done, in real time (the socket client's own timers run on the wall clock).
-	static bool Real(System.Func<bool> done, int ms = 8000) { return Harness.Real(done, ms); }
-
-	static GameServer.Session Me() { lock (GameServer.instance.sync) return GameServer.instance.SessionOf(model.selfPlayerInfo.id); }
-
-	/// A new guest in the lobby, connected and known to the game server.
-	static void Login()
-	{
-		WebServer.Start();
-		GameServer.Start();
-		model.logout();
-		Harness.Start("OnlineScene");
-		Player.Command("click GuestButton");
-		Assert.True(Real(() => Scenes.currentSceneName == "LoggedLobbyScene" && model.connection != null && Me() != null));
-	}
 
 	[Fact]
 	public void LobbyConnectsShowsAdminMessagesReconnectsAndIsOverridden()
@@ -47,19 +30,6 @@ public class OnlineTests
 		new Raw("twin").Send("new player", new { nickname = model.selfPlayerInfo.nickname, id = model.selfPlayerInfo.id });
 		At("OnlineScene");
 		Assert.Null(model.connection);
-	}
-
-	/// A click that loads a scene, then frames until that scene has started.
-	static void Go(string click, string scene)
-	{
-		Player.Command("click " + click);
-		At(scene);
-	}
-
-	static void At(string scene)
-	{
-		Assert.True(Real(() => Scenes.currentSceneName == scene));
-		Player.Frames(2);
 	}
 
 	static bool Seeking() { lock (GameServer.instance.sync) return GameServer.instance.seekers.Contains(Me()); }

@@ -6,6 +6,7 @@ using System.Threading;
 using Elnovex;
 using UnityEngine;
 using Xunit;
+using static Harness;
 
 /// The rules the menu and board jobs rest on: scene parameters, translations, popups and web requests.
 public class PlumbingRulesTests
@@ -95,15 +96,15 @@ public class PlumbingRulesTests
 		MenuScenesTests.Menu();
 		var answers = new List<string>();
 		PopupManager.instance.ShowPopup("Sure?", "Yes", "No", i => answers.Add("two:" + i));
-		string s = MenuScenesTests.Show();
+		string s = Show();
 		Assert.Contains("/Init Canvas/PopupManager/PopupPanel/PopupText: Sure?", s);
 		Assert.Contains("PopupButton0/Text: Yes", s);
 		Assert.Contains("PopupButton1/Text: No", s);
 		Player.Command("click PopupButton1");
-		Assert.DoesNotContain("PopupText", MenuScenesTests.Show());
+		Assert.DoesNotContain("PopupText", Show());
 
 		PopupManager.instance.ShowPopup("Saved");
-		s = MenuScenesTests.Show();
+		s = Show();
 		Assert.Contains("PopupButton0/Text: OK", s);
 		Assert.DoesNotContain("PopupButton1", s);
 		Assert.DoesNotContain("PopupInput", s);
@@ -118,14 +119,14 @@ public class PlumbingRulesTests
 		Player.Command("type PopupInput secret");
 		Player.Command("click PopupButton0");
 		PopupManager.instance.ShowInputPopup("Select username", "", "", "OK", (text, i) => answers.Add(text + ":" + i));
-		Assert.Contains("PopupInput [input]: ", MenuScenesTests.Show());
+		Assert.Contains("PopupInput [input]: ", Show());
 		Player.Command("type PopupInput bob");
 		Player.Command("click PopupButton0");
 		Assert.Equal(new[] { "two:1", "one:0", "ok:0", "secret:0", "bob:0" }, answers);
 
 		PopupManager.instance.ShowPopup("Waiting", "OK", i => answers.Add("hidden"));
 		PopupManager.instance.HidePopup();
-		Assert.DoesNotContain("PopupText", MenuScenesTests.Show());
+		Assert.DoesNotContain("PopupText", Show());
 		Assert.Equal(5, answers.Count);
 	}
 

@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using FireSocket.Packets;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Oblalin.Server;
 using UnityEngine;
 using Xunit;
+using static Board;
 
 /// The local game server's rules, driven through SinglePlayerController.handleCommand on saved positions.
 public class ServerRulesTests
@@ -44,14 +44,6 @@ public class ServerRulesTests
 
 	static int Money(SinglePlayerController g, int seat) { return (int)State(g)["players"][seat]["data"]["money"]; }
 
-	static JToken Land(JObject s, int index) { return s["properties"].First(p => (string)p["id"] == "land" + index); }
-
-	static void Own(JObject s, int owner, params int[] lands)
-	{
-		foreach (int l in lands)
-			Land(s, l)["ownerID"] = owner;
-	}
-
 	static void Place(JObject s, int seat, int place) { s["players"][seat]["data"]["placeIndex"] = place; }
 
 	[Fact]
@@ -61,9 +53,9 @@ public class ServerRulesTests
 		var cases = new List<Tuple<string, Action<JObject>, int, bool>> {
 			Tuple.Create<string, Action<JObject>, int, bool>("base", s => Own(s, 2, 3), 4, false),
 			Tuple.Create<string, Action<JObject>, int, bool>("full set", s => Own(s, 2, 1, 3), 8, false),
-			Tuple.Create<string, Action<JObject>, int, bool>("two houses", s => { Own(s, 2, 1, 3); Land(s, 3)["numHouses"] = 2; }, 60, false),
-			Tuple.Create<string, Action<JObject>, int, bool>("hotel", s => { Own(s, 2, 1, 3); Land(s, 3)["hasHotel"] = true; }, 450, false),
-			Tuple.Create<string, Action<JObject>, int, bool>("mortgaged", s => { Own(s, 2, 3); Land(s, 3)["isMortaged"] = true; }, 0, false),
+			Tuple.Create<string, Action<JObject>, int, bool>("two houses", s => { Own(s, 2, 1, 3); L(s, 3)["numHouses"] = 2; }, 60, false),
+			Tuple.Create<string, Action<JObject>, int, bool>("hotel", s => { Own(s, 2, 1, 3); L(s, 3)["hasHotel"] = true; }, 450, false),
+			Tuple.Create<string, Action<JObject>, int, bool>("mortgaged", s => { Own(s, 2, 3); L(s, 3)["isMortaged"] = true; }, 0, false),
 			Tuple.Create<string, Action<JObject>, int, bool>("owner in jail", s => { Own(s, 2, 3); s["players"][1]["data"]["jailNumTurnsSkip"] = 2; }, 0, false),
 			Tuple.Create<string, Action<JObject>, int, bool>("owner in jail, rent in jail", s => { Own(s, 2, 3); s["players"][1]["data"]["jailNumTurnsSkip"] = 2; }, 4, true),
 			Tuple.Create<string, Action<JObject>, int, bool>("three stations", s => { Own(s, 2, 5, 15, 25); Place(s, 0, 2); }, 100, false),
@@ -100,8 +92,8 @@ public class ServerRulesTests
 
 		g = Game(s => {
 			Own(s, 1, 1, 3, 5);
-			Land(s, 3)["numHouses"] = 2;
-			Land(s, 5)["isMortaged"] = true;
+			L(s, 3)["numHouses"] = 2;
+			L(s, 5)["isMortaged"] = true;
 			s["players"][0]["data"]["money"] = -50;
 			s["players"][0]["data"]["rolled"] = true;
 			s["players"][0]["data"]["canFinish"] = true;
@@ -113,9 +105,9 @@ public class ServerRulesTests
 		Assert.Equal(2, (int)after["currentPlayerID"]);
 		foreach (int l in new[] { 1, 3, 5 })
 		{
-			Assert.Equal(0, (int)Land(after, l)["ownerID"]);
-			Assert.Equal(0, (int)Land(after, l)["numHouses"]);
-			Assert.False((bool)Land(after, l)["isMortaged"]);
+			Assert.Equal(0, (int)L(after, l)["ownerID"]);
+			Assert.Equal(0, (int)L(after, l)["numHouses"]);
+			Assert.False((bool)L(after, l)["isMortaged"]);
 		}
 	}
 
@@ -124,18 +116,18 @@ public class ServerRulesTests
 	{
 		Harness.Start("SoloScene");
 		SinglePlayerController g = Game(s => { s["currentPlayerID"] = -1; }, robots: 1, ptp: false, dice: new[] { 1, 2 });
-		Assert.True(Player.RunUntil(() => (int)Land(State(g), 3)["ownerID"] == -1, 30));
+		Assert.True(Player.RunUntil(() => (int)L(State(g), 3)["ownerID"] == -1, 30));
 		Assert.Equal(1440, Money(g, 1));
 
 		g = Game(s => { s["currentPlayerID"] = -1; s["players"][1]["data"]["money"] = 200; }, robots: 1, ptp: false, dice: new[] { 1, 2 });
 		Assert.True(Player.RunUntil(() => (int)State(g)["currentPlayerID"] == 1, 30));   // too poor: no buy, no auction
-		Assert.Equal(0, (int)Land(State(g), 3)["ownerID"]);
+		Assert.Equal(0, (int)L(State(g), 3)["ownerID"]);
 
 		g = Game(s => { s["players"][1]["level"] = 2; Place(s, 0, 3); s["players"][0]["data"]["rolled"] = true; }, robots: 1, ptp: false);
 		g.handleCommand(1, "bid_land", new BidLandRequestCmd(10, 3));
 		Assert.True(Player.RunUntil(() => (int)State(g)["bids"]["land3"] > 10, 10));
 		g.handleCommand(1, "give_land", new GiveLandRequestCmd(3));
-		Assert.Equal(-1, (int)Land(State(g), 3)["ownerID"]);
+		Assert.Equal(-1, (int)L(State(g), 3)["ownerID"]);
 		Assert.Equal(1480, Money(g, 1));
 		g.handleCommand(1, "bid_land", new BidLandRequestCmd(10, 9));   // brown3, a $100 land: the robot stops at $110
 		Player.RunUntil(() => (int)State(g)["currentBidderID"] != -1, 10);
@@ -144,14 +136,14 @@ public class ServerRulesTests
 			g.handleCommand(1, "bid_land", new BidLandRequestCmd(bid, 9));
 			Player.RunUntil(() => (int)State(g)["currentBidderID"] != -1, 10);
 		}
-		Assert.Equal(1, (int)Land(State(g), 9)["ownerID"]);
+		Assert.Equal(1, (int)L(State(g), 9)["ownerID"]);
 		Assert.InRange((int)State(g)["bids"]["land9"], 100, 130);
 
 		Action<int, int[], bool> offer = (pay, lands, accepted) => {
 			SinglePlayerController t = Game(s => Own(s, -1, lands), robots: 1, ptp: false);
 			t.handleCommand(1, "offer_trade", new TradeOfferRequestCmd(-1, pay, 0, new int[0], new[] { 3 }));
 			Assert.True(Player.RunUntil(() => State(t)["currentPlayerOffer"].Type == JTokenType.Null, 10));
-			Assert.Equal(accepted ? 1 : -1, (int)Land(State(t), 3)["ownerID"]);
+			Assert.Equal(accepted ? 1 : -1, (int)L(State(t), 3)["ownerID"]);
 		};
 		offer(100, new[] { 3 }, true);
 		offer(30, new[] { 3 }, false);
@@ -164,18 +156,18 @@ public class ServerRulesTests
 		Harness.Start("SoloScene");
 		Action<JObject> owes = s => {
 			Own(s, 2, 37);
-			Land(s, 37)["numHouses"] = 2;               // $500 rent
+			L(s, 37)["numHouses"] = 2;               // $500 rent
 			s["currentPlayerID"] = -1;
 			Place(s, 2, 34);
 			s["players"][2]["data"]["money"] = 300;
 		};
-		SinglePlayerController g = Game(s => { owes(s); Own(s, -1, 1, 3, 15); Land(s, 1)["numHouses"] = 2; Land(s, 3)["numHouses"] = 2; },
+		SinglePlayerController g = Game(s => { owes(s); Own(s, -1, 1, 3, 15); L(s, 1)["numHouses"] = 2; L(s, 3)["numHouses"] = 2; },
 			players: 3, robots: 1, ptp: false, dice: new[] { 1, 2 });
 		Assert.True(Player.RunUntil(() => (int)State(g)["currentPlayerID"] == 1, 30));
 		JObject s1 = State(g);
 		Assert.Equal(60, Money(g, 2));
-		Assert.Equal(0, (int)Land(s1, 1)["numHouses"] + (int)Land(s1, 3)["numHouses"]);
-		Assert.True((bool)Land(s1, 15)["isMortaged"]);
+		Assert.Equal(0, (int)L(s1, 1)["numHouses"] + (int)L(s1, 3)["numHouses"]);
+		Assert.True((bool)L(s1, 15)["isMortaged"]);
 		Assert.Empty(s1["gameOverOrder"]);
 
 		g = Game(owes, players: 3, robots: 1, ptp: false, dice: new[] { 1, 2 });
@@ -189,7 +181,7 @@ public class ServerRulesTests
 		Harness.Start("SoloScene");
 		SinglePlayerController g = Game(s => { s["currentPlayerID"] = -1; s["players"][1]["level"] = 2; Own(s, -1, 1, 3); }, robots: 1, ptp: false, dice: new[] { 1, 3 });
 		Assert.True(Player.RunUntil(() => (int)State(g)["currentPlayerID"] == 1, 30));
-		Assert.True((bool)Land(State(g), 1)["hasHotel"] && (bool)Land(State(g), 3)["hasHotel"]);
+		Assert.True((bool)L(State(g), 1)["hasHotel"] && (bool)L(State(g), 3)["hasHotel"]);
 		Assert.Equal(800, Money(g, 1));
 
 		foreach (int level in new[] { 0, 1 })

@@ -1,6 +1,5 @@
 using System;
 using Newtonsoft.Json.Linq;
-using Oblalin.Server;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
@@ -24,14 +23,6 @@ public class ServicesTests
 		Do("click en");
 	}
 
-	/// From the menu, a registered player logged in through the form, in the lobby.
-	static void Login(string nick)
-	{
-		WebSite.Register(nick, "pass1", nick + "@x.org");
-		Do("click OnlineButton", "wait 0.2", "click LoginRegisterButton", "type UsernameInput " + nick, "type PasswordInput pass1", "click LoginButton");
-		Assert.Contains("NicknameText: " + nick, Screen("NicknameText"));
-	}
-
 	static string Balance()
 	{
 		return WebSite.Post("/Users/mobilecoins", "userID", ModelLocator.getInstance().selfPlayerInfo.id + "");
@@ -41,6 +32,7 @@ public class ServicesTests
 	public void BuyCoins_PriceListShows_AnUnpaidPurchaseChangesNothing_APaidOneCreditsTheCoins()
 	{
 		Menu();
+		Do("click OnlineButton", "wait 0.2");
 		Login("buyer_" + Environment.TickCount % 100000);
 		Player.Command("click CoinsButton");
 		string s = Screen("BUY FOR");
@@ -91,6 +83,7 @@ public class ServicesTests
 		Assert.Contains("[NativeShare] Come to play Oblalin https://game.example/inv/\n", Player.Command("click SharePanel/Panel/Holder/Share"));
 		Assert.DoesNotContain("SharePanel", Player.Command("show"));
 
+		Do("click OnlineButton", "wait 0.2");
 		Login("host_" + Environment.TickCount % 100000);
 		Do("click CreateRoomButton", "wait 0.2", "click CreateButton");
 		Assert.Contains("InviteFriendsButton", Screen("InviteFriendsButton"));
@@ -103,17 +96,10 @@ public class ServicesTests
 	[Fact]
 	public void Share_FromTheGameOverPanel()
 	{
-		Harness.Start("SoloScene");
-		var server = new SinglePlayerController(false, false, null, 2, 1, 1500, true, true, false, false, false, false, false, 0, 0);
-		server.startGame();
-		JObject game = JObject.Parse(server.save());
-		server.leave();
+		JObject game = Board.State(2, 1500, true);
 		game["capitalWin"] = 1600;
 		game["players"][0]["data"]["placeIndex"] = 36;
-		PlayerPrefs.SetString("savedGame1", game.ToString());
-		Player.LoadScene("SoloScene");
-		RollGenerator.random = new Board.Dice(2, 2);
-		Player.Command("click ResumeButton");
+		Board.Resume(game, 2, 2);
 		Assert.True(Player.RunUntil(() => Board.View != null && Board.View.rollButtonImage.activeInHierarchy, 60));
 		Player.Command("click RollButtonImage");
 		Assert.Contains("GameOverPanel/Panel/ShareButton [button]", Screen("GameOverPanel/Panel/ShareButton"));
@@ -124,6 +110,7 @@ public class ServicesTests
 	public void Push_RegistersThePlayerAtTheLobby_AsAGuestToo()
 	{
 		Menu();
+		Do("click OnlineButton", "wait 0.2");
 		Login("push_" + Environment.TickCount % 100000);
 		Assert.Contains("[UTNotifications] register " + ModelLocator.getInstance().selfPlayerInfo.id + "\n", Player.Output);
 		Do("click BackButton", "wait 0.2", "click GuestButton");

@@ -4,15 +4,11 @@ using UIWidgetsSamples;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Harness;
 
 /// The ten UIWidgets samples, each on its scene, driven by the player's commands.
 public class UIWidgetsSamplesTests
 {
-	static string Show()
-	{
-		return Player.Command("show");
-	}
-
 	static T Scripts<T>()
 	{
 		return GameObject.Find("/Scripts").GetComponents<T>()[0];

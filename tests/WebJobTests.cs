@@ -39,9 +39,7 @@ public class WebJobTests
 	{
 		Start("OnlineScene");
 		PlayerPrefs.SetInt("coins_to_give", coinsToGive);
-		WebSite.Register(nick, "pass1", nick + "@x.org");
-		Do("click LoginRegisterButton", "type UsernameInput " + nick, "type PasswordInput pass1", "click LoginButton");
-		Assert.Contains("NicknameText: " + nick, Screen("NicknameText"));
+		Login(nick);
 	}
 
 	[Fact]
