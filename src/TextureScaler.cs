@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Resizes a texture in place, sampling the nearest pixel (Point) or blending the four around it.
+/// Resizes a texture in place, blending the four pixels around each.
 /// </summary>
 public static class TextureScaler
 {
@@ -16,10 +16,6 @@ public static class TextureScaler
 			for (int x = 0; x < width; x++) {
 				float fx = Mathf.Max(0f, (x + 0.5f) * sw / width - 0.5f);
 				int x0 = Mathf.Min((int)fx, sw - 1), x1 = Mathf.Min(x0 + 1, sw - 1);
-				if (mode == FilterMode.Point) {
-					dst[y * width + x] = src[Mathf.Min(y * sh / height, sh - 1) * sw + Mathf.Min(x * sw / width, sw - 1)];
-					continue;
-				}
 				float tx = fx - x0, ty = fy - y0;
 				Color top = Color.Lerp(src[y0 * sw + x0], src[y0 * sw + x1], tx);
 				Color bottom = Color.Lerp(src[y1 * sw + x0], src[y1 * sw + x1], tx);

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using Oblalin.Model;
 
 /// <summary>
-/// Drives two hinged doors that close and open a trap, then removes the trap shortly after it
+/// Drives two hinged doors that close and open a trap, then hides the trap shortly after it
 /// opens.
 /// </summary>
 public class TrapMono : MonoBehaviour {

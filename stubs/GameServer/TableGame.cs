@@ -91,7 +91,6 @@ public partial class GameServer
 	/// One table's game: humans are the table's players (account ids), robots fill the other seats.
 	public class TableGame : SinglePlayerController
 	{
-		static readonly string[] ROBOT_TURN_CMDS = { "current_player_turn", "buy_auction_please", "player_bid", "offer", "finish_round_please", "choose_dice_please", "wheel_please", "shoot_please" };
 		readonly GameServer server;
 		readonly Table table;
 		readonly HashSet<int> away = new HashSet<int>();
@@ -139,7 +138,7 @@ public partial class GameServer
 			}
 			foreach (Session w in toID == 0 ? table.watchers : new List<Session>())
 				w.SendGame(table.id, cmd, msg);
-			if (Array.IndexOf(ROBOT_TURN_CMDS, cmd) >= 0)
+			if (Array.IndexOf(ROBOT_CMDS, cmd) >= 0)
 			{
 				lastCmd = cmd;
 				lastMsg = msg;

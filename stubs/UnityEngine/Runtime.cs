@@ -25,8 +25,7 @@ namespace UnityEngine
 			stack = stack ?? Environment.StackTrace;
 			Player.Print(type == LogType.Log ? text : type.ToString().ToUpper() + ": " + text +
 				(type == LogType.Exception ? " " + stack.Split('\n').FirstOrDefault()?.Trim() : ""));
-			Application.Raise(true, text, stack, type);
-			if (Engine.OnMainThread) Application.Raise(false, text, stack, type);
+			if (Engine.OnMainThread) Application.Raise(text, stack, type);
 			else lock (mainThreadLogs) mainThreadLogs.Add(new object[] { text, stack, type });
 		}
 
@@ -34,7 +33,7 @@ namespace UnityEngine
 		{
 			object[][] logs;
 			lock (mainThreadLogs) { logs = mainThreadLogs.ToArray(); mainThreadLogs.Clear(); }
-			foreach (object[] l in logs) Application.Raise(false, (string)l[0], (string)l[1], (LogType)l[2]);
+			foreach (object[] l in logs) Application.Raise((string)l[0], (string)l[1], (LogType)l[2]);
 		}
 	}
 
@@ -42,7 +41,6 @@ namespace UnityEngine
 	{
 		public delegate void LogCallback(string condition, string stackTrace, LogType type);
 		public static event LogCallback logMessageReceived;
-		public static event LogCallback logMessageReceivedThreaded;
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 		public static string version { get { return "1.0"; } }
 		public static bool runInBackground { get; set; }
@@ -50,15 +48,15 @@ namespace UnityEngine
 		public static void Quit() { Player.Print("[Quit]"); Player.quitRequested = true; }
 		public static void OpenURL(string url) { Player.Print("[OpenURL] " + url); }
 
-		internal static void Raise(bool threaded, string text, string stack, LogType type)
+		internal static void Raise(string text, string stack, LogType type)
 		{
-			LogCallback cb = threaded ? logMessageReceivedThreaded : logMessageReceived;
+			LogCallback cb = logMessageReceived;
 			if (cb == null) return;
 			try { cb(text, stack, type); }
 			catch (Exception e) { Player.Print("log handler failed: " + e.Message); }
 		}
 
-		internal static void ResetHandlers() { logMessageReceived = null; logMessageReceivedThreaded = null; }
+		internal static void ResetHandlers() { logMessageReceived = null; }
 	}
 
 	public static class Time

@@ -29,9 +29,6 @@ namespace Oblalin.server {
         Dictionary<int, BTDevice> devices = new Dictionary<int, BTDevice>();
         List<SendQueueItem> sendQueue = new List<SendQueueItem>();
 
-        public BluetoothManager() {
-        }
-
         public void init(bool isHost, string uuid, Action<Dictionary<int, BTDevice>> onDevicesList, Action<bool, string> onStart) {
             ModelLocator model = ModelLocator.getInstance();
             this.isHost = isHost;

@@ -52,7 +52,7 @@ namespace Oblalin.Server
         const int START_SALARY = 200;
         static readonly string[] COLORS = { "blue", "pink", "green", "yellow", "grey", "orange" };
         static readonly int[] ROBOT_RESERVE = { 350, 200, 100 };
-        static readonly string[] ROBOT_CMDS = { "current_player_turn", "buy_auction_please", "player_bid", "offer", "finish_round_please", "choose_dice_please", "wheel_please", "shoot_please" };
+        protected static readonly string[] ROBOT_CMDS = { "current_player_turn", "buy_auction_please", "player_bid", "offer", "finish_round_please", "choose_dice_please", "wheel_please", "shoot_please" };
 
         // One cell a line: kind, then for a land its name, colour, mortgage, house cost and rents 0-5.
         static readonly string[] BOARD = {
