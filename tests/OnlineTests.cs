@@ -2,30 +2,13 @@ using System.Linq;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
+using static Harness;
 
 /// The online jobs through the player: a guest logs in on the web stand-in, the lobby talks to the game stand-in;
-/// other players are bare sockets (GameServerTests.Raw).
+/// other players are bare sockets (Raw).
 public class OnlineTests
 {
 	static ModelLocator model { get { return ModelLocator.getInstance(); } }
-
-	static string Show() { return Player.Command("show"); }
-
-	/// Until done, in real time (the socket client's own timers run on the wall clock).
-	static bool Real(System.Func<bool> done, int ms = 8000) { return Harness.Real(done, ms); }
-
-	static GameServer.Session Me() { lock (GameServer.instance.sync) return GameServer.instance.SessionOf(model.selfPlayerInfo.id); }
-
-	/// A new guest in the lobby, connected and known to the game server.
-	static void Login()
-	{
-		WebServer.Start();
-		GameServer.Start();
-		model.logout();
-		Harness.Start("OnlineScene");
-		Player.Command("click GuestButton");
-		Assert.True(Real(() => Scenes.currentSceneName == "LoggedLobbyScene" && model.connection != null && Me() != null));
-	}
 
 	[Fact]
 	public void LobbyConnectsShowsAdminMessagesReconnectsAndIsOverridden()
@@ -44,22 +27,9 @@ public class OnlineTests
 		first.client.Close(); // a dropped connection: the lobby reconnects with "reconnect player"
 		Assert.True(Real(() => Me() != null && Me() != first && model.connection.isConnected));
 
-		new GameServerTests.Raw("twin").Send("new player", new { nickname = model.selfPlayerInfo.nickname, id = model.selfPlayerInfo.id });
+		new Raw("twin").Send("new player", new { nickname = model.selfPlayerInfo.nickname, id = model.selfPlayerInfo.id });
 		At("OnlineScene");
 		Assert.Null(model.connection);
-	}
-
-	/// A click that loads a scene, then frames until that scene has started.
-	static void Go(string click, string scene)
-	{
-		Player.Command("click " + click);
-		At(scene);
-	}
-
-	static void At(string scene)
-	{
-		Assert.True(Real(() => Scenes.currentSceneName == scene));
-		Player.Frames(2);
 	}
 
 	static GameServer.Session[] Sessions() { lock (GameServer.instance.sync) return GameServer.instance.sessions.ToArray(); }
@@ -80,7 +50,7 @@ public class OnlineTests
 		Assert.True(Real(() => !Seeking()));
 		Assert.Contains("/StartButton [button]", Show());
 
-		var host = new GameServerTests.Raw("host");
+		var host = new Raw("host");
 		int room = host.NewTable(4);
 		Player.Command("click StartButton");
 		At("WaitingOpenScene");
@@ -115,7 +85,7 @@ public class OnlineTests
 		Player.Command("click 2Players");
 		Player.Command("click CreateButton");
 		At("WaitingOpenScene");
-		Assert.Equal(0, new GameServerTests.Raw("joiner").Join(Utils.parseInt(Scenes.getParam("roomID"))));
+		Assert.Equal(0, new Raw("joiner").Join(Utils.parseInt(Scenes.getParam("roomID"))));
 		At("MonopolyScene");
 	}
 
@@ -126,9 +96,9 @@ public class OnlineTests
 	{
 		Login();
 		ClearTables();
-		var host = new GameServerTests.Raw("host");
+		var host = new Raw("host");
 		int open = host.NewTable(3);
-		int locked = new GameServerTests.Raw("host2").NewTable(3, "pw", false);
+		int locked = new Raw("host2").NewTable(3, "pw", false);
 		Go("ShowRoomsButton", "DesktopRoomsScene");
 		Assert.True(Real(() => Rows() == 2));
 		Player.Command("click AuctionSwitch");
@@ -182,7 +152,7 @@ public class OnlineTests
 	}
 
 	/// The rival's turn: roll, buy what it lands on, then end it (declaring bankruptcy when told to).
-	static void RivalTurn(GameServerTests.Raw rival, int room, bool bankrupt)
+	static void RivalTurn(Raw rival, int room, bool bankrupt)
 	{
 		while ((int)rival.Next("current_player_turn")["currentPlayerID"] != rival.id) { }
 		rival.Game(room, "roll_dices_request", null);
@@ -205,7 +175,7 @@ public class OnlineTests
 
 	static void PlayUntilTheEnd()
 	{
-		var rival = new GameServerTests.Raw("rival");
+		var rival = new Raw("rival");
 		int room = rival.NewTable(2, "", false);
 		Player.Command("click StartButton");
 		At("MonopolyScene");
@@ -249,7 +219,7 @@ public class OnlineTests
 	{
 		Login();
 		ClearTables();
-		var rival = new GameServerTests.Raw("watched");
+		var rival = new Raw("watched");
 		int room = rival.NewTable(2, "", false);
 		Player.Command("click StartButton");
 		At("MonopolyScene");
