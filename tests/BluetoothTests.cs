@@ -110,7 +110,7 @@ public class BluetoothTests : IDisposable
 	[Fact]
 	public void HostListsTheJoinerAndStartsWithRobotsOptionsAndItsBoardOnBothDevices()
 	{
-		using (OtherPlayer host = HostWithBob("slide RobotsSlider 1", "send Scripts NumRobotsSliderChange 1", "slide FastToggle 1",
+		using (OtherPlayer host = HostWithBob("slide RobotsSlider 1", "slide FastToggle 1",
 			"click BoardButton", "click HelloweenBoard"))
 		{
 			Assert.Equal("HelloweenBoard", Model.gameType);
@@ -222,12 +222,10 @@ public class BluetoothTests : IDisposable
 		{
 			// A robot more makes other players than the saved ones.
 			Player.Command("slide RobotsSlider 1");
-			Player.Command("send Scripts NumRobotsSliderChange 1");
 			Player.Command("click ResumeButton");
 			Assert.Contains("Players are not the same", Player.Command("show"));
 			Player.Command("click PopupButton0");
 			Player.Command("slide RobotsSlider 0");
-			Player.Command("send Scripts NumRobotsSliderChange 0");
 			Player.Command("click ResumeButton");
 			Assert.True(Until(() => Player.Output.Contains("Receiving: restore_player")));
 			Assert.Contains("MoneyText: 1800", Player.Command("show"));

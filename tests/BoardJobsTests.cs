@@ -107,14 +107,14 @@ public class BoardJobsTests
 		Board.Click("/2DCanvas/ForSalePanel/Panel/AuctionButton");
 		Board.Click("AuctionPanel/Panel/CalcImage");
 		Board.Cmd("wait 0.1", "click Calc/Buttons/2", "click Calc/Buttons/0", "click Calc/Buttons/Enter");
-		Assert.Contains("BidSlider [slider 20]", Board.Screen());
+		Assert.Contains("BidImage/Text: $20", Board.Screen());
 		Board.Click("BidButton");
 		Board.Until(() => Board.Got("player_bid") == 3);  // the robots bid 30 and 40
 		string screen = Board.Screen();
 		Assert.Contains("BidListItem1/LabelText: Robot 2 - $40", screen);
 		Assert.Contains("BidListItem2/LabelText: Robot 1 - $30", screen);
 		Assert.Contains("BiddingPlayerItem/LabelText: Player is bidding", screen);
-		Board.Cmd("slide BidSlider 45", "send Scripts BidSliderChange");
+		Board.Cmd("slide BidSlider 45");
 		Assert.Contains("BidImage/Text: $45", Board.Screen());
 		Board.Click("BidButton");
 		Board.Until(() => Board.On(v => v.finishTurnButton));   // both robots folded

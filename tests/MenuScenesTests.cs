@@ -110,11 +110,10 @@ public class MenuScenesTests
 		Assert.Contains("/ResumeButton [button, disabled]", Show());
 		Player.Command("click 5Players");
 		Player.Command("slide MoneySlider 2560");
-		Player.Command("send /Scripts MoneySliderChange 2560");
 		Player.Command("slide RobotsSlider 2");
-		Player.Command("send /Scripts RobotsSliderChange 2");
-		Player.Command("slide RentImprovedToggle 1");
-		Player.Command("slide AuctionModeToggle 1");
+		Player.Command("click RentImprovedToggle");
+		Player.Command("click AuctionModeToggle");
+		Player.Command("wait 0.1");
 		string s = Show();
 		Assert.Contains("/Solo Canvas/MoneySlider/ValueText: $ 2600", s);
 		Assert.Contains("/Solo Canvas/RobotsSlider/ValueText: Hard", s);
@@ -162,7 +161,6 @@ public class MenuScenesTests
 		Go("SoloButton", "SoloScene");
 		Player.Command("click 6Players");
 		Player.Command("slide RobotsSlider 3");
-		Player.Command("send /Scripts RobotsSliderChange 3");
 		Assert.Contains("RobotsSlider/ValueText: Random", Show());
 		Go("StartButton", "MonopolyScene");
 		Assert.Matches(new Regex("^[012](\\|[012]){4}$"), Scenes.getParam("robotLevels"));
@@ -178,13 +176,12 @@ public class MenuScenesTests
 		Assert.Contains("Name4InputField [input]: Player 4", s);
 		Assert.DoesNotContain("Name5InputField", s);
 		Player.Command("slide RobotsNumSlider 1");
-		Player.Command("send /Scripts NumRobotsSliderChange 1");
 		Assert.Contains("Name4InputField [input]: Robot 1", Show());
 		Player.Command("type Name1InputField Ann");
 		Player.Command("type Name2InputField Bob");
 		Player.Command("slide MoneySlider 3040");
-		Player.Command("send /Scripts MoneySliderChange 3040");
-		Player.Command("slide SpeedDiceImprovedToggle 1");
+		Player.Command("click SpeedDiceImprovedToggle");
+		Player.Command("wait 0.1");
 		Go("StartButton", "MonopolyScene");
 
 		var expected = new[] {
@@ -216,13 +213,11 @@ public class MenuScenesTests
 		Player.Command("click 6Players");
 		Player.Command("type Name3InputField Cy");
 		Player.Command("slide RobotsNumSlider 2");
-		Player.Command("send /Scripts NumRobotsSliderChange 2");
 		string s = Show();
 		Assert.Contains("Name3InputField [input]: Cy", s);
 		Assert.Contains("Name5InputField [input]: Robot 1", s);
 		Assert.Contains("Name6InputField [input]: Robot 2", s);
 		Player.Command("slide RobotsNumSlider 1");
-		Player.Command("send /Scripts NumRobotsSliderChange 1");
 		Go("StartButton", "MonopolyScene");
 		Assert.Equal("1", Scenes.getParam("ptpAddRobots"));
 		Assert.Equal(new[] { "Player 1", "Player 2", "Cy", "Player 4", "Player 5", "Robot 1" }, SinglePlayerServer.playerNames);

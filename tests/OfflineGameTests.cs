@@ -308,7 +308,6 @@ public class OfflineGameTests
 		Player.Command("type Name1InputField Ann");
 		Player.Command("type Name2InputField Bob");
 		Player.Command("slide RobotsNumSlider 1");
-		Player.Command("send Scripts NumRobotsSliderChange 1");
 		Click("StartButton");
 		Until(MyTurn);
 		Assert.Equal("Ann", Me.username);

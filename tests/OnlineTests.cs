@@ -127,6 +127,13 @@ public class OnlineTests
 		var host = new GameServerTests.Raw("host");
 		int open = host.NewTable(3);
 		int locked = new GameServerTests.Raw("host2").NewTable(3, "pw", false);
+		Scenes.Load("ShowRoomsScene");                      // the mobile list: open rooms, then all by its slider
+		At("ShowRoomsScene");
+		Assert.True(Real(() => Rows() == 1));
+		Player.Command("click RentImprovedToggle");
+		Player.Command("wait 0.1");
+		Assert.Equal(2, Rows());
+		Go("BackButton", "LoggedLobbyScene");
 		Go("ShowRoomsButton", "DesktopRoomsScene");
 		Assert.True(Real(() => Rows() == 2));
 		Player.Command("click AuctionSwitch");

@@ -7,13 +7,15 @@ using System.Linq;
 using System.Reflection;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using UnityEngine.UI;
 
 namespace UnityEngine.SceneManagement
 {
 	internal static class SceneObjects
 	{
 		/// Scenes and prefabs ("Prefabs/Name", paths from "Name"). One object a line: PATH (from a root) | tag=T, inactive, component type names, and Type.member=value
-		/// (a value @PATH is that object, or its component of the member's type; [..] or {..} is JSON, no spaces). {01..40} repeats the line with the
+		/// (a value @PATH is that object, or its component of the member's type, @. the line's own; [..] or {..} is JSON, no spaces; on a slider event,
+		/// @PATH>Method is an inspector hook: the new value goes to Method on that object). {01..40} repeats the line with the
 		/// number padded as written, {a,b} for each name listed; {Langs} repeats it for each file in Resources/Langs but COMMON.
 		static readonly Dictionary<string, string[]> scenes = new Dictionary<string, string[]> {
 			{ "InitScene", new[] {
@@ -26,28 +28,33 @@ namespace UnityEngine.SceneManagement
 			} },
 			{ "SoloScene", new[] {
 				"/Solo Canvas/DicesImagePanel/DicesMenu/Content/HolderImage/{default,DiceBlack,DiceBlue,DiceGreen,DicePink,DicePurple,DiceOrange,DiceRed,DiceYellow} | Image",
-				"/Solo Canvas/MoneySlider | Slider Slider.minValue=500 Slider.maxValue=5000", "/Solo Canvas/MoneySlider/Label | Text", "/Solo Canvas/MoneySlider/ValueText | Text",
-				"/Solo Canvas/RobotsSlider | Slider Slider.maxValue=3 Slider.wholeNumbers=true", "/Solo Canvas/RobotsSlider/Label | Text", "/Solo Canvas/RobotsSlider/ValueText | Text",
+				"/Solo Canvas/MoneySlider | Slider Slider.minValue=500 Slider.maxValue=5000 Slider.onValueChanged=@/Scripts>MoneySliderChange", "/Solo Canvas/MoneySlider/Label | Text", "/Solo Canvas/MoneySlider/ValueText | Text",
+				"/Solo Canvas/RobotsSlider | Slider Slider.maxValue=3 Slider.wholeNumbers=true Slider.onValueChanged=@/Scripts>RobotsSliderChange", "/Solo Canvas/RobotsSlider/Label | Text", "/Solo Canvas/RobotsSlider/ValueText | Text",
+				"/Solo Canvas/{RentImprovedToggle,PreboughtImprovedToggle,FastToggle,SpeedDiceToggle,AuctionModeToggle,StrategyCardsToggle} | Slider ImprovedToggle ImprovedToggle.slider=@. ImprovedToggle.snapTime=0.1",
 				"/Solo Canvas/CapitalsComboBox/ComboboxIconsBackground/ListViewIcons | ListViewIcons ListViewIcons.DataSource=[{\"Name\":\"Off\",\"Value\":0},{\"Name\":\"\",\"Value\":1000},{\"Name\":\"\",\"Value\":2000},{\"Name\":\"\",\"Value\":3000}] ListViewIcons.SelectedIndex=0", "/Solo Canvas/CapitalsComboBox/ComboboxIconsBackground/ComboboxIcons | ComboboxIcons",
 				"/Solo Canvas/WinRentalsComboBox/ComboboxIconsBackground/ListViewIcons | ListViewIcons ListViewIcons.DataSource=[{\"Name\":\"Off\",\"Value\":0},{\"Name\":\"$1000\",\"Value\":1000},{\"Name\":\"$2000\",\"Value\":2000},{\"Name\":\"$3000\",\"Value\":3000}] ListViewIcons.SelectedIndex=0", "/Solo Canvas/WinRentalsComboBox/ComboboxIconsBackground/ComboboxIcons | ComboboxIcons",
 			} },
 			{ "PassToPlayScene", new[] {
 				"/Solo Canvas/DicesImagePanel/DicesMenu/Content/HolderImage/{default,DiceBlack,DiceBlue,DiceGreen,DicePink,DicePurple,DiceOrange,DiceRed,DiceYellow} | Image",
-				"/Solo Canvas/MoneySlider | Slider Slider.minValue=500 Slider.maxValue=5000", "/Solo Canvas/MoneySlider/Label | Text", "/Solo Canvas/MoneySlider/ValueText | Text",
-				"/Solo Canvas/RobotsNumSlider | Slider Slider.maxValue=4 Slider.wholeNumbers=true", "/Solo Canvas/RobotsNumSlider/Label | Text", "/Solo Canvas/RobotsNumSlider/ValueText | Text",
+				"/Solo Canvas/MoneySlider | Slider Slider.minValue=500 Slider.maxValue=5000 Slider.onValueChanged=@/Scripts>MoneySliderChange", "/Solo Canvas/MoneySlider/Label | Text", "/Solo Canvas/MoneySlider/ValueText | Text",
+				"/Solo Canvas/RobotsNumSlider | Slider Slider.maxValue=4 Slider.wholeNumbers=true Slider.onValueChanged=@/Scripts>NumRobotsSliderChange", "/Solo Canvas/RobotsNumSlider/Label | Text", "/Solo Canvas/RobotsNumSlider/ValueText | Text",
+				"/Solo Canvas/{RentImprovedToggle,PreboughtImprovedToggle,SpeedDiceImprovedToggle,AuctionModeToggle,StrategyCardsToggle} | Slider ImprovedToggle ImprovedToggle.slider=@. ImprovedToggle.snapTime=0.1",
 				"/Solo Canvas/CapitalsComboBox/ComboboxIconsBackground/ListViewIcons | ListViewIcons ListViewIcons.DataSource=[{\"Name\":\"Off\",\"Value\":0},{\"Name\":\"\",\"Value\":1000},{\"Name\":\"\",\"Value\":2000},{\"Name\":\"\",\"Value\":3000}] ListViewIcons.SelectedIndex=0", "/Solo Canvas/CapitalsComboBox/ComboboxIconsBackground/ComboboxIcons | ComboboxIcons",
 				"/Solo Canvas/WinRentalsComboBox/ComboboxIconsBackground/ListViewIcons | ListViewIcons ListViewIcons.DataSource=[{\"Name\":\"Off\",\"Value\":0},{\"Name\":\"$1000\",\"Value\":1000},{\"Name\":\"$2000\",\"Value\":2000},{\"Name\":\"$3000\",\"Value\":3000}] ListViewIcons.SelectedIndex=0", "/Solo Canvas/WinRentalsComboBox/ComboboxIconsBackground/ComboboxIcons | ComboboxIcons",
 			} },
 			{ "BluetoothScene", new[] {
 				"/UI Canvas/DicesImagePanel/DicesMenu/Content/HolderImage/{default,DiceBlack,DiceBlue,DiceGreen,DicePink,DicePurple,DiceOrange,DiceRed,DiceYellow} | Image",
-				"/UI Canvas/MoneySlider | Slider Slider.minValue=500 Slider.maxValue=5000", "/UI Canvas/MoneySlider/Label | Text", "/UI Canvas/MoneySlider/ValueText | Text",
-				"/UI Canvas/RobotsSlider | Slider Slider.maxValue=4 Slider.wholeNumbers=true", "/UI Canvas/RobotsText | Text", "/UI Canvas/PlayersText | Text", "/UI Canvas/BoardButton | Button",
+				"/UI Canvas/MoneySlider | Slider Slider.minValue=500 Slider.maxValue=5000 Slider.onValueChanged=@/Scripts>MoneySliderChange", "/UI Canvas/MoneySlider/Label | Text", "/UI Canvas/MoneySlider/ValueText | Text",
+				"/UI Canvas/RobotsSlider | Slider Slider.maxValue=4 Slider.wholeNumbers=true Slider.onValueChanged=@/Scripts>NumRobotsSliderChange", "/UI Canvas/RobotsText | Text", "/UI Canvas/PlayersText | Text", "/UI Canvas/BoardButton | Button",
+				"/UI Canvas/{RentImprovedToggle,PreboughtImprovedToggle,FastToggle,SpeedDiceToggle,AuctionModeToggle,StrategyCardsToggle} | Slider ImprovedToggle ImprovedToggle.slider=@. ImprovedToggle.snapTime=0.1",
 				"/UI Canvas/CapitalsComboBox/ComboboxIconsBackground/ListViewIcons | ListViewIcons ListViewIcons.DataSource=[{\"Name\":\"Off\",\"Value\":0},{\"Name\":\"\",\"Value\":1000},{\"Name\":\"\",\"Value\":2000},{\"Name\":\"\",\"Value\":3000}] ListViewIcons.SelectedIndex=0", "/UI Canvas/CapitalsComboBox/ComboboxIconsBackground/ComboboxIcons | ComboboxIcons",
 				"/UI Canvas/WinRentalsComboBox/ComboboxIconsBackground/ListViewIcons | ListViewIcons ListViewIcons.DataSource=[{\"Name\":\"Off\",\"Value\":0},{\"Name\":\"$1000\",\"Value\":1000},{\"Name\":\"$2000\",\"Value\":2000},{\"Name\":\"$3000\",\"Value\":3000}] ListViewIcons.SelectedIndex=0", "/UI Canvas/WinRentalsComboBox/ComboboxIconsBackground/ComboboxIcons | ComboboxIcons",
 			} },
 			{ "DesktopRoomsScene", new[] { "/UI Canvas/BoardsComboBox/ComboboxIconsBackground/ListViewIcons | ListViewIcons ListViewIcons.DataSource=[{\"Name\":\"All\",\"Value\":-1},{\"Name\":\"regular\",\"Value\":0},{\"Name\":\"HelloweenBoard\",\"Value\":1},{\"Name\":\"ChristmasBoard\",\"Value\":2},{\"Name\":\"MonopolyBoard\",\"Value\":3},{\"Name\":\"FancyBoard\",\"Value\":4},{\"Name\":\"MessyBoard\",\"Value\":5},{\"Name\":\"SpilledBoard\",\"Value\":6},{\"Name\":\"CrossBoard\",\"Value\":7}]", "/UI Canvas/PlayersComboBox/ComboboxIconsBackground/ListViewIcons | ListViewIcons ListViewIcons.DataSource=[{\"Name\":\"All\",\"Value\":0},{\"Name\":\"2\",\"Value\":2},{\"Name\":\"3\",\"Value\":3},{\"Name\":\"4\",\"Value\":4},{\"Name\":\"5\",\"Value\":5},{\"Name\":\"6\",\"Value\":6}]", "/UI Canvas/PasswordComboBox/ComboboxIconsBackground/ListViewIcons | ListViewIcons ListViewIcons.DataSource=[{\"Name\":\"All\",\"Value\":0},{\"Name\":\"No\",\"Value\":1},{\"Name\":\"Yes\",\"Value\":2}]" } },
 			{ "CastScene", new[] { "/UI Canvas/WatchPanel/YellowPanel/CodeInputField | InputField" } },
-			{ "CreateRoomScene", new[] { "/UI Canvas/MoneySlider | Slider Slider.minValue=500 Slider.maxValue=5000 Slider.value=2000" } },
+			{ "CreateRoomScene", new[] { "/UI Canvas/MoneySlider | Slider Slider.minValue=500 Slider.maxValue=5000 Slider.value=2000",
+				"/UI Canvas/{RentImprovedToggle,PreboughtImprovedToggle,FastToggle,SpeedDiceToggle,AuctionModeToggle,StrategyCardsToggle} | Slider ImprovedToggle ImprovedToggle.slider=@. ImprovedToggle.snapTime=0.1" } },
+			{ "ShowRoomsScene", new[] { "/UI Canvas/RentImprovedToggle | Slider ImprovedToggle ImprovedToggle.slider=@. ImprovedToggle.snapTime=0.1 Slider.onValueChanged=@/Scripts>Filter", "/UI Canvas/RentImprovedToggle/{LeftLabel,RightLabel} | Text" } },
 			{ "RegisterScene", new[] { "/UI Canvas/TermsToggle | Toggle Toggle.isOn=false", "/UI Canvas/ConsentToggle | Toggle Toggle.isOn=false" } },
 			{ "LoggedLobbyScene", new[] {
 				"/UI Canvas/RanksPanel/YellowPanel | Top100Mono Top100Mono.closeImage=@/UI Canvas/RanksPanel/YellowPanel/CloseImage",
@@ -62,6 +69,7 @@ namespace UnityEngine.SceneManagement
 				"/Board/Cells/Cell {01..40} | tag=Cell", "/Board/Boxes/Box {01..40} | tag=Box", "/Board/Houses/HCell {01..40} | tag=HCell",
 				"/2DCanvas/ChatPanel/YellowPanel/InputField | InputField",
 				"/2DCanvas/GreenBarImage | GreenBarMono",
+				"/2DCanvas/AuctionPanel/Panel/BidSlider | Slider Slider.onValueChanged=@/Scripts>BidSliderChange",
 				"/2DCanvas/WheelOfFortunePanel | inactive",
 				"/2DCanvas/WheelOfFortunePanel/WheelOfFortune/SpinButton | Button",
 				"/2DCanvas/WheelOfFortunePanel/WheelOfFortune/RotorImage | WheelOfFortuneRotor WheelOfFortuneRotor.spinButton=@/2DCanvas/WheelOfFortunePanel/WheelOfFortune/SpinButton",
@@ -191,9 +199,16 @@ namespace UnityEngine.SceneManagement
 			PropertyInfo p = f == null ? type.GetProperty(member) : null;
 			Type mt = f != null ? f.FieldType : p.PropertyType;
 			object value;
+			if (mt == typeof(Slider.SliderEvent))
+			{
+				string[] hook = text.Substring(1).Split('>');
+				GameObject receiver = PathObject(hook[0]);
+				((Slider.SliderEvent)f.GetValue(c)).AddListener(v => receiver.SendMessage(hook[1], v));
+				return;
+			}
 			if (text.StartsWith("@"))
 			{
-				GameObject target = PathObject(text.Substring(1));
+				GameObject target = text == "@." ? go : PathObject(text.Substring(1));
 				value = mt == typeof(GameObject) ? (object)target : target.GetComponent(mt);
 			}
 			else if (text.StartsWith("[") || text.StartsWith("{")) value = FromJson(text, mt, f != null ? f.GetValue(c) : p.GetValue(c));
