@@ -166,6 +166,10 @@ public class BluetoothTests : IDisposable
 		Assert.NotNull(joiner.server);
 		joiner.joinGame("Bob");
 		Assert.True(Until(() => { joiner.update(); return Player.Command("show").Contains("player_2/NicknameText: Bob"); }));
+		Player.Command("type NameInputField");
+		Player.Command("click StartButton");
+		Assert.Contains("Select username", Player.Command("show"));
+		Player.Command("click PopupButton0");
 
 		// The joiner leaves: the host's list drops it. The host goes back: its service is gone.
 		joiner.destroy();

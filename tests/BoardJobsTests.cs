@@ -161,6 +161,8 @@ public class BoardJobsTests
 		Board.At(s, 20);
 		Board.Resume(s);
 		Board.Until(() => Board.On(v => v.finishTurnButton));
+		Board.Click("/2DCanvas/ButtonsCanvas/BuildButton");       // disabled: no full set, no click
+		Assert.DoesNotContain("You must own all properties", Board.Screen());
 		Board.Click("/2DCanvas/ButtonsCanvas/MortgageButton");
 		Board.Click("Box 06");
 		Board.Until(() => Board.Got("mortage_response") == 1);

@@ -13,7 +13,7 @@ using UnityEngine.UI;
 
 namespace UnityEngine
 {
-	/// Typed commands, one a line: click PATH, type PATH TEXT, slide PATH VALUE, key KEYCODE, wait SECONDS,
+	/// Typed commands, one a line: click PATH, type PATH [TEXT], slide PATH VALUE, key KEYCODE, wait SECONDS,
 	/// send PATH METHOD [ARG], show, quit. PATH is /Root/Child/... from a root, or a unique object name (or A/B).
 	public static class Player
 	{
@@ -132,7 +132,7 @@ namespace UnityEngine
 			// A path may hold spaces: it is the longest run of words that names an object.
 			int n = w.Length;
 			GameObject go = null;
-			int last = cmd == "click" ? w.Length : cmd == "send" ? w.Length - 1 : w.Length - 1;
+			int last = cmd == "click" || cmd == "type" ? w.Length : cmd == "send" ? w.Length - 1 : w.Length - 1;
 			for (n = last; n >= 2 && go == null; n--) go = Resolve(string.Join(" ", w, 1, n - 1));
 			n++;
 			if (go == null) { Print("no such object: " + (w.Length > 1 ? w[1] : "")); return; }
@@ -164,7 +164,7 @@ namespace UnityEngine
 				return;
 			}
 			Selectable s = go.GetComponents<Selectable>().FirstOrDefault();
-			if (s != null && !s.interactable) Print("not interactable: " + PathOf(go));
+			if (s != null && !s.interactable) { Print("not interactable: " + PathOf(go)); return; }
 			EventSystem.current.SetSelectedGameObject(go, null);
 			var data = new PointerEventData(EventSystem.current);
 			foreach (Component c in handlers) Handle(() => (c as IPointerDownHandler)?.OnPointerDown(data));
