@@ -206,7 +206,7 @@ public class WebJobTests
 		Assert.DoesNotContain("image:", reports[0]);
 		Assert.Contains("subject: Robots never buy stations", reports[1]);
 		Assert.Contains("[SCENE] MonopolyScene", reports[1]);
-		Assert.Contains("image: [PNG", reports[1]);
+		Assert.Matches(@"image: \[PNG, [1-9]\d* base64", reports[1]);
 	}
 
 	class Faulty : MonoBehaviour

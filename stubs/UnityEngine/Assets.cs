@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Newtonsoft.Json.Linq;
 
 namespace UnityEngine
@@ -26,7 +27,43 @@ namespace UnityEngine
 		public Color[] GetPixels() { return (Color[])(pixels ?? new Color[w * h]).Clone(); }
 		public void SetPixels(Color[] colors) { pixels = (Color[])colors.Clone(); }
 		public bool Resize(int width, int height) { w = width; h = height; pixels = null; return true; }
-		public byte[] EncodeToPNG() { return new byte[0]; }
+		/// A PNG of the texture's size, RGBA, 8 bits: its pixels (blank unless set, since nothing is rendered here), top row first.
+		public byte[] EncodeToPNG()
+		{
+			Color[] px = GetPixels();
+			var data = new MemoryStream();
+			using (var z = new System.IO.Compression.ZLibStream(data, System.IO.Compression.CompressionLevel.Optimal, true))
+				for (int y = h - 1; y >= 0; y--)
+				{
+					z.WriteByte(0);
+					for (int x = 0; x < w; x++) { Color32 c = px[y * w + x]; z.Write(new[] { c.r, c.g, c.b, c.a }, 0, 4); }
+				}
+			var png = new MemoryStream();
+			png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 }, 0, 8);
+			Chunk(png, "IHDR", Be(w).Concat(Be(h)).Concat(new byte[] { 8, 6, 0, 0, 0 }).ToArray());
+			Chunk(png, "IDAT", data.ToArray());
+			Chunk(png, "IEND", new byte[0]);
+			return png.ToArray();
+		}
+
+		/// Length, type, data, then the CRC-32 of type and data, big-endian.
+		static void Chunk(Stream s, string type, byte[] data)
+		{
+			var body = new MemoryStream();
+			body.Write(System.Text.Encoding.ASCII.GetBytes(type), 0, 4);
+			body.Write(data, 0, data.Length);
+			uint crc = 0xFFFFFFFF;
+			foreach (byte b in body.ToArray())
+			{
+				crc ^= b;
+				for (int k = 0; k < 8; k++) crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320 : crc >> 1;
+			}
+			s.Write(Be(data.Length), 0, 4);
+			body.WriteTo(s);
+			s.Write(Be((int)~crc), 0, 4);
+		}
+
+		static byte[] Be(int n) { return new[] { (byte)(n >> 24), (byte)(n >> 16), (byte)(n >> 8), (byte)n }; }
 	}
 
 	public class Sprite : Object
