@@ -110,7 +110,7 @@ public class BluetoothTests : IDisposable
 	[Fact]
 	public void HostListsTheJoinerAndStartsWithRobotsOptionsAndItsBoardOnBothDevices()
 	{
-		using (OtherPlayer host = HostWithBob("slide RobotsSlider 1", "send Scripts NumRobotsSliderChange 1", "slide FastToggle 1",
+		using (OtherPlayer host = HostWithBob("slide RobotsSlider 1", "slide FastToggle 1",
 			"click BoardButton", "click HelloweenBoard"))
 		{
 			Assert.Equal("HelloweenBoard", Model.gameType);
@@ -166,6 +166,10 @@ public class BluetoothTests : IDisposable
 		Assert.NotNull(joiner.server);
 		joiner.joinGame("Bob");
 		Assert.True(Until(() => { joiner.update(); return Player.Command("show").Contains("player_2/NicknameText: Bob"); }));
+		Player.Command("type NameInputField");
+		Player.Command("click StartButton");
+		Assert.Contains("Select username", Player.Command("show"));
+		Player.Command("click PopupButton0");
 
 		// The joiner leaves: the host's list drops it. The host goes back: its service is gone.
 		joiner.destroy();
@@ -222,12 +226,10 @@ public class BluetoothTests : IDisposable
 		{
 			// A robot more makes other players than the saved ones.
 			Player.Command("slide RobotsSlider 1");
-			Player.Command("send Scripts NumRobotsSliderChange 1");
 			Player.Command("click ResumeButton");
 			Assert.Contains("Players are not the same", Player.Command("show"));
 			Player.Command("click PopupButton0");
 			Player.Command("slide RobotsSlider 0");
-			Player.Command("send Scripts NumRobotsSliderChange 0");
 			Player.Command("click ResumeButton");
 			Assert.True(Until(() => Player.Output.Contains("Receiving: restore_player")));
 			Assert.Contains("\"playersInfo\":[{\"id\":1,\"nickname\":\"Alice\"", Player.Output.Substring(Player.Output.LastIndexOf("Receiving: players_info")));

@@ -110,14 +110,14 @@ public class BoardJobsTests
 		Board.Click("/2DCanvas/ForSalePanel/Panel/AuctionButton");
 		Board.Click("AuctionPanel/Panel/CalcImage");
 		Do("wait 0.1", "click Calc/Buttons/2", "click Calc/Buttons/0", "click Calc/Buttons/Enter");
-		Assert.Contains("BidSlider [slider 20]", Show());
+		Assert.Contains("BidImage/Text: $20", Show());
 		Board.Click("BidButton");
 		Board.Until(() => Board.Got("player_bid") == 3);  // the robots bid 30 and 40
 		string screen = Show();
 		Assert.Contains("BidListItem1/LabelText: Robot 2 - $40", screen);
 		Assert.Contains("BidListItem2/LabelText: Robot 1 - $30", screen);
 		Assert.Contains("BiddingPlayerItem/LabelText: Player is bidding", screen);
-		Do("slide BidSlider 45", "send Scripts BidSliderChange");
+		Do("slide BidSlider 45");
 		Assert.Contains("BidImage/Text: $45", Show());
 		Board.Click("BidButton");
 		Board.Until(() => Board.On(v => v.finishTurnButton));   // both robots folded
@@ -164,6 +164,8 @@ public class BoardJobsTests
 		Board.At(s, 20);
 		Board.Resume(s);
 		Board.Until(() => Board.On(v => v.finishTurnButton));
+		Board.Click("/2DCanvas/ButtonsCanvas/BuildButton");       // disabled: no full set, no click
+		Assert.DoesNotContain("You must own all properties", Show());
 		Board.Click("/2DCanvas/ButtonsCanvas/MortgageButton");
 		Board.Click("Box 06");
 		Board.Until(() => Board.Got("mortage_response") == 1);
