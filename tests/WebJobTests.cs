@@ -143,6 +143,8 @@ public class WebJobTests
 			Assert.Contains("ELO Text: 2", Screen("ELO Text: 2"));
 			Assert.DoesNotContain("NumText: #2", Player.Command("show"));
 		}
+		Player.Command("click RanksPanel/YellowPanel/CloseImage");
+		Assert.DoesNotContain("Top100Item", Player.Command("show"));
 	}
 
 	[Fact]

@@ -5,6 +5,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using UnityEngine.UI;
@@ -163,7 +164,8 @@ namespace UnityEngine.SceneManagement
 		{
 			string[] parts = line.Split('|');
 			GameObject go = PathObject(parts[0].Trim());
-			foreach (string w in parts[1].Trim().Split(' '))
+			// A word with a '/' and no '=' goes on the @PATH value before it (a path may hold spaces).
+			foreach (string w in Regex.Split(parts[1].Trim(), " (?![^ =]*/[^ =]*( |$))"))
 			{
 				if (w == "inactive") go.SetActive(false);
 				else if (w.StartsWith("tag=")) go.tag = w.Substring(4);
