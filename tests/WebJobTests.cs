@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 using static Harness;
@@ -32,6 +33,14 @@ public class WebJobTests
 				PlayerPrefs.SetString(id, "hidden");
 		InitScene.firstGameOpen = true;
 		Player.LoadScene("InitScene");
+	}
+
+	/// What the site's operator puts on offer in its data file.
+	static void Offer(string key, JToken value)
+	{
+		JObject site = JObject.Parse(File.ReadAllText(WebServer.AccountsFile));
+		site[key] = value;
+		File.WriteAllText(WebServer.AccountsFile, site.ToString());
 	}
 
 	/// A registered player logged in through the form, in the lobby.
@@ -177,7 +186,7 @@ public class WebJobTests
 	}
 
 	[Fact]
-	public void CoinShop_TooFewCoinsOpenTheCoinsPanel_APromoCodeIsRefused()
+	public void CoinShop_TooFewCoinsOpenTheCoinsPanel_APromoCodeIsRefusedUnlessOnOffer_ThenRedeemedOnce()
 	{
 		Lobby("quin_1");
 		Do("click DiceButtonImage", "wait 0.5", "click /UI Canvas/DicesImagePanel/DicesMenu/Content/HolderImage/DiceRed/GetIcon");
@@ -187,6 +196,12 @@ public class WebJobTests
 		Do("type /UI Canvas/CoinsPanel/YellowPanel/Content/ItemCanvas0/CodeInputField GIFT2024", "click /UI Canvas/CoinsPanel/YellowPanel/Content/ItemCanvas0/BuyButton");
 		Assert.Contains("PopupText: Invalid code", Screen("PopupText"));
 		Assert.Contains("CoinsButton: 0", Player.Command("show"));
+		Offer("promoCodes", new JObject { ["GIFT2024"] = 40 });
+		Do("click PopupButton0", "click /UI Canvas/CoinsPanel/YellowPanel/Content/ItemCanvas0/BuyButton");
+		Assert.Contains("CoinsButton: 40", Screen("CoinsButton: 40"));
+		Do("click CoinsButton", "type /UI Canvas/CoinsPanel/YellowPanel/Content/ItemCanvas0/CodeInputField GIFT2024", "click /UI Canvas/CoinsPanel/YellowPanel/Content/ItemCanvas0/BuyButton");
+		Assert.Contains("PopupText: This code is already used", Screen("already used"));
+		Assert.Equal("200 40", WebSite.Post("/Users/mobilecoins", "userID", "1"));
 	}
 
 	[Fact]
@@ -230,7 +245,7 @@ public class WebJobTests
 	}
 
 	[Fact]
-	public void SecondStart_NoPromoOnOffer_ThemedBoardByMonthElseTheRatePrompt()
+	public void SecondStart_NoPromoOnOffer_ThemedBoardByMonthElseTheRatePrompt_APromoPutOnOfferShows()
 	{
 		Menu(1);
 		Player.Command("wait 1");
@@ -248,5 +263,9 @@ public class WebJobTests
 		Assert.Contains("PopupText: Do you like our game?", Screen("PopupText"));
 		Player.LoadScene("InitScene");
 		Assert.DoesNotContain("PopupText", Player.Command("show"));
+		Offer("promos", new JObject { ["EN"] = "|Winter cup|Double coins all week|PLAY|OnlineScene|yes|yes|1.0|monopoli|no|no" });
+		InitScene.firstGameOpen = true;
+		Player.LoadScene("InitScene");
+		Assert.Contains("PromoPanel/YellowPanel/MessageText: Double coins all week", Screen("Winter cup"));
 	}
 }

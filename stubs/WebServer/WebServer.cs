@@ -1,4 +1,4 @@
-// Stands in for the game's web site (accounts, coins, profile, rankings, reports): a plain HttpListener on this machine.
+// Stands in for the game's web site (accounts, coins, promo codes and offers, profile, rankings, reports): a plain HttpListener on this machine.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -17,6 +17,7 @@ public static class WebServer
 		public string nickname, password, email = "", external_id = "0", first_name = "", last_name = "", ip = "";
 		public DateTime created = DateTime.UtcNow;
 		public List<string> purchases = new List<string>();
+		public List<string> usedCodes = new List<string>();
 	}
 
 	class Game
@@ -33,6 +34,9 @@ public static class WebServer
 		public int nextId = 1;
 		public List<Account> users = new List<Account>();
 		public List<Game> games = new List<Game>();
+		public Dictionary<string, int> promoCodes = new Dictionary<string, int>();
+		public Dictionary<string, string> promos = new Dictionary<string, string>();
+		public bool enableGlass;
 	}
 
 	const int REGISTRATIONS_PER_HOUR = 20;
@@ -127,12 +131,12 @@ public static class WebServer
 			case "Auth/setfbpass": reply = SetSocialPassword(s, f); break;
 			case "Users/changemobileusername": reply = ChangeNickname(s, f); break;
 			case "Users/mobilecoins": reply = Coins(s, f, ref status); break;
-			case "Users/promocoins": reply = "invalid_code"; break;
+			case "Users/promocoins": reply = PromoCoins(s, f, ref status); break;
 			case "Users/user": reply = Stats(s, f); break;
 			case "Games/top100": reply = JsonConvert.SerializeObject(s.users.Where(u => u.role > 1).OrderByDescending(u => u.elo_points).Take(100).Select(u => new { u.nickname, avatar_thumb = AVATAR, u.elo_points })); break;
 			case "Games/topperiod": reply = Period(s, f, ref status); break;
-			case "Games/getpromo": reply = string.Empty; break;
-			case "Games/enableglass": reply = "0"; break;
+			case "Games/getpromo": reply = s.promos.FirstOrDefault(p => p.Key.Equals(Get(f, "lang"), StringComparison.OrdinalIgnoreCase)).Value ?? string.Empty; break;
+			case "Games/enableglass": reply = s.enableGlass ? "1" : "0"; break;
 			case "Help/gameerr": reply = Report(f); break;
 			default: status = 404; reply = "not_found"; break;
 		}
@@ -236,6 +240,23 @@ public static class WebServer
 		a.coins += reload - charge;
 		if (f.ContainsKey("productID") && !a.purchases.Contains(f["productID"]))
 			a.purchases.Add(f["productID"]);
+		return a.coins + "";
+	}
+
+	static string PromoCoins(Site s, Dictionary<string, string> f, ref int status)
+	{
+		Account a = s.users.FirstOrDefault(x => x.id + "" == Get(f, "playerID"));
+		string code = Get(f, "code");
+		if (a == null) {
+			status = 404;
+			return "no_user";
+		}
+		if (!s.promoCodes.ContainsKey(code))
+			return "invalid_code";
+		if (a.usedCodes.Contains(code))
+			return "used_code";
+		a.usedCodes.Add(code);
+		a.coins += s.promoCodes[code];
 		return a.coins + "";
 	}
 
