@@ -88,7 +88,7 @@ public class CreateRoomScene : OblalinMonoBehaviour
 		{
 			NewTableResponseCmd response = (NewTableResponseCmd)_commandsQueue[0].message;
 			_commandsQueue.RemoveAt(0);
-			if (response.errorCode == BaseErrorCodes.ERRCODE_NO_ERROR)
+			if (response.errorCode == BaseErrorCodes.ERRCODE_NO_ERROR && !response.isStarting)
 				Scenes.Load("WaitingOpenScene", "roomID", response.roomID + "", "justCreated", "true");
 		}
 		if (Input.GetKeyDown(KeyCode.Escape))

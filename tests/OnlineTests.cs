@@ -87,7 +87,7 @@ public class OnlineTests
 	}
 
 	[Fact]
-	public void CreateTableWaitAddRobotInviteLeaveAndStartWhenFull()
+	public void CreateTableWaitAddRobotInviteLeaveAndStartWhenFull_AtOnceByAQuickMatchPlayer()
 	{
 		Login();
 		Go("CreateRoomButton", "CreateRoomScene");
@@ -115,6 +115,22 @@ public class OnlineTests
 		At("WaitingOpenScene");
 		Assert.Equal(0, new GameServerTests.Raw("joiner").Join(Utils.parseInt(Scenes.getParam("roomID"))));
 		At("MonopolyScene");
+
+		Player.Command("click ExitButton");
+		Player.Command("click PopupButton0");
+		At("LoggedLobbyScene");
+		ClearTables();
+		var seeker = new GameServerTests.Raw("seeker");
+		seeker.Send("find room", null);
+		Assert.True(Real(() => { lock (GameServer.instance.sync) return GameServer.instance.seekers.Any(o => o.nickname == "seeker"); }));
+		Go("CreateRoomButton", "CreateRoomScene");
+		Player.Command("click 2Players");
+		GameObject.Find("CreateButton").GetComponent<UnityEngine.UI.Button>().onClick.Invoke(); // no frame until both answers are in
+		System.Threading.Thread.Sleep(300);
+		At("MonopolyScene");
+		seeker.Send("ready", new { to_room_id = (int)seeker.Next("game starting")["roomID"], extras = new { } });
+		Assert.True(Real(() => Show().Contains("/UsernameText: seeker")));
+		Assert.Equal("MonopolyScene", Scenes.currentSceneName);
 	}
 
 	static int Rows() { return Show().Split('\n').Count(l => l.EndsWith("/JoinButton [button]")); }
@@ -170,6 +186,8 @@ public class OnlineTests
 		At("MonopolyScene");
 		Assert.Equal("true", Scenes.getParam("isRestore"));
 		Assert.True(Real(() => Show().Contains("/UsernameText: " + model.selfPlayerInfo.nickname)));
+		Player.Command("wait 500"); // seated out, robots play every seat round the board
+		Assert.DoesNotContain("CMD NOT FOUND", Player.Output);
 	}
 
 	/// Dice that always show 2 and 4.
@@ -204,6 +222,7 @@ public class OnlineTests
 	static void PlayUntilTheEnd()
 	{
 		var rival = new GameServerTests.Raw("rival");
+		rival.Send("new player", new { nickname = "rival", id = rival.id, client = "apple", lang = "de" });
 		int room = rival.NewTable(2, "", false);
 		Player.Command("click StartButton");
 		At("MonopolyScene");
@@ -240,6 +259,8 @@ public class OnlineTests
 		Player.Command("click GameOverPanel/Panel/LobbyButton");
 		At("LoggedLobbyScene");
 		Assert.False(GameServer.instance.tables.ContainsKey(room));
+		Assert.Equal("DE", view.getPlayerByID(rival.id).language.ToUpper());
+		Assert.DoesNotContain("platform icon", Player.Output);
 	}
 
 	[Fact]

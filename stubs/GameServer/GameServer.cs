@@ -95,6 +95,8 @@ public partial class GameServer
 	{
 		s.id = (int)msg["id"];
 		s.nickname = (string)msg["nickname"];
+		s.clientType = (string)msg["client"];
+		s.language = (string)msg["lang"];
 		foreach (Session old in sessions.Where(o => o != s && o.id == s.id).ToList())
 		{
 			old.Send("overriden", null);
@@ -142,7 +144,7 @@ public partial class GameServer
 		foreach (Table old in tables.Values.Where(o => !o.started && o.SeatOf(s.id) != null).ToList())
 			Unjoin(s, old);
 		seekers.Remove(s);
-		t.seats.Add(new Seat { id = s.id, nickname = s.nickname });
+		t.seats.Add(new Seat { id = s.id, nickname = s.nickname, clientType = s.clientType, language = s.language });
 		t.Log(s.nickname + " joined");
 		if (reply)
 			s.Send("join table response", new { errorCode = 0, joined = t.seats.Count < t.maxPlayers ? "waiting" : "playing", roomID = t.id });
@@ -184,7 +186,8 @@ public partial class GameServer
 		};
 		t.settings.Merge(msg["customData"] as JObject ?? new JObject());
 		tables[t.id] = t;
-		s.Send("new table response", new { errorCode = 0, roomID = t.id, isStarting = false });
+		bool starting = t.password.Length == 0 && seekers.Count(o => o != s) >= t.maxPlayers - 1;
+		s.Send("new table response", new { errorCode = 0, roomID = t.id, isStarting = starting });
 		Join(s, t, false);
 		t.creator = t.SeatOf(s.id);
 		if (t.password.Length == 0)
@@ -261,7 +264,7 @@ public partial class GameServer
 	{
 		public TcpClient client;
 		public int id;
-		public string nickname = "";
+		public string nickname = "", clientType, language;
 
 		public void Send(string name, object msg)
 		{
@@ -289,7 +292,7 @@ public partial class GameServer
 	public class Seat
 	{
 		public int id;
-		public string nickname;
+		public string nickname, clientType, language;
 	}
 
 	public partial class Table

@@ -119,9 +119,17 @@ public partial class GameServer
 			return playerID < 0 || away.Contains(playerID);
 		}
 
+		/// Only what the clients know goes on the wire; players_info carries each human's client and language as they sent them.
 		protected override void deliver(int toID, int exceptID, string cmd, Message msg)
 		{
-			lock (server.sync) send(toID, exceptID, cmd, msg);
+			if (cmd == "players_info")
+				foreach (PlayerInfo i in ((PlayersInfoCmd)msg).playersInfo.Where(i => i.id > 0 && table.SeatOf(i.id) != null))
+				{
+					i.client = table.SeatOf(i.id).clientType;
+					i.language = table.SeatOf(i.id).language;
+				}
+			if (Commands.OpCodeToPacketType.ContainsKey(cmd))
+				lock (server.sync) send(toID, exceptID, cmd, msg);
 		}
 
 		void send(int toID, int exceptID, string cmd, Message msg)
