@@ -5,7 +5,8 @@ using UnityEngine;
 /// <summary>
 /// Runs a callback once after a delay in milliseconds on the engine clock, from the frame loop. Callable from any
 /// thread; disposing the returned handle cancels the callback. A timeout set with the flag belongs to the board that
-/// was current then (CurrentViewIndex) and is dropped, not run, once that has changed.
+/// was current then (CurrentViewIndex) and is dropped, not run, once that has changed. A view below -1 is no board
+/// (the game-server stand-in's tables, which run in this process): it is never dropped, and its callbacks run in it.
 /// </summary>
 public static class EasyTimer
 {
@@ -56,8 +57,11 @@ public static class EasyTimer
 			foreach (Timeout t in due)
 			{
 				if (t.dropped) continue;
+				int board = CurrentViewIndex;
+				if (t.view < -1) CurrentViewIndex = t.view;
 				try { t.callback(); }
 				catch (Exception e) { Debug.LogException(e); }
+				if (t.view < -1) CurrentViewIndex = board;
 			}
 		}
 

@@ -19,10 +19,18 @@ public partial class GameServer
 		public HashSet<int> gone = new HashSet<int>();
 	}
 
-	/// The table games run in the frame loop, as the robots' and the rules' timers do.
+	/// The table games run in the frame loop, as the robots' and the rules' timers do, in a view of their own
+	/// (EasyTimer), so that what the client of this process does with its boards never drops their timers.
+	const int TABLES = -2;
+
 	void OnMain(Action a)
 	{
-		EasyTimer.SetTimeout(() => { lock (sync) a(); }, 0, false);
+		EasyTimer.SetTimeout(() => {
+			int board = EasyTimer.CurrentViewIndex;
+			EasyTimer.CurrentViewIndex = TABLES;
+			try { lock (sync) a(); }
+			finally { EasyTimer.CurrentViewIndex = board; }
+		}, 0, false);
 	}
 
 	partial void OnTableStarted(Table t)
@@ -182,7 +190,7 @@ public partial class GameServer
 						Away(playerID, null);
 					}
 				}
-			}, IDLE_MS, false);
+			}, IDLE_MS, true);
 		}
 
 		/// The seat goes to the robots: seated out, left, or disconnected (reason for the others).
