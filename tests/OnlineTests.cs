@@ -155,20 +155,21 @@ public class OnlineTests
 		At("MonopolyScene");
 		host.Send("ready", new { to_room_id = open, extras = new { } });
 		Assert.True(Real(() => Show().Contains("/UsernameText: host")));
-		Player.Command("click ExitButton");
-		Player.Command("click PopupButton0");
-		At("LoggedLobbyScene");
-
-		Go("ShowRoomsButton", "DesktopRoomsScene");
-		Assert.True(Real(() => Show().Contains("JoinButton: REJOIN")));
-		Player.Command("click JoinButton");
-		At("MonopolyScene");
+		LeaveAndRejoin();
 		Assert.Equal("true", Scenes.getParam("isRestore"));
 		Assert.True(Real(() => Show().Contains("/UsernameText: " + model.selfPlayerInfo.nickname)));
 		Player.Command("wait 500"); // seated out, robots play every seat round the board
 		Assert.DoesNotContain("CMD NOT FOUND", Player.Output);
 
 		// Leaving and rejoining while the robots play: this process's boards drop none of the table's timers.
+		LeaveAndRejoin();
+		int seen = Player.Output.Length;
+		Player.Command("wait 200"); // my seat goes back to the robots once idle
+		Assert.Contains("player_rolled", Player.Output.Substring(seen));
+	}
+
+	static void LeaveAndRejoin()
+	{
 		Player.Command("click ExitButton");
 		Player.Command("click PopupButton0");
 		At("LoggedLobbyScene");
@@ -176,9 +177,6 @@ public class OnlineTests
 		Assert.True(Real(() => Show().Contains("JoinButton: REJOIN")));
 		Player.Command("click JoinButton");
 		At("MonopolyScene");
-		int seen = Player.Output.Length;
-		Player.Command("wait 200"); // my seat goes back to the robots once idle
-		Assert.Contains("player_rolled", Player.Output.Substring(seen));
 	}
 
 	/// Dice that always show 2 and 4.
