@@ -8,7 +8,7 @@ using Newtonsoft.Json.Linq;
 namespace UnityEngine
 {
 	public enum TextureFormat { RGB24 = 3, RGBA32 = 4 }
-	public enum FilterMode { Point, Bilinear, Trilinear }
+	public enum FilterMode { Bilinear }
 
 	public class Texture : Object
 	{
