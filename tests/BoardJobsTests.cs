@@ -194,8 +194,10 @@ public class BoardJobsTests
 		Board.Click("Player1Button");
 		Board.Click("LeftHolderImage/ContentImage/TradeLandCard(Clone)");
 		Board.Click("RightHolderImage/ContentImage/TradeLandCard(Clone)");
-		Do("slide LeftSlider 120", "send TradePanel LeftTradeSliderChange", "slide RightSlider 50", "send TradePanel RightTradeSliderChange");
-		Assert.Contains("LeftCash/ValueText:   $100", Show());   // cash in steps of 50
+		Do("slide LeftSlider 120", "click RightCash/CalcImage", "wait 0.1", "click RightCalc/Buttons/3", "click RightCalc/Buttons/7", "click RightCalc/Buttons/Enter");
+		string panel = Show();
+		Assert.Contains("LeftCash/ValueText:   $100", panel);   // cash in steps of 50
+		Assert.Contains("RightCash/ValueText:   $37", panel);   // a typed amount stays as typed
 		Board.Click("OfferButton");
 		Board.Until(() => Board.Got("trade_over") == 1);
 		Board.Wait(0.5f);
@@ -204,8 +206,8 @@ public class BoardJobsTests
 		Assert.Contains("RightHolderImage/ContentImage/TradeLandCard(Clone)/PriceText: $80", screen);
 		Assert.Equal(-1, Board.Card(1).ownerID);
 		Assert.Equal(1, Board.Card(6).ownerID);
-		Assert.Equal("1950", Board.Money(1));
-		Assert.Equal("2050", Board.Money(-1));
+		Assert.Equal("1937", Board.Money(1));
+		Assert.Equal("2063", Board.Money(-1));
 		Board.Click("TradePanel/Panel/OKButton");
 		Assert.False(Board.On(v => v.tradePanel));
 	}
@@ -396,7 +398,7 @@ public class BoardJobsTests
 	{
 		Board.Click("/2DCanvas/ButtonsCanvas/TradeButton");
 		Board.Click(robotButton);
-		Do("slide LeftSlider 200", "send TradePanel LeftTradeSliderChange", "click RightHolderImage/ContentImage/TradeLandCard(Clone)");
+		Do("slide LeftSlider 200", "click RightHolderImage/ContentImage/TradeLandCard(Clone)");
 		Board.Click("OfferButton");
 		Board.Until(() => Board.On(v => v.tradePanel) && Show().Contains("TradePanel/Panel/OKButton [button]"));
 		Board.Click("TradePanel/Panel/OKButton");
@@ -484,7 +486,7 @@ public class BoardJobsTests
 		Board.Until(() => Board.On(v => v.finishTurnButton));
 		Board.Click("/2DCanvas/ButtonsCanvas/TradeButton");
 		Board.Click("Player1Button");
-		Do("slide LeftSlider 150", "send TradePanel LeftTradeSliderChange", "click RightHolderImage/ContentImage/TradeLandCard(Clone)");
+		Do("slide LeftSlider 150", "click RightHolderImage/ContentImage/TradeLandCard(Clone)");
 		Board.Click("OfferButton");                              // red 2 makes the second full set
 		Board.Until(() => Board.View.achievementsHolder.transform.childCount > 0);
 		string screen = Show();

@@ -155,7 +155,7 @@ public class BoardRulesTests
 		Board.Wait(1.1f);
 		Board.Click("/2DCanvas/ButtonsCanvas/TradeButton");
 		Board.Click("Player1Button");
-		Do("click RightHolderImage/ContentImage/TradeLandCard(Clone)", "slide LeftSlider 500", "send TradePanel LeftTradeSliderChange");
+		Do("click RightHolderImage/ContentImage/TradeLandCard(Clone)", "slide LeftSlider 500");
 		Board.Click("OfferButton");
 		Board.Until(() => Board.Got("offer_response") == 1);
 		Board.Wait(0.2f);

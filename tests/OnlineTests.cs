@@ -130,7 +130,6 @@ public class OnlineTests
 		Assert.Equal(2, Rows());
 
 		Player.Command("click /UI Canvas/PasswordComboBox/ComboboxIconsBackground/ListViewIcons/Item2");
-		Player.Command("send /Scripts Filter");
 		Assert.Equal(1, Rows());
 		Player.Command("click JoinButton");
 		Player.Command("type PopupInput wrong");

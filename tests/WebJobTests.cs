@@ -104,6 +104,9 @@ public class WebJobTests
 		Assert.False(GameObject.Find("UI Canvas").transform.Find("WaitingCanvas").gameObject.activeSelf);
 		Player.Command("click GuestButton");
 		Assert.Contains("NicknameText: Guest", Screen("NicknameText"));
+		Do("click ProfileButton", "wait 0.1");   // no profile for a guest
+		Assert.Contains("PopupText: Guests cant access profile menu. Please register", Player.Command("show"));
+		Do("click PopupButton0");
 		int id = ModelLocator.getInstance().selfPlayerInfo.id;
 		Func<bool> connected = () => { lock (GameServer.instance.sync) return GameServer.instance.SessionOf(id) != null; };
 		Assert.True(Real(connected, 5000));
@@ -118,7 +121,7 @@ public class WebJobTests
 		Lobby("max_1");
 		WebServer.RecordGame(new[] { "max_1", "Robot 1" }, "max_1", 0, true);
 		WebServer.RecordGame(new[] { "max_1", "Robot 1", "Robot 2" }, "Robot 1", 25, true);
-		Player.Command("send /Scripts onProfileClick");
+		Player.Command("click ProfileButton");
 		string s = Screen("DurationText");
 		Assert.Contains("WinsText: Wins: 1", s);
 		Assert.Contains("LosesText: Loses: 1", s);

@@ -8,6 +8,7 @@ using System.Reflection;
 using System.Text.RegularExpressions;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using UnityEngine.Events;
 using UnityEngine.UI;
 
 namespace UnityEngine.SceneManagement
@@ -16,7 +17,8 @@ namespace UnityEngine.SceneManagement
 	{
 		/// Scenes and prefabs ("Prefabs/Name", paths from "Name"). One object a line: PATH (from a root) | tag=T, inactive, component type names, and Type.member=value
 		/// (a value @PATH is that object, or its component of the member's type, @. the line's own; [..] or {..} is JSON, no spaces; on a slider event,
-		/// @PATH>Method is an inspector hook: the new value goes to Method on that object). {01..40} repeats the line with the
+		/// @PATH>Method is an inspector hook: the new value goes to Method on that object; on a button's onClick or a list's
+		/// OnSelectChanged, Method is called alone). {01..40} repeats the line with the
 		/// number padded as written, {a,b} for each name listed; {Langs} repeats it for each file in Resources/Langs but COMMON.
 		static readonly Dictionary<string, string[]> scenes = new Dictionary<string, string[]> {
 			{ "InitScene", new[] {
@@ -51,13 +53,14 @@ namespace UnityEngine.SceneManagement
 				"/UI Canvas/CapitalsComboBox/ComboboxIconsBackground/ListViewIcons | ListViewIcons ListViewIcons.DataSource=[{\"Name\":\"Off\",\"Value\":0},{\"Name\":\"\",\"Value\":1000},{\"Name\":\"\",\"Value\":2000},{\"Name\":\"\",\"Value\":3000}] ListViewIcons.SelectedIndex=0", "/UI Canvas/CapitalsComboBox/ComboboxIconsBackground/ComboboxIcons | ComboboxIcons",
 				"/UI Canvas/WinRentalsComboBox/ComboboxIconsBackground/ListViewIcons | ListViewIcons ListViewIcons.DataSource=[{\"Name\":\"Off\",\"Value\":0},{\"Name\":\"$1000\",\"Value\":1000},{\"Name\":\"$2000\",\"Value\":2000},{\"Name\":\"$3000\",\"Value\":3000}] ListViewIcons.SelectedIndex=0", "/UI Canvas/WinRentalsComboBox/ComboboxIconsBackground/ComboboxIcons | ComboboxIcons",
 			} },
-			{ "DesktopRoomsScene", new[] { "/UI Canvas/BoardsComboBox/ComboboxIconsBackground/ListViewIcons | ListViewIcons ListViewIcons.DataSource=[{\"Name\":\"All\",\"Value\":-1},{\"Name\":\"regular\",\"Value\":0},{\"Name\":\"HelloweenBoard\",\"Value\":1},{\"Name\":\"ChristmasBoard\",\"Value\":2},{\"Name\":\"MonopolyBoard\",\"Value\":3},{\"Name\":\"FancyBoard\",\"Value\":4},{\"Name\":\"MessyBoard\",\"Value\":5},{\"Name\":\"SpilledBoard\",\"Value\":6},{\"Name\":\"CrossBoard\",\"Value\":7}]", "/UI Canvas/PlayersComboBox/ComboboxIconsBackground/ListViewIcons | ListViewIcons ListViewIcons.DataSource=[{\"Name\":\"All\",\"Value\":0},{\"Name\":\"2\",\"Value\":2},{\"Name\":\"3\",\"Value\":3},{\"Name\":\"4\",\"Value\":4},{\"Name\":\"5\",\"Value\":5},{\"Name\":\"6\",\"Value\":6}]", "/UI Canvas/PasswordComboBox/ComboboxIconsBackground/ListViewIcons | ListViewIcons ListViewIcons.DataSource=[{\"Name\":\"All\",\"Value\":0},{\"Name\":\"No\",\"Value\":1},{\"Name\":\"Yes\",\"Value\":2}]" } },
+			{ "DesktopRoomsScene", new[] { "/UI Canvas/BoardsComboBox/ComboboxIconsBackground/ListViewIcons | ListViewIcons ListViewIcons.DataSource=[{\"Name\":\"All\",\"Value\":-1},{\"Name\":\"regular\",\"Value\":0},{\"Name\":\"HelloweenBoard\",\"Value\":1},{\"Name\":\"ChristmasBoard\",\"Value\":2},{\"Name\":\"MonopolyBoard\",\"Value\":3},{\"Name\":\"FancyBoard\",\"Value\":4},{\"Name\":\"MessyBoard\",\"Value\":5},{\"Name\":\"SpilledBoard\",\"Value\":6},{\"Name\":\"CrossBoard\",\"Value\":7}] ListViewIcons.OnSelectChanged=@/Scripts>Filter", "/UI Canvas/PlayersComboBox/ComboboxIconsBackground/ListViewIcons | ListViewIcons ListViewIcons.DataSource=[{\"Name\":\"All\",\"Value\":0},{\"Name\":\"2\",\"Value\":2},{\"Name\":\"3\",\"Value\":3},{\"Name\":\"4\",\"Value\":4},{\"Name\":\"5\",\"Value\":5},{\"Name\":\"6\",\"Value\":6}] ListViewIcons.OnSelectChanged=@/Scripts>Filter", "/UI Canvas/PasswordComboBox/ComboboxIconsBackground/ListViewIcons | ListViewIcons ListViewIcons.DataSource=[{\"Name\":\"All\",\"Value\":0},{\"Name\":\"No\",\"Value\":1},{\"Name\":\"Yes\",\"Value\":2}] ListViewIcons.OnSelectChanged=@/Scripts>Filter" } },
 			{ "CastScene", new[] { "/UI Canvas/WatchPanel/YellowPanel/CodeInputField | InputField" } },
 			{ "CreateRoomScene", new[] { "/UI Canvas/MoneySlider | Slider Slider.minValue=500 Slider.maxValue=5000 Slider.value=2000",
 				"/UI Canvas/{RentImprovedToggle,PreboughtImprovedToggle,FastToggle,SpeedDiceToggle,AuctionModeToggle,StrategyCardsToggle} | Slider ImprovedToggle ImprovedToggle.slider=@. ImprovedToggle.snapTime=0.1" } },
 			{ "ShowRoomsScene", new[] { "/UI Canvas/RentImprovedToggle | Slider ImprovedToggle ImprovedToggle.slider=@. ImprovedToggle.snapTime=0.1 Slider.onValueChanged=@/Scripts>Filter", "/UI Canvas/RentImprovedToggle/{LeftLabel,RightLabel} | Text" } },
 			{ "RegisterScene", new[] { "/UI Canvas/TermsToggle | Toggle Toggle.isOn=false", "/UI Canvas/ConsentToggle | Toggle Toggle.isOn=false" } },
 			{ "LoggedLobbyScene", new[] {
+				"/UI Canvas/ProfileButton | Button Button.onClick=@/Scripts>onProfileClick",
 				"/UI Canvas/RanksPanel/YellowPanel | Top100Mono Top100Mono.closeImage=@/UI Canvas/RanksPanel/YellowPanel/CloseImage",
 				"/UI Canvas/RanksPanel/YellowPanel/Top100Button | ToggleButtonMono ToggleButtonMono.closeParentOnClick=false", "/UI Canvas/RanksPanel/YellowPanel/TopDailyButton | ToggleButtonMono ToggleButtonMono.closeParentOnClick=false",
 				"/UI Canvas/RanksPanel/YellowPanel/TopWeeklyButton | ToggleButtonMono ToggleButtonMono.closeParentOnClick=false", "/UI Canvas/RanksPanel/YellowPanel/TopMonthlyButton | ToggleButtonMono ToggleButtonMono.closeParentOnClick=false",
@@ -71,6 +74,8 @@ namespace UnityEngine.SceneManagement
 				"/2DCanvas/ChatPanel/YellowPanel/InputField | InputField",
 				"/2DCanvas/GreenBarImage | GreenBarMono",
 				"/2DCanvas/AuctionPanel/Panel/BidSlider | Slider Slider.onValueChanged=@/Scripts>BidSliderChange",
+				"/2DCanvas/TradePanel/Panel/LeftSlider | Slider Slider.onValueChanged=@/2DCanvas/TradePanel>LeftTradeSliderChange",
+				"/2DCanvas/TradePanel/Panel/RightSlider | Slider Slider.onValueChanged=@/2DCanvas/TradePanel>RightTradeSliderChange",
 				"/2DCanvas/WheelOfFortunePanel | inactive",
 				"/2DCanvas/WheelOfFortunePanel/WheelOfFortune/SpinButton | Button",
 				"/2DCanvas/WheelOfFortunePanel/WheelOfFortune/RotorImage | WheelOfFortuneRotor WheelOfFortuneRotor.spinButton=@/2DCanvas/WheelOfFortunePanel/WheelOfFortune/SpinButton",
@@ -199,15 +204,18 @@ namespace UnityEngine.SceneManagement
 			string member = assignment.Substring(dot + 1, eq - dot - 1), text = assignment.Substring(eq + 1);
 			FieldInfo f = type.GetField(member, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 			PropertyInfo p = f == null ? type.GetProperty(member) : null;
-			Type mt = f != null ? f.FieldType : p.PropertyType;
-			object value;
-			if (mt == typeof(Slider.SliderEvent))
+			if (text.StartsWith("@") && text.Contains(">"))
 			{
 				string[] hook = text.Substring(1).Split('>');
 				GameObject receiver = PathObject(hook[0]);
-				((Slider.SliderEvent)f.GetValue(c)).AddListener(v => receiver.SendMessage(hook[1], v));
+				object e = f != null ? f.GetValue(c) : null;
+				if (e is Slider.SliderEvent) ((Slider.SliderEvent)e).AddListener(v => receiver.SendMessage(hook[1], v));
+				else if (e is UnityEvent) ((UnityEvent)e).AddListener(() => receiver.SendMessage(hook[1]));
+				else type.GetEvent(member).AddEventHandler(c, (Action)(() => receiver.SendMessage(hook[1])));
 				return;
 			}
+			Type mt = f != null ? f.FieldType : p.PropertyType;
+			object value;
 			if (text.StartsWith("@"))
 			{
 				GameObject target = text == "@." ? go : PathObject(text.Substring(1));
