@@ -166,7 +166,8 @@ public partial class MonopolyScene : OblalinMonoBehaviour {
 			// save anything.
 			if (Scenes.getParam("isWatch") == "true" && _model.watchConnection != null) {
 				_model.watchConnection.DEregisterPacketHandler(Commands.GAME);
-				_model.watchConnection.Disconnect(false, true);
+				_model.watchConnection.onDisconnectCallback = null;
+				_model.watchConnection.Disconnect(false, false);
 				_model.watchConnection = null;
 				Scenes.Load ("InitScene", "showAds", "true");
 				return;

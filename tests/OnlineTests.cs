@@ -278,7 +278,7 @@ public class OnlineTests
 		Assert.True(Real(() => !Sessions().Contains(tv[0])));
 		Scenes.Load("CastScene");
 		At("CastScene");
-		Assert.True(Real(() => Show().Contains("WatchButton [button]")));
+		Assert.True(Real(() => Show().Contains("WatchButton [button]") && (tv = Sessions().Except(others).ToArray()).Length == 1));
 		Player.Command("type CodeInputField " + code);
 		Player.Command("click WatchButton");
 		At("MonopolyScene");
@@ -289,5 +289,7 @@ public class OnlineTests
 		rival.Game(room, "roll_dices_request", null);
 		int dice = (int)rival.Next("player_rolled")["dice1Value"];
 		Assert.True(Real(() => board.currentPlayerID == rival.id && board.lastDice1Value == dice));
+		Go("ExitButton", "InitScene");   // leaving the watched board closes its socket
+		Assert.True(Real(() => !Sessions().Contains(tv[0])));
 	}
 }
