@@ -104,8 +104,8 @@ public class WebJobTests
 		Assert.False(GameObject.Find("UI Canvas").transform.Find("WaitingCanvas").gameObject.activeSelf);
 		Player.Command("click GuestButton");
 		Assert.Contains("NicknameText: Guest", Screen("NicknameText"));
-		Do("click ProfileButton", "wait 0.1");   // no profile for a guest
-		Assert.Contains("PopupText: Guests cant access profile menu. Please register", Player.Command("show"));
+		Player.Command("click ProfileButton");   // no profile for a guest
+		Assert.Contains("PopupText: Guests cant access profile menu. Please register", Screen("Guests cant"));
 		Do("click PopupButton0");
 		int id = ModelLocator.getInstance().selfPlayerInfo.id;
 		Func<bool> connected = () => { lock (GameServer.instance.sync) return GameServer.instance.SessionOf(id) != null; };
