@@ -118,6 +118,7 @@ public class OnlineTests
 		Scenes.Load("ShowRoomsScene");                      // the mobile list: open rooms, then all by its slider
 		At("ShowRoomsScene");
 		Assert.True(Real(() => Rows() == 1));
+		Assert.DoesNotContain("no free rooms", Show());
 		Player.Command("click RentImprovedToggle");
 		Player.Command("wait 0.1");
 		Assert.Equal(2, Rows());
@@ -131,6 +132,9 @@ public class OnlineTests
 
 		Player.Command("click /UI Canvas/PasswordComboBox/ComboboxIconsBackground/ListViewIcons/Item2");
 		Assert.Equal(1, Rows());
+		Player.Command("click AuctionSwitch");              // and auction only: no room is left, so the message shows
+		Assert.Contains("/UI Canvas/NoRoomsCanvas/MessageText: There are no free rooms", Show());
+		Player.Command("click AuctionSwitch");
 		Player.Command("click JoinButton");
 		Player.Command("type PopupInput wrong");
 		Player.Command("click PopupButton0");
