@@ -132,7 +132,7 @@ public class ImprovedToggle : MonoBehaviour, IPointerUpHandler
 			else
 			{
 				animating = false;
-				if (slider.normalizedValue > 0.5)
+				if (targetValue == slider.maxValue)
 				{
 					slider.value = slider.maxValue;
 				}

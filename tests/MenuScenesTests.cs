@@ -96,6 +96,7 @@ public class MenuScenesTests
 		Player.Command("slide MoneySlider 2560");
 		Player.Command("slide RobotsSlider 2");
 		Player.Command("click RentImprovedToggle");
+		GameObject.Find("AuctionModeToggle").GetComponent<ImprovedToggle>().snapTime = 0.02f;  // a snap shorter than a frame ends on the side chosen
 		Player.Command("click AuctionModeToggle");
 		Player.Command("wait 0.1");
 		string s = Show();
