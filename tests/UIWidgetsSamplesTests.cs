@@ -39,6 +39,10 @@ public class UIWidgetsSamplesTests
 		Assert.Contains("/Autocomplete [input]: Australia", Show());
 		Player.Command("type /Autocomplete Chin");
 		Assert.Null(helper.Item);
+		helper.Item = helper.Autocomplete.DataSource[2];  // an item set by a script shows in the input, over none or another
+		Assert.Contains("/Autocomplete [input]: China", Show());
+		helper.Item = helper.Autocomplete.DataSource[0];
+		Assert.Contains("/Autocomplete [input]: Austria", Show());
 	}
 
 	[Fact]

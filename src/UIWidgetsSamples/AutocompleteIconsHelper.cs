@@ -42,7 +42,7 @@ namespace UIWidgetsSamples
 
 			set
 			{
-				Input.text = item.Name;
+				Input.text = value.Name;
 				item = value;
 			}
 		}
