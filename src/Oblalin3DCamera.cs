@@ -39,16 +39,19 @@ public class Oblalin3DCamera : MonoBehaviour {
 		{
 			Debug.Log("ASPECT 1.333.. (iPad)");
 			mainCamera.fieldOfView = 21f;
+			mainCamera.transform.position = defaultCameraPos;
 		}
 		else if(aspectRatio < 1.55f && aspectRatio >1.48f)
 		{
 			Debug.Log("ASPECT 1.5 (iPhone 4)");
 			mainCamera.fieldOfView = 18f;
+			mainCamera.transform.position = defaultCameraPos;
 		}
 		else if(aspectRatio > 1.65f && aspectRatio < 1.68f) // 800x480 ; S3 Mini, Nexus 4, ...
 		{
 			Debug.Log("ASPECT 1.666..67 (S3 Mini, Nexus 4, ..)");
-			mainCamera.transform.position = new Vector3(mainCamera.transform.position.x + 0.3f, mainCamera.transform.position.y, mainCamera.transform.position.z);
+			mainCamera.fieldOfView = defaultCameraSize;
+			mainCamera.transform.position = new Vector3(defaultCameraPos.x + 0.3f, defaultCameraPos.y, defaultCameraPos.z);
 		}
 		else 
 		{

@@ -366,11 +366,15 @@ public class BoardJobsTests
 		int heard = Player.Output.Length;
 		Board.RollToEnd();
 		Assert.DoesNotContain("[Audio]", Player.Output.Substring(heard));
+		int w = UnityEngine.Screen.width, h = UnityEngine.Screen.height;
+		UnityEngine.Screen.SetResolution(800, 480, false);  // on a 5:3 screen the 3D camera stands 0.3 to the side, however often the view comes back
 		Board.Click("ViewButton");
 		bool flat = GameObject.Find("/2D Camera") != null;
 		Board.Click("OptionsButton");
 		Board.Click("ViewButton");
 		Assert.NotEqual(flat, GameObject.Find("/2D Camera") != null);
+		Assert.Equal(0.3f, GameObject.Find("/Main Camera").transform.position.x, 3);
+		UnityEngine.Screen.SetResolution(w, h, false);
 		Board.Click("InfoButton");
 		Board.Click("InfoMenu/fastGame");
 		Assert.Contains("InfoMenu/Subtext: " + Texts.inst.get("Fast game"), Show());

@@ -68,7 +68,7 @@ namespace UnityEngine.SceneManagement
 				"/UI Canvas/DicesImagePanel/DicesMenu/Content/HolderImage/{default,DiceBlack,DiceBlue,DiceGreen,DicePink,DicePurple,DiceOrange,DiceRed,DiceYellow} | Image",
 			} },
 			{ "MonopolyScene", new[] {
-				"/Main Camera | tag=MainCamera Camera", "/2D Camera | tag=MainCamera Camera",
+				"/Main Camera | tag=MainCamera Camera Oblalin3DCamera", "/2D Camera | tag=MainCamera Camera",
 				"/2DCanvas/BugReportPanel/YellowPanel/EmailInputField | InputField",
 				"/Board/Cells/Cell {01..40} | tag=Cell", "/Board/Boxes/Box {01..40} | tag=Box", "/Board/Houses/HCell {01..40} | tag=HCell",
 				"/2DCanvas/ChatPanel/YellowPanel/InputField | InputField",
