@@ -11,6 +11,7 @@ public class Blink : MonoBehaviour {
 	/// </summary>
 	public float duration;
 	float timeStarted;
+	bool blinking;
 	public float startDelay = 0.2f;
 	public AudioClip clip;
 	public bool currentState = true;
@@ -28,6 +29,7 @@ public class Blink : MonoBehaviour {
 			// Calling this again stacks another repeating invoke, doubling the toggle rate.
 			InvokeRepeating ("ToggleState", startDelay, interval);
 			timeStarted = Time.time;
+			blinking = true;
 		}
 	}
 
@@ -41,9 +43,10 @@ public class Blink : MonoBehaviour {
 	void Update() {
 		float t = Time.time - timeStarted;
 		// Leaves the image off when the blink ends, whatever defaultState is.
-		if (duration != 0 && t >= duration) {
+		if (blinking && duration != 0 && t >= duration) {
 			GetComponent<Image>().enabled = false;
 			CancelInvoke();
+			blinking = false;
 		}
 	}
 }
