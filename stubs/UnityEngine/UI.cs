@@ -53,6 +53,7 @@ namespace UnityEngine.EventSystems
 	{
 		public Vector2 delta;
 		public Vector2 position;
+		public bool dragging;
 		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 	}
 
