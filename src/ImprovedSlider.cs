@@ -52,7 +52,7 @@ public class ImprovedSlider : MonoBehaviour, IPointerUpHandler
 			{
 				targetValue = slider.normalizedValue + (snappingPercentage - targetValue);
 			}
-			targetValue *= slider.maxValue;
+			targetValue = slider.minValue + targetValue * (slider.maxValue - slider.minValue);
 		}
 		else
 		{
