@@ -145,9 +145,10 @@ public static class Utils
             return 0;
         }
     }
+    static System.Random random = new System.Random();
     public static int randRange(int min, int max)
     {
-        System.Random r = new System.Random();
+        System.Random r = random;
         // The upper bound is inclusive: randRange(1, 6) returns 1 to 6.
         return r.Next(min, max + 1);
     }
@@ -158,7 +159,7 @@ public static class Utils
     /// </summary>
     public static IEnumerable<T> getNRandomObjectsFromArray<T>(IEnumerable<T> list, int len)
     {
-        System.Random rnd = new System.Random();
+        System.Random rnd = random;
         return list.OrderBy(x => rnd.Next()).Take(len);
     }
 
