@@ -13,6 +13,7 @@ public class ButtonPressTextDown : MonoBehaviour
 
 	bool pendingLabelShade = true;
 	bool pendingLabelRestore = true;
+	bool shrunk;
 
     // Use this for initialization
     void Start()
@@ -57,6 +58,7 @@ public class ButtonPressTextDown : MonoBehaviour
 	    Text txt = btn.GetComponentsInChildren<Text>()[0];
         defaultTextScale = txt.transform.localScale;
         txt.transform.localScale -= new Vector3(1 - textScaleRatio, 1 - textScaleRatio);
+		shrunk = true;
 		if (btn .GetComponentsInChildren<Image>().Length>1) 
 		{
 			Image icon = btn.GetComponentsInChildren<Image>()[1];
@@ -69,8 +71,9 @@ public class ButtonPressTextDown : MonoBehaviour
     }
     void up(Button btn)
     {
-		if( btn.interactable == false )
+		if( !shrunk )
 			return;
+		shrunk = false;
 		
 		Text txt = btn.GetComponentsInChildren<Text>()[0];
         txt.transform.localScale = defaultTextScale;

@@ -73,6 +73,7 @@ public class OblalinTimer :  IDisposable
             {
                
                 Stop();
+                _oblalinTimer.Dispose();
             }
 
             disposedValue = true;
