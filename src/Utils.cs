@@ -145,10 +145,9 @@ public static class Utils
             return 0;
         }
     }
-    static System.Random random = new System.Random();
     public static int randRange(int min, int max)
     {
-        System.Random r = random;
+        System.Random r = System.Random.Shared;
         // The upper bound is inclusive: randRange(1, 6) returns 1 to 6.
         return r.Next(min, max + 1);
     }
@@ -159,7 +158,7 @@ public static class Utils
     /// </summary>
     public static IEnumerable<T> getNRandomObjectsFromArray<T>(IEnumerable<T> list, int len)
     {
-        System.Random rnd = random;
+        System.Random rnd = System.Random.Shared;
         return list.OrderBy(x => rnd.Next()).Take(len);
     }
 
