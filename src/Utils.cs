@@ -147,7 +147,7 @@ public static class Utils
     }
     public static int randRange(int min, int max)
     {
-        System.Random r = new System.Random();
+        System.Random r = System.Random.Shared;
         // The upper bound is inclusive: randRange(1, 6) returns 1 to 6.
         return r.Next(min, max + 1);
     }
@@ -158,7 +158,7 @@ public static class Utils
     /// </summary>
     public static IEnumerable<T> getNRandomObjectsFromArray<T>(IEnumerable<T> list, int len)
     {
-        System.Random rnd = new System.Random();
+        System.Random rnd = System.Random.Shared;
         return list.OrderBy(x => rnd.Next()).Take(len);
     }
 
