@@ -116,7 +116,7 @@ public class BoardRulesTests
 	public void MortgagedLandTakesNoRentBuiltLandCannotBeMortgagedAndRedeemNeedsTheMoney()
 	{
 		JObject s = Board.State();
-		Board.Own(s, 1, 1, 3, 5);
+		Board.Own(s, 1, 1, 3, 5, 15);
 		Board.L(s, 1)["numHouses"] = 1;
 		Board.L(s, 3)["numHouses"] = 1;
 		Board.L(s, 5)["isMortaged"] = true;
@@ -129,6 +129,13 @@ public class BoardRulesTests
 		Board.View.sendGame("mortage_unmortage", new MortageRequestCmd(1, true));
 		Board.Wait(0.5f);
 		Assert.Equal(SinglePlayerServer.ERRCODE_MORTAGE_IMPOSSIBLE, Error("mortage_response"));
+		Board.View.sendGame("mortage_unmortage", new MortageRequestCmd(5, true));     // already mortgaged: no second credit
+		Board.Wait(0.5f);
+		Assert.Equal(SinglePlayerServer.ERRCODE_MORTAGE_IMPOSSIBLE, Error("mortage_response"));
+		Board.View.sendGame("mortage_unmortage", new MortageRequestCmd(15, false));   // not mortgaged: nothing to redeem
+		Board.Wait(0.5f);
+		Assert.Equal(SinglePlayerServer.ERRCODE_MORTAGE_IMPOSSIBLE, Error("mortage_response"));
+		Assert.Equal("105", Board.Money(1));
 		Board.Click("FinishTurnButton");
 		Board.Until(() => Board.Plr(-2).placeIndex == 10);       // robot 1 stopped on the station
 		Assert.Equal(5, Board.Plr(-1).placeIndex);

@@ -130,7 +130,7 @@ namespace Oblalin.Server
 					return;
 				}
 
-				if (highestBid > 0 && curBid < highestBid) {
+				if (highestBid > 0 && curBid <= highestBid) {
 					log ("[INVALID BID]:highestBid:" + highestBid + " price:" + curBid);
 					msgObj.errorCode = ERRCODE_INVALID_BID;
 					msgObj.landID    = landObj.landID;
@@ -354,7 +354,7 @@ namespace Oblalin.Server
 				if (!accept) {
 					log ("Rejecting offer..");
 					sendTo(plrFrom, "offer_response", new OfferResponseCmd(false, clientID));
-					sendToParticipants("offer_response_others", new OfferOthersCmd(true, fromPlayer, toPlayer));
+					sendToParticipants("offer_response_others", new OfferOthersCmd(false, fromPlayer, toPlayer));
 					currentPlayerOffer = null;
 					if ( isPassToPlayer )  passToPlayer (currentPlayerID);
 
@@ -620,6 +620,12 @@ namespace Oblalin.Server
 						sendTo(clientID, "mortage_response", msgObj);
 						return;
 					}
+				}
+
+				if (curPropObj.isMortaged == landObj.mortaging) {
+					msgObj.errorCode = ERRCODE_MORTAGE_IMPOSSIBLE;
+					sendTo(clientID, "mortage_response", msgObj);
+					return;
 				}
 					
 				msgObj.mortaging = landObj.mortaging;
