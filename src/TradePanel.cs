@@ -196,9 +196,10 @@ public class TradePanel : MonoBehaviour {
         leftCalcBtn.raycastTarget = true;
 
         // A player in debt has negative money; the limit is clamped to 0 so the slider never gets
-        // a negative range.
-        leftTradeSlider.maxValue = Math.Max(offererPlayer.money, 0);
-        rightTradeSlider.maxValue = Math.Max(offeredPlayer.money, 0);
+        // a negative range. A result's limit also takes in the amount paid, which the money left
+        // after the trade may no longer hold.
+        leftTradeSlider.maxValue = Math.Max(offererPlayer.money, isResult ? offererPlayer.tradeMoney : 0);
+        rightTradeSlider.maxValue = Math.Max(offeredPlayer.money, isResult ? offeredPlayer.tradeMoney : 0);
 
         // A new offer starts both amounts at 0; an incoming offer or a result shows the amounts
         // already held on the players.
@@ -414,8 +415,9 @@ public class TradePanel : MonoBehaviour {
 
     public void LeftTradeSliderChange()
     {
-        // While an incoming offer is shown, the amount is only displayed and never rounded.
-        if (panelIsOffer)
+        // While an incoming offer or a result is shown, the amount is only displayed and never
+        // rounded.
+        if (panelIsOffer || panelIsResult)
         {
             leftTradeSliderText.text = "  $" + leftTradeSlider.value;
 			return;
@@ -432,7 +434,7 @@ public class TradePanel : MonoBehaviour {
     }
     public void RightTradeSliderChange()
     {
-        if (panelIsOffer) {
+        if (panelIsOffer || panelIsResult) {
             rightTradeSliderText.text = "  $" + rightTradeSlider.value;
 			return;
         }

@@ -210,6 +210,16 @@ public class BoardJobsTests
 		Assert.Equal("2063", Board.Money(-1));
 		Board.Click("TradePanel/Panel/OKButton");
 		Assert.False(Board.On(v => v.tradePanel));
+		Board.Wait(1.1f);
+		Board.Click("/2DCanvas/ButtonsCanvas/TradeButton");    // $1000 for red 1 back: more than the money left after it
+		Board.Click("Player1Button");
+		Board.Click("RightHolderImage/ContentImage/TradeLandCard(Clone)");
+		Do("slide LeftSlider 1000");
+		Board.Click("OfferButton");
+		Board.Until(() => Board.Got("trade_over") == 2);
+		Board.Wait(0.5f);
+		Assert.Contains("LeftCash/ValueText:   $1000", Show());
+		Assert.Equal("937", Board.Money(1));
 	}
 
 	[Fact]
