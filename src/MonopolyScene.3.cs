@@ -286,7 +286,7 @@ public partial class MonopolyScene: OblalinMonoBehaviour {
 					}
 
 					if (readyDevices == devices.Count) {
-						if (Scenes.getParam("isBluetoothRestore") == "true") {
+						if (restore) {
 							StartCoroutine(RestoreTheGame(gameObj));
 						} else {
 							_singlePlayerController.startGame();
@@ -784,6 +784,7 @@ public partial class MonopolyScene: OblalinMonoBehaviour {
 
 		if (!playerViews.ContainsKey(player.viewID)) {
 			Utils.trace("[ERROR] unable to find player " + player.viewID + " id:" + player.playerID + "num views:" + playerViews.Count);
+			Destroy(moneyObject);
 			return;
 		}
 		GameObject view = playerViews[player.viewID];
@@ -824,6 +825,7 @@ public partial class MonopolyScene: OblalinMonoBehaviour {
 	public void playParticle(PlayerVO player) {
 		if (!playerPawns.ContainsKey(player.colorID)) {
 			Utils.trace("[ERROR] PLAYER PAWN NOT FOUND color::" + player.colorID);
+			return;
 		}
 
 		GameObject playerPawn = player.pawnID == string.Empty || player.pawnID == null ? playerPawns[player.colorID] : playerPawns[player.pawnID];

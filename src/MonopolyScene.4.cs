@@ -228,6 +228,7 @@ public partial class MonopolyScene : OblalinMonoBehaviour
 		if (!playerPawns.ContainsKey(pawnID))
 		{
 			Utils.trace("[ERROR] PLAYER PAWN NOT FOUND #2 key::"+pawnID);
+			return;
 		}
 
 		GameObject pawn = playerPawns[pawnID];

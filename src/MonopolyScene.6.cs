@@ -82,7 +82,7 @@ public partial class MonopolyScene : OblalinMonoBehaviour {
 		// On Windows, focus goes back to the input field only when Enter was pressed this frame,
 		// so players can keep typing. Any failure while refocusing is ignored.
 		if (Application.platform == RuntimePlatform.WindowsPlayer || Application.platform == RuntimePlatform.WindowsEditor) {
-			bool returnWasPressed = (Input.GetKeyDown(KeyCode.KeypadEnter) || Input.GetKeyDown("enter"));
+			bool returnWasPressed = (Input.GetKeyDown(KeyCode.KeypadEnter) || Input.GetKeyDown("return"));
 			if (EventSystem.current == null || !returnWasPressed) return;
 			try {
 				EventSystem.current.SetSelectedGameObject(inputField.gameObject, null);

@@ -127,9 +127,9 @@ public partial class MonopolyScene : OblalinMonoBehaviour {
                 BuyButton.GetComponent<Button>().interactable = _model.player.money >= price;
             }
         }
-        if (this.auctionPanel != null && this.auctionPanel.activeSelf && this.forSaleLandID != 0)
+        if (this.auctionPanel != null && this.auctionPanel.activeSelf && this.biddingForLandID != 0)
         {
-            CardVO card = getPropertyCardByID("land" + forSaleLandID, false);
+            CardVO card = getPropertyCardByID("land" + biddingForLandID, false);
             if (card != null)
             {
                 int price = card.mortage * 2;
@@ -453,6 +453,7 @@ public partial class MonopolyScene : OblalinMonoBehaviour {
 		listItem.SetActive(false);
 				
 		GameObject bidPlayerNextTo = this.auctionPanel.transform.Find("Panel/BiddingPlayerItem/LabelText").gameObject;
+		bidPlayerNextTo.GetComponent<Text>().text = (currentBidderUsername + " " + Texts.inst.get("is bidding"));
 				
 		// At most three history entries are shown. Unused rows stay hidden from the reset above.
 		int len = Math.Min(3, bidHistory.Count);
