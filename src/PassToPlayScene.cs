@@ -379,16 +379,18 @@ public class PassToPlayScene : OblalinMonoBehaviour
 			player3.GetComponent<InputField>().text = Texts.inst.get ("Robot") + " 1";
 			player4.GetComponent<InputField>().text = Texts.inst.get ("Robot") + " 2";
 		}
-		// With no robots, seats that held robot labels get default player names back, which also
-		// wipes custom names typed there.
-		if (selectedNumPlayers == 3 && addNumRobots == 0) {
+		// Seats that held robot labels and no longer do get default player names back; names
+		// typed or saved there stay.
+		bool robot3 = player3.GetComponent<InputField>().text.StartsWith (Texts.inst.get ("Robot"));
+		bool robot4 = player4.GetComponent<InputField>().text.StartsWith (Texts.inst.get ("Robot"));
+		if (selectedNumPlayers == 3 && addNumRobots == 0 && robot3) {
 			player3.GetComponent<InputField>().text = Texts.inst.get ("Player") + " 3";
 		}
 		if (selectedNumPlayers == 4 && addNumRobots == 0) {
-			player3.GetComponent<InputField>().text = Texts.inst.get ("Player") + " 3";
-			player4.GetComponent<InputField>().text = Texts.inst.get ("Player") + " 4";
+			if (robot3) player3.GetComponent<InputField>().text = Texts.inst.get ("Player") + " 3";
+			if (robot4) player4.GetComponent<InputField>().text = Texts.inst.get ("Player") + " 4";
 		}
-		if (selectedNumPlayers == 4 && addNumRobots == 1) {
+		if (selectedNumPlayers == 4 && addNumRobots == 1 && robot3) {
 			player3.GetComponent<InputField>().text = Texts.inst.get ("Player") + " 3";
 		}
 		GameObject[] seats = { player3, player4, player5, player6 };
