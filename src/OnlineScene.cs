@@ -185,7 +185,7 @@ public class OnlineScene : OblalinMonoBehaviour
 
 			logginIn = true;
 
-			WWWClient client = new WWWClient(this, Config.LOGIN_URL + "/username/" + model.selfPlayerInfo.nickname + "/password/" + model.selfPlayerInfo.password + 
+			WWWClient client = new WWWClient(this, Config.LOGIN_URL + "/username/" + Uri.EscapeDataString(model.selfPlayerInfo.nickname) + "/password/" + Uri.EscapeDataString(model.selfPlayerInfo.password) + 
 				"/gameID/" + Config.GAME_ID + "/restoreIAP/" + Config.ENABLE_IAP);
 			client.OnDone = onLoginResult;
 			client.Request();
@@ -400,7 +400,7 @@ public class OnlineScene : OblalinMonoBehaviour
 			model.selfPlayerInfo.nickname = usernameInput.text;
 			model.selfPlayerInfo.password = passwordInput.text;
 			logginIn = true;
-			WWWClient client = new WWWClient(this, Config.LOGIN_URL + "/username/" + model.selfPlayerInfo.nickname + "/password/" + model.selfPlayerInfo.password + 
+			WWWClient client = new WWWClient(this, Config.LOGIN_URL + "/username/" + Uri.EscapeDataString(model.selfPlayerInfo.nickname) + "/password/" + Uri.EscapeDataString(model.selfPlayerInfo.password) + 
 				"/gameID/" + Config.GAME_ID + "/restoreIAP/" + Config.ENABLE_IAP);
 			client.OnDone = onLoginResult;
 			client.Request();
@@ -431,7 +431,7 @@ public class OnlineScene : OblalinMonoBehaviour
 				{
 					if(RegexUtilities.IsValidEmail(responseStr))
 					{
-						WWWClient client = new WWWClient(this, Config.FORGOT_URL + "/email/" + responseStr);
+						WWWClient client = new WWWClient(this, Config.FORGOT_URL + "/email/" + Uri.EscapeDataString(responseStr));
 						client.OnDone = onLostPassResult;
 						client.Request();
 						client.OnFail = new WWWClient.FinishedDelegate(onLostPassFailed);

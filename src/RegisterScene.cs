@@ -108,7 +108,7 @@ public class RegisterScene : OblalinMonoBehaviour {
 		if (!hasErrors) {
 			
 			registerButton.interactable = false;
-			WWWClient request = new WWWClient(this, Config.REGISTER_URL+"/username/"+usernameInput.text+"/password/"+passwordInput.text+"/password2/"+password2Input.text+"/email/"+emailInput.text);
+			WWWClient request = new WWWClient(this, Config.REGISTER_URL+"/username/"+Uri.EscapeDataString(usernameInput.text)+"/password/"+Uri.EscapeDataString(passwordInput.text)+"/password2/"+Uri.EscapeDataString(password2Input.text)+"/email/"+Uri.EscapeDataString(emailInput.text));
 			request.OnDone = delegate(WWW www) {
 				onRegisterResult(www);
 			};

@@ -70,9 +70,12 @@ public class WebJobTests
 		WebSite.Register("joe_1", "pass9", "first@x.org");
 		Do("type UsernameInput joe_1", "type Password2Input pass1", "click RegisterButton");
 		Assert.Contains("UsernameErrorText: Username is taken", Screen("is taken"));
+		Do("type PasswordInput pa/s?s#1 x", "type Password2Input pa/s?s#1 x");   // each value reaches the site whole
 		Do("type UsernameInput joe_2", "click RegisterButton");
 		Assert.Contains("NicknameText: joe_2", Screen("NicknameText"));
 		Assert.Equal(1, PlayerPrefs.GetInt("rememberMe"));
+		Do("click BackButton", "wait 0.2", "click LoginRegisterButton", "type UsernameInput joe_2", "type PasswordInput pa/s?s#1 x", "click LoginButton");
+		Assert.True(Logged("[SCENE] LoggedLobbyScene", 2));
 	}
 
 	[Fact]
