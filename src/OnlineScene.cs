@@ -286,6 +286,7 @@ public class OnlineScene : OblalinMonoBehaviour
 	private void onGuestLoginFailed(WWW www = null)
 	{
 		logginIn = false;
+		guestButton.enabled = true;
 		ElnovexSingleton<Elnovex.PopupManager>.instance.ShowPopup(Texts.inst.get("Guest login failed. Please try again"), (int buttonIndex) =>
 		{
 			if(Config.OS == "desktop")
@@ -311,6 +312,7 @@ public class OnlineScene : OblalinMonoBehaviour
 	private void onGuestLoginTimeout()
 	{
 		logginIn = false;
+		guestButton.enabled = true;
 		ElnovexSingleton<Elnovex.PopupManager>.instance.ShowPopup(Texts.inst.get("Guest login failed. Please try again"), (int buttonIndex) =>
 		{
 			if(Config.OS == "desktop")
@@ -370,6 +372,7 @@ public class OnlineScene : OblalinMonoBehaviour
 							Scenes.Load ("LoggedLobbyScene", null);
 					} catch (Exception ex) {
 							Utils.trace ("[ERROR]onGuestLoginResult:" + ex.Message);
+							guestButton.enabled = true;
 							ElnovexSingleton<Elnovex.PopupManager>.instance.ShowPopup (Texts.inst.get ("Login failed. Please ensure you have internet connection and try again") + "\n" + ex.Message);
 					}
 			}

@@ -105,6 +105,12 @@ public class WebJobTests
 		Assert.Contains("FacebookLoginButton [button]", s);
 		Assert.DoesNotContain("PopupText", s);
 		Assert.False(GameObject.Find("UI Canvas").transform.Find("WaitingCanvas").gameObject.activeSelf);
+		string site = File.ReadAllText(WebServer.AccountsFile);
+		File.WriteAllText(WebServer.AccountsFile, "{");   // the site fails once, then the guest tries again
+		Player.Command("click GuestButton");
+		Assert.Contains("PopupText: Guest login failed. Please try again", Screen("Guest login failed"));
+		File.WriteAllText(WebServer.AccountsFile, site);
+		Do("click PopupButton0");
 		Player.Command("click GuestButton");
 		Assert.Contains("NicknameText: Guest", Screen("NicknameText"));
 		Player.Command("click ProfileButton");   // no profile for a guest
