@@ -132,7 +132,7 @@ class Top100Mono : MonoBehaviour {
 			this.showAfterInit = true;
 			return;
 		}
-		this.loadList ("weekly");
+		this.loadList (this.currentTab);
 	}
 
 	void loadList(string tab) {
@@ -145,9 +145,9 @@ class Top100Mono : MonoBehaviour {
 		string url = tab == "top100" ? Config.TOP100_URL : Config.RANKINGS_URL + tab;
 		WWWClient www = new WWWClient (this, url);
 		www.OnDone = delegate (WWW _www) {
-			// A response arriving after the panel is hidden is dropped, and the list stays
-			// unloaded.
-			if (!gameObject.activeSelf)
+			// A response arriving after the panel is hidden, or for a tab no longer selected, is
+			// dropped, and the list stays unloaded.
+			if (!gameObject.activeSelf || tab != this.currentTab)
 				return;
 			
 			transform.Find ("Loading").gameObject.SetActive (false);

@@ -164,6 +164,17 @@ public class WebJobTests
 			Assert.Contains("ELO Text: 2", Screen("ELO Text: 2"));
 			Assert.DoesNotContain("NumText: #2", Player.Command("show"));
 		}
+		// A slow site: the daily list is still on its way when the top 100 is picked, so only the top 100's two rows show.
+		using (var other = new System.Net.Sockets.TcpClient("127.0.0.1", new Uri(Config.WEB_URL).Port))
+		{
+			other.GetStream().Write(System.Text.Encoding.ASCII.GetBytes("POST /Games/top100 HTTP/1.1\r\nHost: 127.0.0.1\r\nContent-Length: 1\r\n\r\n"));
+			System.Threading.Thread.Sleep(200);
+			Do("click TopDailyButton", "click Top100Button");
+			other.GetStream().WriteByte((byte)'x');
+			Assert.Contains("ELO Text: 1020", Screen("ELO Text: 1020"));
+		}
+		Player.Command("wait 1");
+		Assert.Equal(2, GameObject.Find("UI Canvas").transform.Find("RanksPanel/YellowPanel/Content/HolderImage").childCount);
 		Player.Command("click RanksPanel/YellowPanel/CloseImage");
 		Assert.DoesNotContain("Top100Item", Player.Command("show"));
 	}
