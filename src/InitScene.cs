@@ -36,6 +36,10 @@ public class InitScene : OblalinMonoBehaviour {
 	/// Static, so the intro music starts only once even when this scene is loaded again.
 	/// </summary>
 	private static bool introMusicPlayed;
+	/// <summary>
+	/// Set once this scene asked for a rating, so a promo arriving later can take its place.
+	/// </summary>
+	private bool rateAsked;
 
 	public static int loginToRoomID = 0;
 
@@ -316,6 +320,13 @@ public class InitScene : OblalinMonoBehaviour {
 								GameObject go = Utils.FindInactiveGameObject(uiCanvas, "PromoPanel");
 								PromoPanelMono pp = Utils.FindInactiveGameObject(go, "YellowPanel").GetComponent<PromoPanelMono>();
 			                    pp.onShow(imageURL,textLine1,textLine2,buttonText,action,platformAndroid,platformApple,appVersion,appID,isImage,isShareLink);
+								// The themed-board panel and the rating prompt, shown while this reply was
+								// on its way, give way to the promo; the prompt stays due for a later start.
+								Utils.FindInactiveGameObject(uiCanvas, "ThemedBoardPanel").SetActive(false);
+								if (rateAsked) {
+									PopupManager.instance.HidePopup();
+									PlayerPrefs.SetInt("rateShown", 0);
+								}
 							}
 						} catch(Exception e) {
 						}
@@ -360,7 +371,7 @@ public class InitScene : OblalinMonoBehaviour {
 				try {
 					WWWClient w = new WWWClient(this, Config.WEB_URL + "/Games/enableglass");
 					w.OnDone = delegate(WWW www) {
-						if(www != null && www.text == "1")
+						if(www != null && www.text == "1" && !hasPromo)
 							showRatePlease();
 					};
 					w.Request();
@@ -379,6 +390,7 @@ public class InitScene : OblalinMonoBehaviour {
 	}
 
 	private void showRatePlease() {
+		rateAsked = true;
 		PlayerPrefs.SetInt("rateShown", 1);
 		PopupManager.instance.ShowPopup(Texts.inst.get("Do you like our game?"), Texts.inst.get("Yes"), Texts.inst.get("No"), delegate(int buttonIndex) {
 			StartCoroutine(showRateUsSubPopUp(buttonIndex));

@@ -292,7 +292,10 @@ public class WebJobTests
 		Assert.DoesNotContain("PopupText", Player.Command("show"));
 		Offer("promos", new JObject { ["EN"] = "|Winter cup|Double coins all week|PLAY|OnlineScene|yes|yes|1.0|monopoli|no|no" });
 		InitScene.firstGameOpen = true;
+		PlayerPrefs.SetInt("rateShown", 0);
 		Player.LoadScene("InitScene");
 		Assert.Contains("PromoPanel/YellowPanel/MessageText: Double coins all week", Screen("Winter cup"));
+		Assert.DoesNotContain("PopupText", Player.Command("show"));   // the rating prompt waits for a start without a promo
+		Assert.Equal(0, PlayerPrefs.GetInt("rateShown"));
 	}
 }
