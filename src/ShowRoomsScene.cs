@@ -249,7 +249,7 @@ public class ShowRoomsScene : OblalinMonoBehaviour
 			Image boardImage = tableItemGameObject.transform.Find("BoardImage").GetComponent<Image>();
 			boardImage.sprite = Resources.Load<Sprite>("Images/boards/"+table.roomGameTypeID);
 
-			for (int i = 0; i < table.maxPlayers; i++) {
+			for (int i = 0; i < table.maxPlayers && i < 6; i++) {
 				Text playerText = tableItemGameObject.transform.Find("Player"+(i+1)+"Text").GetComponent<Text>();
 				string playerName = i < table.participantUsernames.Length ? Utils.truncateText(table.participantUsernames[i], 15) : Texts.inst.get("WAITING");
 				playerText.text = Texts.inst.get ("Player")+" "+(i+1)+": "+playerName;
@@ -258,8 +258,8 @@ public class ShowRoomsScene : OblalinMonoBehaviour
 					playerText.color = new Color32(195, 55, 5, 255);
 				}
 			}
-			// Each item has six player rows; rows past maxPlayers are hidden, so maxPlayers above
-			// 6 would ask for a row that does not exist.
+			// Each item has six player rows; rows past maxPlayers are hidden, and seats past the
+			// sixth have no row.
 			for (int i = table.maxPlayers; i < 6; i++) {
 				GameObject playerText = tableItemGameObject.transform.Find("Player"+(i+1)+"Text").gameObject;
 				playerText.SetActive(false);

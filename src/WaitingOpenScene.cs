@@ -244,7 +244,7 @@ public class WaitingOpenScene : OblalinMonoBehaviour
         this.addRobot.gameObject.SetActive(tbl.creatorUsername == _model.selfPlayerInfo.nickname);
         // Seats fill in order. With 2 participants and maxPlayers 4, seats 3 and 4 show WAITING in
         // the empty colour.
-        for (int i = 0; i < tbl.maxPlayers; i++)
+        for (int i = 0; i < tbl.maxPlayers && i < 6; i++)
         {
             var playerText = GameObject.Find("Player" + (i + 1) + "Text").GetComponent<Text>();
             var isEmpty = tbl.participantUsernames.Length <= i;
