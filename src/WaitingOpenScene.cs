@@ -263,7 +263,7 @@ public class WaitingOpenScene : OblalinMonoBehaviour
             // Waiting indicators start at seat 2; each is shown only while its seat is empty.
             if (i > 0)
             {
-                GameObject obj = GameObject.Find("Waiting" + (i + 1));
+                GameObject obj = Utils.FindInactiveGameObject(uiCanvas, "Waiting" + (i + 1));
                 if (obj != null)
                     obj.SetActive(isEmpty);
             }
