@@ -20,12 +20,12 @@ namespace FireSocket.Packets.Incoming
 		}
 		
 		/// <summary>
-		/// Clones each card; cards must be non-null, yet Deserialize leaves it null when the list
-		/// is empty or missing.
+		/// Clones each card; a packet without cards (Deserialize leaves cards null when the list is
+		/// empty or missing) gives a clone without cards.
 		/// </summary>
 		public StrategyPlayOptions clone(){
-			StrategyCardCmd[] cardsToClone = new StrategyCardCmd[this.cards.Length];
-			for(int i=0; i<cards.Length; i++){
+			StrategyCardCmd[] cardsToClone = this.cards == null ? null : new StrategyCardCmd[this.cards.Length];
+			for(int i=0; cardsToClone != null && i<cards.Length; i++){
 				cardsToClone[i] = cards[i].clone();
 			}
 			StrategyPlayOptions res = new StrategyPlayOptions(cardsToClone);
