@@ -71,6 +71,7 @@ public class WWWClient2
 		// Callbacks are optional and at most one runs.
 		using (unityWebRequest = UnityWebRequest.Get(mUrl))
 		{
+			unityWebRequest.timeout = (int)mTimeout;
 			yield return unityWebRequest.SendWebRequest();
 
 			if ((unityWebRequest.isNetworkError || unityWebRequest.isHttpError))

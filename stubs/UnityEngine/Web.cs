@@ -71,18 +71,22 @@ namespace UnityEngine.Networking
 	{
 		string url;
 		WWW www;
+		bool timedOut;
 		public DownloadHandler downloadHandler { get; private set; }
+		/// Seconds until the request gives up with a network error (0: no limit).
+		public int timeout;
 		public static UnityWebRequest Get(string uri) { return new UnityWebRequest { url = uri }; }
 		public UnityWebRequestAsyncOperation SendWebRequest()
 		{
 			www = new WWW(url);
 			downloadHandler = new DownloadHandler { www = www };
-			return new UnityWebRequestAsyncOperation { done = () => www.isDone };
+			DateTime due = DateTime.UtcNow.AddSeconds(timeout);
+			return new UnityWebRequestAsyncOperation { done = () => www.isDone || (timedOut = timeout > 0 && DateTime.UtcNow > due) };
 		}
 		public AsyncOperation Send() { return SendWebRequest(); }
-		public bool isNetworkError { get { return www != null && www.error != null && !char.IsDigit(www.error[0]); } }
-		public bool isHttpError { get { return www != null && www.error != null && char.IsDigit(www.error[0]); } }
-		public string error { get { return www == null ? null : www.error; } }
+		public bool isNetworkError { get { return timedOut || www != null && www.error != null && !char.IsDigit(www.error[0]); } }
+		public bool isHttpError { get { return !timedOut && www != null && www.error != null && char.IsDigit(www.error[0]); } }
+		public string error { get { return timedOut ? "Request timeout" : www == null ? null : www.error; } }
 		public void Dispose() { }
 	}
 }
