@@ -137,6 +137,8 @@ public class ShowRoomsScene : OblalinMonoBehaviour
 		}
 		
 		
+		noRoomsCanvas.SetActive(tablesCollection.Count == 0);
+		tablesGameObject.SetActive(tablesCollection.Count > 0);
 		
 		invalidateTables();
 	}
@@ -379,10 +381,8 @@ public class ShowRoomsScene : OblalinMonoBehaviour
 			noRoomsCanvas.SetActive(tablesCollection.Count == 0);
 			tablesGameObject.SetActive(tablesCollection.Count > 0);
 			
-			// With no rooms the refresh button is enabled again here; with rooms it is left as it
-			// was.
-			if (tablesCollection.Count == 0)
-				refreshButton.interactable = true;
+			// Each list that arrives enables the refresh button again.
+			refreshButton.interactable = true;
 			
 			// VIP rooms come first, then rooms needing the fewest players, then the newest by
 			// dateCreated.

@@ -321,8 +321,8 @@ public class ShowRoomsSceneDesktop : OblalinMonoBehaviour
         {
             // The reset button is shown when any combo has a selection or any of these switches is
             // on.
-            isDirty = (boardsCombo.SelectedIndex >= 0) || (playersCombo.SelectedIndex >= 0) ||
-                (passwordCombo.SelectedIndex >= 0) || auctionSwitch.IsOn || preboughtSwitch.IsOn ||
+            isDirty = (boardsCombo.SelectedIndex > 0) || (playersCombo.SelectedIndex > 0) ||
+                (passwordCombo.SelectedIndex > 0) || auctionSwitch.IsOn || preboughtSwitch.IsOn ||
                 speedSwitch.IsOn || specialSwitch.IsOn;                    
         }
 
@@ -364,8 +364,7 @@ public class ShowRoomsSceneDesktop : OblalinMonoBehaviour
 			// Refresh also clears all filters, so the new list arrives unfiltered.
 			onResetClick();
             _model.connection.Send("get tables");
-            // The refresh button stays disabled until a tables response arrives. In handleCommand
-            // it is enabled again only when the list comes back empty.
+            // The refresh button stays disabled until a tables response arrives.
             refreshButton.interactable = false;
 			if (waitingCanvas)
 			{
@@ -638,10 +637,7 @@ public class ShowRoomsSceneDesktop : OblalinMonoBehaviour
 			noRoomsCanvas.SetActive(tablesCollection.Count == 0);
             tablesGameObject.SetActive(tablesCollection.Count > 0);
 
-            if (tablesCollection.Count == 0)
-			{
-				refreshButton.interactable = true;
-			}
+			refreshButton.interactable = true;
 
 			// Order: VIP rooms first, then rooms needing the fewest players to fill, then the
 			// newest by dateCreated. For example, needed values 1 and 3 give 1 - 3 = -2, so the
