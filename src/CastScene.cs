@@ -145,8 +145,8 @@ public class CastScene : OblalinMonoBehaviour {
         // A one-digit code leaves roomstr empty.
         string roomstr = codeFull.Substring(1);
         
-        // Keeps the index inside model.gameTypes before it is read below.
-        if (gamecode < 0 || gamecode >= model.gameTypes.Length)
+        // Keeps the index inside model.gameTypes before it is read below, and a code needs a room.
+        if (gamecode < 0 || gamecode >= model.gameTypes.Length || roomstr.Length == 0)
         {
             PopupManager.instance.ShowPopup(Texts.inst.get("Invalid code or the game room does not exist!"));
             return;

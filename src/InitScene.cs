@@ -619,8 +619,8 @@ public class InitScene : OblalinMonoBehaviour {
 		// Toggles full screen at a fixed 1280x720 resolution.
 		bool fs = !Screen.fullScreen;
 		Screen.SetResolution(1280, 720, fs);
-		// Reads Screen.fullScreen directly after the change was requested rather than using fs.
-		MonopolyScene.isDesktopFullsScreen = Screen.fullScreen;
+		// The requested state, since Screen.fullScreen changes only on the next frame.
+		MonopolyScene.isDesktopFullsScreen = fs;
 
 	}
 	private void onCastClick() {

@@ -165,6 +165,8 @@ public class ProfileScene : OblalinMonoBehaviour {
 	}
 	
 	private void onLoadFailed(WWW www) {
+		GameObject.Find ("UI Canvas/Loadings").SetActive(false);
+		PopupManager.instance.ShowPopup(Texts.inst.get("Connection failed. Please try again"));
 	}
 	
 	protected override void OblalinUpdate() {

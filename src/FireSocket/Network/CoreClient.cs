@@ -178,6 +178,10 @@ namespace FireSocket.Network
 				}
 			}
 			catch (Exception ) {
+				// A failed write is a lost connection, as a failed read is.
+				if (isConnected) {
+					Disconnect (true);
+				}
 			}
 		}
 
