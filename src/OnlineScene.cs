@@ -185,7 +185,7 @@ public class OnlineScene : OblalinMonoBehaviour
 
 			logginIn = true;
 
-			WWWClient client = new WWWClient(this, Config.LOGIN_URL + "/username/" + model.selfPlayerInfo.nickname + "/password/" + model.selfPlayerInfo.password + 
+			WWWClient client = new WWWClient(this, Config.LOGIN_URL + "/username/" + Uri.EscapeDataString(model.selfPlayerInfo.nickname) + "/password/" + Uri.EscapeDataString(model.selfPlayerInfo.password) + 
 				"/gameID/" + Config.GAME_ID + "/restoreIAP/" + Config.ENABLE_IAP);
 			client.OnDone = onLoginResult;
 			client.Request();
@@ -286,6 +286,7 @@ public class OnlineScene : OblalinMonoBehaviour
 	private void onGuestLoginFailed(WWW www = null)
 	{
 		logginIn = false;
+		guestButton.enabled = true;
 		ElnovexSingleton<Elnovex.PopupManager>.instance.ShowPopup(Texts.inst.get("Guest login failed. Please try again"), (int buttonIndex) =>
 		{
 			if(Config.OS == "desktop")
@@ -311,6 +312,7 @@ public class OnlineScene : OblalinMonoBehaviour
 	private void onGuestLoginTimeout()
 	{
 		logginIn = false;
+		guestButton.enabled = true;
 		ElnovexSingleton<Elnovex.PopupManager>.instance.ShowPopup(Texts.inst.get("Guest login failed. Please try again"), (int buttonIndex) =>
 		{
 			if(Config.OS == "desktop")
@@ -370,6 +372,7 @@ public class OnlineScene : OblalinMonoBehaviour
 							Scenes.Load ("LoggedLobbyScene", null);
 					} catch (Exception ex) {
 							Utils.trace ("[ERROR]onGuestLoginResult:" + ex.Message);
+							guestButton.enabled = true;
 							ElnovexSingleton<Elnovex.PopupManager>.instance.ShowPopup (Texts.inst.get ("Login failed. Please ensure you have internet connection and try again") + "\n" + ex.Message);
 					}
 			}
@@ -400,7 +403,7 @@ public class OnlineScene : OblalinMonoBehaviour
 			model.selfPlayerInfo.nickname = usernameInput.text;
 			model.selfPlayerInfo.password = passwordInput.text;
 			logginIn = true;
-			WWWClient client = new WWWClient(this, Config.LOGIN_URL + "/username/" + model.selfPlayerInfo.nickname + "/password/" + model.selfPlayerInfo.password + 
+			WWWClient client = new WWWClient(this, Config.LOGIN_URL + "/username/" + Uri.EscapeDataString(model.selfPlayerInfo.nickname) + "/password/" + Uri.EscapeDataString(model.selfPlayerInfo.password) + 
 				"/gameID/" + Config.GAME_ID + "/restoreIAP/" + Config.ENABLE_IAP);
 			client.OnDone = onLoginResult;
 			client.Request();
@@ -431,7 +434,7 @@ public class OnlineScene : OblalinMonoBehaviour
 				{
 					if(RegexUtilities.IsValidEmail(responseStr))
 					{
-						WWWClient client = new WWWClient(this, Config.FORGOT_URL + "/email/" + responseStr);
+						WWWClient client = new WWWClient(this, Config.FORGOT_URL + "/email/" + Uri.EscapeDataString(responseStr));
 						client.OnDone = onLostPassResult;
 						client.Request();
 						client.OnFail = new WWWClient.FinishedDelegate(onLostPassFailed);

@@ -70,9 +70,12 @@ public class WebJobTests
 		WebSite.Register("joe_1", "pass9", "first@x.org");
 		Do("type UsernameInput joe_1", "type Password2Input pass1", "click RegisterButton");
 		Assert.Contains("UsernameErrorText: Username is taken", Screen("is taken"));
+		Do("type PasswordInput pa/s?s#1 x", "type Password2Input pa/s?s#1 x");   // each value reaches the site whole
 		Do("type UsernameInput joe_2", "click RegisterButton");
 		Assert.Contains("NicknameText: joe_2", Screen("NicknameText"));
 		Assert.Equal(1, PlayerPrefs.GetInt("rememberMe"));
+		Do("click BackButton", "wait 0.2", "click LoginRegisterButton", "type UsernameInput joe_2", "type PasswordInput pa/s?s#1 x", "click LoginButton");
+		Assert.True(Logged("[SCENE] LoggedLobbyScene", 2));
 	}
 
 	[Fact]
@@ -102,6 +105,12 @@ public class WebJobTests
 		Assert.Contains("FacebookLoginButton [button]", s);
 		Assert.DoesNotContain("PopupText", s);
 		Assert.False(GameObject.Find("UI Canvas").transform.Find("WaitingCanvas").gameObject.activeSelf);
+		string site = File.ReadAllText(WebServer.AccountsFile);
+		File.WriteAllText(WebServer.AccountsFile, "{");   // the site fails once, then the guest tries again
+		Player.Command("click GuestButton");
+		Assert.Contains("PopupText: Guest login failed. Please try again", Screen("Guest login failed"));
+		File.WriteAllText(WebServer.AccountsFile, site);
+		Do("click PopupButton0");
 		Player.Command("click GuestButton");
 		Assert.Contains("NicknameText: Guest", Screen("NicknameText"));
 		Player.Command("click ProfileButton");   // no profile for a guest
@@ -155,6 +164,17 @@ public class WebJobTests
 			Assert.Contains("ELO Text: 2", Screen("ELO Text: 2"));
 			Assert.DoesNotContain("NumText: #2", Player.Command("show"));
 		}
+		// A slow site: the daily list is still on its way when the top 100 is picked, so only the top 100's two rows show.
+		using (var other = new System.Net.Sockets.TcpClient("127.0.0.1", new Uri(Config.WEB_URL).Port))
+		{
+			other.GetStream().Write(System.Text.Encoding.ASCII.GetBytes("POST /Games/top100 HTTP/1.1\r\nHost: 127.0.0.1\r\nContent-Length: 1\r\n\r\n"));
+			System.Threading.Thread.Sleep(200);
+			Do("click TopDailyButton", "click Top100Button");
+			other.GetStream().WriteByte((byte)'x');
+			Assert.Contains("ELO Text: 1020", Screen("ELO Text: 1020"));
+		}
+		Player.Command("wait 1");
+		Assert.Equal(2, GameObject.Find("UI Canvas").transform.Find("RanksPanel/YellowPanel/Content/HolderImage").childCount);
 		Player.Command("click RanksPanel/YellowPanel/CloseImage");
 		Assert.DoesNotContain("Top100Item", Player.Command("show"));
 	}
@@ -272,7 +292,10 @@ public class WebJobTests
 		Assert.DoesNotContain("PopupText", Player.Command("show"));
 		Offer("promos", new JObject { ["EN"] = "|Winter cup|Double coins all week|PLAY|OnlineScene|yes|yes|1.0|monopoli|no|no" });
 		InitScene.firstGameOpen = true;
+		PlayerPrefs.SetInt("rateShown", 0);
 		Player.LoadScene("InitScene");
 		Assert.Contains("PromoPanel/YellowPanel/MessageText: Double coins all week", Screen("Winter cup"));
+		Assert.DoesNotContain("PopupText", Player.Command("show"));   // the rating prompt waits for a start without a promo
+		Assert.Equal(0, PlayerPrefs.GetInt("rateShown"));
 	}
 }
