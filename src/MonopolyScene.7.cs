@@ -466,9 +466,6 @@ public partial class MonopolyScene : OblalinMonoBehaviour {
 			Text LabelText = item.transform.Find("LabelText").GetComponent<Text>();
 			LabelText.text = (bi.username +" - " + (bi.bid == -1 ? Texts.inst.get("Give up") : "$" + bi.bid));
 			
-			Text bidPlayerNextToText = bidPlayerNextTo.GetComponent<Text>();
-			bidPlayerNextToText.text = (currentBidderUsername + " " + Texts.inst.get("is bidding"));
-			
 			Image image = item.GetComponent<Image>();									
 			image.color = new Color();
 			// A bid of -1 means the player gave up and is shown in red. The last bid is shown in
