@@ -446,7 +446,8 @@ public partial class MonopolyScene : OblalinMonoBehaviour
 	public IEnumerator PawnMovement(PlayerVO player, int currentIndex, int moveToIndex, bool isBackward = false, bool isJail = false, float delaySecs = 0) {
 		if(delaySecs > 0)
 			yield return new WaitForSeconds(delaySecs);
-		// When pawnID is empty, the pawn is keyed by colorID.
+		// pawnID is never null (PlayerVO and CommandHandler store string.Empty); when it is empty,
+		// the pawn is keyed by colorID.
 		string pawnID = player.pawnID != string.Empty ? player.pawnID : player.colorID;
 		// The count wraps around the 40-square board: from 38 to 2 is 4 squares. An equal start
 		// and end counts as a full lap of 40.

@@ -55,6 +55,7 @@ public class Tutorial : MonoBehaviour {
             model.view.tutorialEnabledTrade = true;
             showHelp("TradeOpen", "It is your turn again. Lets trade with the robots and buy their brown cards. Tap on \"TRADE->Robot 1\" button", false, false, 0.5f);
         }
+        // inJail is true only on the local player's own turn: CommandHandler sets it with the roll button.
         else if (inJail && !jailExplained) {
             jailExplained = true;
             showHelp("JailHelp", "You are in jail. This means you will skip 3 turns. But you can get out of jail (and not skip 3 turns) by paying 100$, or if you roll doubles or if you have a jail escape card", false, false, 0.5f);

@@ -1114,6 +1114,9 @@ namespace Oblalin.Client
                         offererPlayer.tradeMoney = tradeOverData.offererPay;
                         offeredPlayer.tradeMoney = tradeOverData.offeredPay;
 
+                        // The result panel gets copies of the traded cards, each still owned by its giver so
+                        // that it stands on the giver's side. The board's own cards already have their new
+                        // owners: the server sends update_properties before trade_over.
                         List<CardVO> changedCards = new List<CardVO>();
                         foreach (int landID in tradeOverData.offererGive)
                         {
