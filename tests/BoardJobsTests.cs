@@ -97,7 +97,7 @@ public static class Board
 	}
 }
 
-/// Issue 5's jobs on the board, one each, in a solo game through the player.
+/// The jobs on the board, one each, in a solo game through the player.
 public class BoardJobsTests
 {
 	[Fact]

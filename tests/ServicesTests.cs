@@ -5,7 +5,7 @@ using UnityEngine.Purchasing;
 using Xunit;
 using static Harness;
 
-/// Issue 9's jobs through the player: the coin store, removing ads, sharing, push registration.
+/// The service jobs through the player: the coin store, removing ads, sharing, push registration.
 public class ServicesTests
 {
 	static int Count(string text)

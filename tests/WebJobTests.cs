@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 using static Harness;
 
-/// Issue 6's jobs through the player: accounts, profile, rankings, the coin shop, bug and exception reports, offers.
+/// The web site's jobs through the player: accounts, profile, rankings, the coin shop, bug and exception reports, offers.
 public class WebJobTests
 {
 	static void Start(string scene)
