@@ -55,8 +55,7 @@ public static class Utils
         for (int i = 0; i < input.Length; i++)
             output[i] = input[i];
 
-        string[] array = output;
-        Array.Sort(array, (a, b) =>
+        Array.Sort(output, (a, b) =>
         {
             int n1 = int.Parse(a.Substring(4));
             int n2 = int.Parse(b.Substring(4));
@@ -77,8 +76,7 @@ public static class Utils
         for (int i = 0; i < input.Length; i++)
             output[i] = input[i];
 
-        int[] array = output;
-        Array.Sort(array, (a, b) =>
+        Array.Sort(output, (a, b) =>
         {
             return b - a;
         });
@@ -147,9 +145,8 @@ public static class Utils
     }
     public static int randRange(int min, int max)
     {
-        System.Random r = System.Random.Shared;
         // The upper bound is inclusive: randRange(1, 6) returns 1 to 6.
-        return r.Next(min, max + 1);
+        return System.Random.Shared.Next(min, max + 1);
     }
 
     /// <summary>
