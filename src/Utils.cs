@@ -117,11 +117,11 @@ public static class Utils
         }
     }
 
-    public static int parseInt(int text)
+    public static int parseInt(int value)
     {
         try
         {
-            return Convert.ToInt32(text);
+            return Convert.ToInt32(value);
         }
         catch (Exception)
         {
@@ -132,11 +132,11 @@ public static class Utils
     /// <summary>
     /// true gives 1, false gives 0.
     /// </summary>
-    public static int parseInt(bool text)
+    public static int parseInt(bool value)
     {
         try
         {
-            return Convert.ToInt32(text);
+            return Convert.ToInt32(value);
         }
         catch (Exception)
         {
@@ -407,8 +407,8 @@ public static class Utils
     /// Mathf.Round sends halves to the even integer, so 47 gives 50 but 25 gives 20. to is
     /// truncated to int before multiplying.
     /// </summary>
-    public static int RoundOff(float i, float to = 10f)
+    public static int RoundOff(float value, float to = 10f)
     {
-        return ((int)Mathf.Round(i / to) * (int)to);
+        return ((int)Mathf.Round(value / to) * (int)to);
     }
 }
