@@ -4,7 +4,7 @@ using UnityEngine;
 
 /// <summary>
 /// Runs a callback once after a delay in milliseconds on the engine clock, from the frame loop. Callable from any
-/// thread; disposing the returned handle cancels the callback. A timeout set with the flag belongs to the board that
+/// thread; disposing the returned handle cancels the callback. A timeout set with boundToView belongs to the board that
 /// was current then (CurrentViewIndex) and is dropped, not run, once that has changed. A view below -1 is no board
 /// (the game-server stand-in's tables, which run in this process): it is never dropped, and its callbacks run in it.
 /// </summary>
@@ -28,9 +28,9 @@ public static class EasyTimer
 		return SetTimeout(callback, ms, false);
 	}
 
-	public static IDisposable SetTimeout(Action callback, int ms, bool flag)
+	public static IDisposable SetTimeout(Action callback, int ms, bool boundToView)
 	{
-		Timeout t = new Timeout { callback = callback, due = Time.time + ms / 1000f, view = flag ? CurrentViewIndex : -1 };
+		Timeout t = new Timeout { callback = callback, due = Time.time + ms / 1000f, view = boundToView ? CurrentViewIndex : -1 };
 		lock (timeouts) timeouts.Add(t);
 		return t;
 	}
