@@ -13,7 +13,7 @@ public static class Scenes {
 	private static readonly object sync = new object();
 
 	public static void Load(string sceneName) {
-		Load(sceneName, (Dictionary<string, string>)null);
+		Load(sceneName, null);
 	}
 
 	public static void Load(string sceneName, string paramName, string paramValue) {
