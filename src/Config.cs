@@ -35,7 +35,7 @@ public class Config{
 	/// Timeouts in this group are in seconds, unlike the _MS values below.
 	/// </summary>
 	public static int FOR_SALE_PANEL_TIMEOUT = 10;
-	public static int ROLLL_TIMEOUT = 10;
+	public static int ROLL_TIMEOUT = 10;
 	public static int AUCTION_TIMEOUT_SECONDS = 10;
 	//#################################################################################
 	//ADS

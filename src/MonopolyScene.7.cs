@@ -554,7 +554,7 @@ public partial class MonopolyScene : OblalinMonoBehaviour {
 		if(isFastGame && _model.mode == ModelLocator.MULTIPLAYER){
 			// In multiplayer fast games, the roll countdown starts here. When it ends,
 			// onGreenBarComplete rolls for the player.
-			greenBarMono.start(Config.ROLLL_TIMEOUT);
+			greenBarMono.start(Config.ROLL_TIMEOUT);
 		}
 	}
 	
