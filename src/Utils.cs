@@ -55,8 +55,7 @@ public static class Utils
         for (int i = 0; i < input.Length; i++)
             output[i] = input[i];
 
-        string[] array = output;
-        Array.Sort(array, (a, b) =>
+        Array.Sort(output, (a, b) =>
         {
             int n1 = int.Parse(a.Substring(4));
             int n2 = int.Parse(b.Substring(4));
@@ -77,8 +76,7 @@ public static class Utils
         for (int i = 0; i < input.Length; i++)
             output[i] = input[i];
 
-        int[] array = output;
-        Array.Sort(array, (a, b) =>
+        Array.Sort(output, (a, b) =>
         {
             return b - a;
         });
@@ -119,11 +117,11 @@ public static class Utils
         }
     }
 
-    public static int parseInt(int text)
+    public static int parseInt(int value)
     {
         try
         {
-            return Convert.ToInt32(text);
+            return Convert.ToInt32(value);
         }
         catch (Exception)
         {
@@ -134,11 +132,11 @@ public static class Utils
     /// <summary>
     /// true gives 1, false gives 0.
     /// </summary>
-    public static int parseInt(bool text)
+    public static int parseInt(bool value)
     {
         try
         {
-            return Convert.ToInt32(text);
+            return Convert.ToInt32(value);
         }
         catch (Exception)
         {
@@ -147,9 +145,8 @@ public static class Utils
     }
     public static int randRange(int min, int max)
     {
-        System.Random r = System.Random.Shared;
         // The upper bound is inclusive: randRange(1, 6) returns 1 to 6.
-        return r.Next(min, max + 1);
+        return System.Random.Shared.Next(min, max + 1);
     }
 
     /// <summary>
@@ -410,8 +407,8 @@ public static class Utils
     /// Mathf.Round sends halves to the even integer, so 47 gives 50 but 25 gives 20. to is
     /// truncated to int before multiplying.
     /// </summary>
-    public static int RoundOff(float i, float to = 10f)
+    public static int RoundOff(float value, float to = 10f)
     {
-        return ((int)Mathf.Round(i / to) * (int)to);
+        return ((int)Mathf.Round(value / to) * (int)to);
     }
 }
