@@ -81,13 +81,13 @@ public class InitScene : OblalinMonoBehaviour {
 	}
     private void playIntroMusic()
     {
-    	GameObject g = GameObject.Find ("IntroMusic");
+    	GameObject musicObject = GameObject.Find ("IntroMusic");
     	// The music object is kept alive across scene loads so playback continues outside the
     	// menu.
-    	DontDestroyOnLoad(g);
-        AudioSource a = g.GetComponent<AudioSource>();
+    	DontDestroyOnLoad(musicObject);
+        AudioSource music = musicObject.GetComponent<AudioSource>();
 		if(!introMusicPlayed) {
-	        a.Play();
+	        music.Play();
 	        introMusicPlayed = true;
 	    }
         
@@ -229,8 +229,8 @@ public class InitScene : OblalinMonoBehaviour {
 		bugPanel = Utils.FindInactiveGameObject(uiCanvas, "BugReportPanel");
 		Text bugTitle = bugPanel.transform.Find("YellowPanel/TitleText").GetComponent<Text>();
 		bugTitle.text = Texts.inst.get ("REPORT BUG");
-		Text sendPresentTitle = bugPanel.transform.Find("YellowPanel/SendButton/Text").GetComponent<Text>();
-		sendPresentTitle.text = Texts.inst.get ("SEND");
+		Text sendButtonText = bugPanel.transform.Find("YellowPanel/SendButton/Text").GetComponent<Text>();
+		sendButtonText.text = Texts.inst.get ("SEND");
 		bugPanel.SetActive (false);
 	}
 	private static void onReportResult(WWW www) {
@@ -311,11 +311,11 @@ public class InitScene : OblalinMonoBehaviour {
 			                    // The promo reply is a pipe-separated list of at least eleven
 			                    // fields; a shorter reply throws on indexing and is swallowed by
 			                    // the surrounding catch, so no panel is shown.
-			                    string[] ma = www.text.Split('|');
-			                    string imageURL = ma[0],textLine1 = ma[1],textLine2 = ma[2],buttonText = ma[3];
-			                    string action = ma[4], platformAndroid = ma[5], platformApple = ma[6], appVersion = ma[7], appID = ma[8];
-			                    bool isImage = ma[9]=="yes";
-			                    bool isShareLink = ma[10]=="yes";
+			                    string[] promoFields = www.text.Split('|');
+			                    string imageURL = promoFields[0],textLine1 = promoFields[1],textLine2 = promoFields[2],buttonText = promoFields[3];
+			                    string action = promoFields[4], platformAndroid = promoFields[5], platformApple = promoFields[6], appVersion = promoFields[7], appID = promoFields[8];
+			                    bool isImage = promoFields[9]=="yes";
+			                    bool isShareLink = promoFields[10]=="yes";
 						
 								GameObject go = Utils.FindInactiveGameObject(uiCanvas, "PromoPanel");
 								PromoPanelMono pp = Utils.FindInactiveGameObject(go, "YellowPanel").GetComponent<PromoPanelMono>();
@@ -420,8 +420,8 @@ public class InitScene : OblalinMonoBehaviour {
 				});
 			}
 			else {
-				PopupManager.instance.ShowPopup(Texts.inst.get("Can you give us some feedback?"), Texts.inst.get("Yes"), Texts.inst.get("No"), delegate(int buttonIndex2) {
-					if(buttonIndex2 == 0) {
+				PopupManager.instance.ShowPopup(Texts.inst.get("Can you give us some feedback?"), Texts.inst.get("Yes"), Texts.inst.get("No"), delegate(int buttonIndexSub) {
+					if(buttonIndexSub == 0) {
 						bugPanel.SetActive (true);
 						BugReportPanelMono bp = Utils.FindInactiveGameObject (bugPanel, "YellowPanel").GetComponent<BugReportPanelMono> ();
 						bp.onShow (false);
@@ -456,7 +456,7 @@ public class InitScene : OblalinMonoBehaviour {
 	private void onLangSelected(string langCode) {
 		// Language files are loaded by the exact button or stored code; an unknown code leaves the
 		// current texts and canvases unchanged.
-		TextAsset ta = (TextAsset)Resources.Load<TextAsset>("Langs/" + langCode);
+		TextAsset ta = Resources.Load<TextAsset>("Langs/" + langCode);
 		if(ta == null) {
 			Utils.trace("[ERROR]lang not found "+langCode);
 			return;
@@ -464,7 +464,7 @@ public class InitScene : OblalinMonoBehaviour {
 		Texts.inst.Load(ta.text, langCode);
 		// The COMMON file is loaded on top of the selected language with the extra false argument,
 		// after the language file itself.
-		TextAsset taCommon = (TextAsset)Resources.Load<TextAsset>("Langs/COMMON");
+		TextAsset taCommon = Resources.Load<TextAsset>("Langs/COMMON");
 		if (taCommon != null)
 			Texts.inst.Load(taCommon.text, langCode, false);
 		PlayerPrefs.SetString("selLang", langCode);
@@ -484,14 +484,14 @@ public class InitScene : OblalinMonoBehaviour {
 		}
 		langFlagIcon.GetComponent<Image>().sprite = Resources.Load<Sprite>("Images/flags/" + langCode);
 
-		string lang3 = langCode.ToLower();
+		string getSocialLang = langCode.ToLower();
 
-		lang3 = lang3=="zh" ? "zh-Hans" : lang3;
+		getSocialLang = getSocialLang=="zh" ? "zh-Hans" : getSocialLang;
 
-		if(lang3 == "en" || lang3 == "de" || lang3 == "fr" || lang3 == "es" || lang3 == "it"
-			|| lang3 == "ja" || lang3 == "pl" || lang3 == "pt" || lang3 == "ru" || lang3 == "tr"
-			|| lang3 == "hi" || lang3 == "zh-Hans") {
-			Utils.trace("GetSocial LANG SET TO: " + lang3);
+		if(getSocialLang == "en" || getSocialLang == "de" || getSocialLang == "fr" || getSocialLang == "es" || getSocialLang == "it"
+			|| getSocialLang == "ja" || getSocialLang == "pl" || getSocialLang == "pt" || getSocialLang == "ru" || getSocialLang == "tr"
+			|| getSocialLang == "hi" || getSocialLang == "zh-Hans") {
+			Utils.trace("GetSocial LANG SET TO: " + getSocialLang);
 		}
 		// The tutorial is offered only on the first launch and only until the player has answered
 		// once; either answer stores tutorialOffered.
@@ -562,7 +562,7 @@ public class InitScene : OblalinMonoBehaviour {
 	}
 	
 	private void onMyAchievementsClick() {
-		AchievementsManager.getInstance().requestAchievements((System.Action<List<Achievement>>)delegate(List<Achievement> myAchievements) {
+		AchievementsManager.getInstance().requestAchievements(delegate(List<Achievement> myAchievements) {
 			// With an empty list the panel is not opened at all.
 			if(myAchievements.Count == 0)
 				return;
@@ -581,8 +581,7 @@ public class InitScene : OblalinMonoBehaviour {
 			}
 			foreach(Achievement ach in myAchievements) {
 				string prefabName = "Prefabs/"+(!ach.isCompleted()?"MyAchievementItemGrey":"MyAchievementItem");
-				var theItem = Resources.Load(prefabName);
-				GameObject go = (GameObject)UnityEngine.Object.Instantiate(theItem);
+				GameObject go = (GameObject)UnityEngine.Object.Instantiate(Resources.Load(prefabName));
 				go.transform.Find("Text").GetComponent<Text>().text = Texts.inst.get(ach.id);
 				go.transform.Find("XPText").GetComponent<Text>().text = "" + ach.xp;
 				string imageName = "Images/Achievements/" + ach.id + (!ach.isCompleted() ? "_grey" : String.Empty);
