@@ -50,7 +50,7 @@ public class OnlineScene : OblalinMonoBehaviour
 
 	private int fbResultID;
 
-	private bool logginIn = false;
+	private bool loggingIn = false;
 
 	public static bool googleconfset = false;
 
@@ -183,7 +183,7 @@ public class OnlineScene : OblalinMonoBehaviour
 			model.selfPlayerInfo.password = PlayerPrefs.GetString("rememberMePassword");
 			model.selfPlayerInfo.id = PlayerPrefs.GetInt("rememberMeID");
 
-			logginIn = true;
+			loggingIn = true;
 
 			WWWClient client = new WWWClient(this, Config.LOGIN_URL + "/username/" + Uri.EscapeDataString(model.selfPlayerInfo.nickname) + "/password/" + Uri.EscapeDataString(model.selfPlayerInfo.password) + 
 				"/gameID/" + Config.GAME_ID + "/restoreIAP/" + Config.ENABLE_IAP);
@@ -209,7 +209,7 @@ public class OnlineScene : OblalinMonoBehaviour
 	private void onLoginResult(WWW www)
 	{
 		Debug.Log ("LoginDone:" + www.text);
-		logginIn = false;
+		loggingIn = false;
 		if(www.text == "1")
 		{
 			PlayerPrefs.SetInt("rememberMe", 0);
@@ -280,12 +280,12 @@ public class OnlineScene : OblalinMonoBehaviour
 				onBackClick();
 			}
 		});
-		logginIn = false;
+		loggingIn = false;
 	}
 
 	private void onGuestLoginFailed(WWW www = null)
 	{
-		logginIn = false;
+		loggingIn = false;
 		guestButton.enabled = true;
 		ElnovexSingleton<Elnovex.PopupManager>.instance.ShowPopup(Texts.inst.get("Guest login failed. Please try again"), (int buttonIndex) =>
 		{
@@ -299,7 +299,7 @@ public class OnlineScene : OblalinMonoBehaviour
 	private void onLoginTimeout()
 	{
 		Utils.trace("Google Login timedout");
-		logginIn = false;
+		loggingIn = false;
 		ElnovexSingleton<Elnovex.PopupManager>.instance.ShowPopup(Texts.inst.get("Login failed. Please ensure you have internet connection and try again"), (int buttonIndex) =>
 		{
 			if(Config.OS == "desktop")
@@ -311,7 +311,7 @@ public class OnlineScene : OblalinMonoBehaviour
 
 	private void onGuestLoginTimeout()
 	{
-		logginIn = false;
+		loggingIn = false;
 		guestButton.enabled = true;
 		ElnovexSingleton<Elnovex.PopupManager>.instance.ShowPopup(Texts.inst.get("Guest login failed. Please try again"), (int buttonIndex) =>
 		{
@@ -325,7 +325,7 @@ public class OnlineScene : OblalinMonoBehaviour
 	private void onGuestClick()
 	{
 		guestButton.enabled = false;
-		logginIn = true;
+		loggingIn = true;
 		WWWClient client = new WWWClient(this, Config.GUEST_URL);
 		client.OnDone = onGuestLoginResult;
 		client.Request();
@@ -343,10 +343,10 @@ public class OnlineScene : OblalinMonoBehaviour
 					onBackClick ();
 				}
 			});
-			logginIn = false;
+			loggingIn = false;
 		} else {
 			Debug.Log ("LoginDone:" + www.text);
-					logginIn = false;
+					loggingIn = false;
 					try {
 							JSONNode response = JSON.Parse (www.text);
 
@@ -402,7 +402,7 @@ public class OnlineScene : OblalinMonoBehaviour
 		{
 			model.selfPlayerInfo.nickname = usernameInput.text;
 			model.selfPlayerInfo.password = passwordInput.text;
-			logginIn = true;
+			loggingIn = true;
 			WWWClient client = new WWWClient(this, Config.LOGIN_URL + "/username/" + Uri.EscapeDataString(model.selfPlayerInfo.nickname) + "/password/" + Uri.EscapeDataString(model.selfPlayerInfo.password) + 
 				"/gameID/" + Config.GAME_ID + "/restoreIAP/" + Config.ENABLE_IAP);
 			client.OnDone = onLoginResult;
@@ -418,7 +418,7 @@ public class OnlineScene : OblalinMonoBehaviour
 		Scenes.Load("RegisterScene", null);
 	}
 
-	private void onLostPassClick(Text btn)
+	private void onLostPassClick(Text target)
 	{
 		showLostPopUp(string.Empty);
 	}
@@ -428,9 +428,9 @@ public class OnlineScene : OblalinMonoBehaviour
 		ElnovexSingleton<Elnovex.PopupManager>.instance.ShowInputPopup2(
 			Texts.inst.get("Enter you email and we will send you a new password") + errAdd,
 			string.Empty,  string.Empty, Texts.inst.get("Send new password"), Texts.inst.get("Cancel"),
-			(string responseStr, int buttonindex) =>
+			(string responseStr, int buttonIndex) =>
 			{
-				if(buttonindex==0)
+				if(buttonIndex==0)
 				{
 					if(RegexUtilities.IsValidEmail(responseStr))
 					{
@@ -483,13 +483,13 @@ public class OnlineScene : OblalinMonoBehaviour
 		Debug.Log ("onLoginRegisterClick");
 		loginCanvas.SetActive (true);
 
-		var h = GameObject.Find ("LoginRegisterButton").transform.position.y;
-		var f = googleButton.transform.position.y;
+		var loginRegisterY = GameObject.Find ("LoginRegisterButton").transform.position.y;
+		var googleY = googleButton.transform.position.y;
 
 		GameObject.Find ("LoginRegisterButton").SetActive (false);
-		GameObject.Find ("FacebookLoginButton").transform.position = new Vector3 (GameObject.Find ("FacebookLoginButton").transform.position.x, f);
-		googleButton.transform.position = new Vector3 (googleButton.transform.position.x, h);
-		guestButton.transform.position = new Vector3(guestButton.transform.position.x, h);
+		GameObject.Find ("FacebookLoginButton").transform.position = new Vector3 (GameObject.Find ("FacebookLoginButton").transform.position.x, googleY);
+		googleButton.transform.position = new Vector3 (googleButton.transform.position.x, loginRegisterY);
+		guestButton.transform.position = new Vector3(guestButton.transform.position.x, loginRegisterY);
 		buttonsCanvas.GetComponent<RectTransform> ().SetInsetAndSizeFromParentEdge (RectTransform.Edge.Left, 100, 300);
 	}
 
@@ -497,7 +497,7 @@ public class OnlineScene : OblalinMonoBehaviour
 	{
 		Debug.Log("onFBLoginClick");
 		facebookLoginButton.interactable = false;
-		logginIn = true;
+		loggingIn = true;
 		FB.LogOut();
 		if(Config.OS == "android" || Config.OS == "apple")
 		{
@@ -561,7 +561,7 @@ public class OnlineScene : OblalinMonoBehaviour
 		{
 			ElnovexSingleton<Elnovex.PopupManager>.instance.ShowPopup("Unable to login with facebook. Please try again");
 			facebookLoginButton.interactable = true;
-			logginIn = false;
+			loggingIn = false;
 		}
 	}
 
@@ -577,7 +577,7 @@ public class OnlineScene : OblalinMonoBehaviour
         {
 			Utils.trace("[ERROR]FB - LOG ERROR");
 			fbLoginFailed("null result");
-			logginIn = false;
+			loggingIn = false;
             return;
         }
 		
@@ -588,11 +588,11 @@ public class OnlineScene : OblalinMonoBehaviour
 		if (!string.IsNullOrEmpty(error)) 
 		{
 			ElnovexSingleton<Elnovex.PopupManager>.instance.ShowPopup("Login failed\n " + result.Error);
-			logginIn = false;
+			loggingIn = false;
 		}
 		else if (cancelled) 
 		{
-			logginIn = false;
+			loggingIn = false;
 			facebookLoginButton.interactable = true;
 		}
 		else if (!string.IsNullOrEmpty (rawResult)) 
@@ -609,7 +609,7 @@ public class OnlineScene : OblalinMonoBehaviour
 		} 
 		else 
 		{
-			logginIn = false;
+			loggingIn = false;
 			fbLoginFailed("empty response");
 		}
 	}
@@ -719,7 +719,7 @@ public class OnlineScene : OblalinMonoBehaviour
 			onFBLoginTimeout();
 			return;
 		}
-		logginIn = false;
+		loggingIn = false;
 		if(text.Length == 1)
 		{
 			int result = Utils.parseInt(text);
@@ -737,20 +737,20 @@ public class OnlineScene : OblalinMonoBehaviour
 			
 		}
 		
-		string[] arr = text.Split(new char[]{','});
-		if (arr == null) 
+		string[] resultParts = text.Split(new char[]{','});
+		if (resultParts == null) 
         {
             return;
         }
-        if(arr.Length != 4 || Utils.parseInt(arr[0]) != 9)
+        if(resultParts.Length != 4 || Utils.parseInt(resultParts[0]) != 9)
 		{
 			ElnovexSingleton<Elnovex.PopupManager>.instance.ShowPopup(Texts.inst.get("Login failed. Please ensure you have internet connection and try again"));
 		}
 		else
 		{
-			fbResultOrigUsername = arr[1];
-			fbResultExtID = arr[2];
-			fbResultID = Utils.parseInt(arr[3]);
+			fbResultOrigUsername = resultParts[1];
+			fbResultExtID = resultParts[2];
+			fbResultID = Utils.parseInt(resultParts[3]);
 			
 			if(fbResultOrigUsername.IndexOf("f_") == 0)
 			{
@@ -813,9 +813,9 @@ public class OnlineScene : OblalinMonoBehaviour
 	}
 
 
-	private void showProblematicNickname(string errID)
+	private void showProblematicNickname(string errText)
 	{
-		ElnovexSingleton<Elnovex.PopupManager>.instance.ShowInputPopup(Texts.inst.get("Select username") + "\n\n<color=highlight>" + errID + "</color>", string.Empty , string.Empty, "OK",
+		ElnovexSingleton<Elnovex.PopupManager>.instance.ShowInputPopup(Texts.inst.get("Select username") + "\n\n<color=highlight>" + errText + "</color>", string.Empty , string.Empty, "OK",
 		    (string responseStr, int buttonIndex) =>
 			{
 								fbResultUsername = responseStr;
@@ -856,7 +856,6 @@ public class OnlineScene : OblalinMonoBehaviour
 
 	private void onFBLoginFailed(WWW www)
 	{
-		string assd = (www==null)? string.Empty: www.error + "|" + urlLoginFB;
 		ElnovexSingleton<Elnovex.PopupManager>.instance.ShowPopup(Texts.inst.get("Login failed. Please ensure you have internet connection and try again"));
 	}
 	
@@ -889,8 +888,8 @@ public class OnlineScene : OblalinMonoBehaviour
 	protected override void OblalinUpdate()
 	{
 		base.OblalinUpdate ();
-		if (waitingCover != null && this.logginIn != waitingCover.activeSelf) {
-			waitingCover.SetActive(this.logginIn);
+		if (waitingCover != null && this.loggingIn != waitingCover.activeSelf) {
+			waitingCover.SetActive(this.loggingIn);
 		}
 
 		if(Input.GetKeyDown(KeyCode.Escape))
