@@ -130,9 +130,7 @@ public class LoggedLobbyScene : OblalinMonoBehaviour
     /// </summary>
     public void onJoinTableResponse(Packet packet)
     {
-        String packetName = packet.name;
-        Message packetData = packet.message;
-        JoinTableResponseCmd message = (JoinTableResponseCmd)packetData;
+        JoinTableResponseCmd message = (JoinTableResponseCmd)packet.message;
         if (message.errorCode == BaseErrorCodes.ERRCODE_NO_ERROR && message.joined == "waiting" && Scenes.currentSceneName == "LoggedLobbyScene")
         {
             pendingJoinedRoomID = message.roomID;
@@ -246,8 +244,8 @@ public class LoggedLobbyScene : OblalinMonoBehaviour
         boardsMenu.transform.SetParent(boardImagePanel.transform, false);
         boardsMenu.SetActive(false);
 
-        Image garget = Utils.FindInactiveGameObject(uiCanvas, "RanksImage").GetComponent<Image>();
-        Utils.addEventListener(garget, onRanksClick, EventTriggerType.PointerDown);
+        Image ranksImage = Utils.FindInactiveGameObject(uiCanvas, "RanksImage").GetComponent<Image>();
+        Utils.addEventListener(ranksImage, onRanksClick, EventTriggerType.PointerDown);
         top100Panel = Utils.FindInactiveGameObject(uiCanvas, "RanksPanel").gameObject;
         top100Panel.SetActive(false);
     }
@@ -307,7 +305,7 @@ public class LoggedLobbyScene : OblalinMonoBehaviour
             if (Config.OS == "android" || Config.OS == "apple")
             {
 
-                AppodealAds.Unity.Api.Appodeal.show(3);
+                AppodealAds.Unity.Api.Appodeal.show(AppodealAds.Unity.Api.Appodeal.INTERSTITIAL);
             }
         }
         else if (model.loggedWithFacebook && (PlayerPrefs.GetInt("fb_pass_set") != 1) && model.selfPlayerInfo.password != null && model.selfPlayerInfo.password.Length == 5)
@@ -320,9 +318,9 @@ public class LoggedLobbyScene : OblalinMonoBehaviour
         }
     }
 
-    private void showSetPasswordFacebookGoogle(string errID = "")
+    private void showSetPasswordFacebookGoogle(string errText = "")
     {
-        ElnovexSingleton<Elnovex.PopupManager>.instance.ShowInputPopup(Texts.inst.get("Please set a password for your Oblalin account. This will help you recover your account if social login stops working") + "\n\n<color=highlight>" + errID + "</color>", String.Empty,string.Empty, "OK", (string responseStr, int buttonIndex) => {
+        ElnovexSingleton<Elnovex.PopupManager>.instance.ShowInputPopup(Texts.inst.get("Please set a password for your Oblalin account. This will help you recover your account if social login stops working") + "\n\n<color=highlight>" + errText + "</color>", String.Empty,string.Empty, "OK", (string responseStr, int buttonIndex) => {
 
             // The trimmed input must be 6 to 16 characters, and the trimmed value is what is sent.
             // Anything outside that range reopens the prompt with the hint in highlight colour.
@@ -417,7 +415,7 @@ public class LoggedLobbyScene : OblalinMonoBehaviour
     }
 
 
-    private void onRanksClick(Image garget)
+    private void onRanksClick(Image target)
     {
         top100Panel.SetActive(true);
         top100Panel.GetComponentInChildren<Top100Mono>().show();
@@ -722,20 +720,20 @@ public class LoggedLobbyScene : OblalinMonoBehaviour
         // not again on every frame until the scene changes.
         if (pendingJoinedRoomID > 0)
         {
-            int plac = pendingJoinedRoomID;
+            int joinedRoomID = pendingJoinedRoomID;
             pendingJoinedRoomID = 0;
-            Debug.Log("ON AUTO JOIN RESPONSE " + plac);
-            Scenes.Load("WaitingOpenScene", "roomID", "" + plac);
+            Debug.Log("ON AUTO JOIN RESPONSE " + joinedRoomID);
+            Scenes.Load("WaitingOpenScene", "roomID", "" + joinedRoomID);
         }
         // Consumed once in the same way: zeroed before sending, so the invite join goes out a
         // single time. Without a connection the id is still dropped.
         if (InitScene.loginToRoomID > 0)
         {
-            int tv = InitScene.loginToRoomID;
+            int inviteRoomID = InitScene.loginToRoomID;
             InitScene.loginToRoomID = 0;
             if (model.connection != null)
             {
-                model.connection.Send("join table", new JoinTable(tv, "join", "[invite]"));
+                model.connection.Send("join table", new JoinTable(inviteRoomID, "join", "[invite]"));
             }
         }
         // The Escape key, which includes the Android back key, takes the same path as the back
@@ -763,8 +761,7 @@ public class LoggedLobbyScene : OblalinMonoBehaviour
             {
                 // Integer percent of the timeout, e.g. 15 s of 30 gives 50 and 1 s gives 3. The
                 // last value shown is 96 at 29 s, because 30 s takes the timeout branch instead.
-                int val = ((elapsedSecs * 100) / SEEK_ROOM_TIMEOUT_S);
-                progressSlider.value = val;
+                progressSlider.value = ((elapsedSecs * 100) / SEEK_ROOM_TIMEOUT_S);
             }
         }
         // Set by the override handling in OblalinUpdate, so the scene change waits for the next
