@@ -70,8 +70,8 @@ public class ShowRoomsScene : OblalinMonoBehaviour
 		titleText = GameObject.Find("TitleText").GetComponent<Text>();
 		titleText.text = Texts.inst.get (titleText.text);
 		
-		Text Title = GameObject.Find("TitleText").GetComponent<Text>();
-		Title.text = Texts.inst.get("Game rooms").ToUpper();
+		Text gameRoomsTitle = GameObject.Find("TitleText").GetComponent<Text>();
+		gameRoomsTitle.text = Texts.inst.get("Game rooms").ToUpper();
 		
 		newRoomButton = GameObject.Find("NewRoomButton").GetComponent<Button>();
 		newRoomButton.GetComponentInChildren<Text>().text = Texts.inst.get(newRoomButton.GetComponentInChildren<Text>().text);
@@ -89,7 +89,7 @@ public class ShowRoomsScene : OblalinMonoBehaviour
 		backButton = GameObject.Find("BackButton").GetComponent<Button>();
 		backButton.onClick.AddListener(()=>{ onBackClick(); });
 		newRoomButton.onClick.AddListener(()=>{ onNewRoomClick(); });
-		refreshButton.onClick.AddListener(()=>{ onRefreshlick(); });
+		refreshButton.onClick.AddListener(()=>{ onRefreshClick(); });
 	}
 	
 	public void onTables(Packet packet)
@@ -162,9 +162,9 @@ public class ShowRoomsScene : OblalinMonoBehaviour
 		Scenes.Load("CreateRoomScene");
 	}
 	
-	void onRefreshlick()
+	void onRefreshClick()
 	{
-		Utils.trace ("onRefreshlick");
+		Utils.trace ("onRefreshClick");
 		if(_model.connection != null) {
 			_model.connection.Send("get tables", 0);
 			refreshButton.interactable = false;
@@ -329,9 +329,9 @@ public class ShowRoomsScene : OblalinMonoBehaviour
 		}
 		else
 		{
-			PopupManager.instance.ShowInputPopup2(Texts.inst.get ("This room is password protected. If you dont know the password, please join another room")+"\n\n"+Texts.inst.get("Password")+":", string.Empty, string.Empty, Texts.inst.get("JOIN"), Texts.inst.get("Cancel"), (responseStr, buttonindex)=>{
+			PopupManager.instance.ShowInputPopup2(Texts.inst.get ("This room is password protected. If you dont know the password, please join another room")+"\n\n"+Texts.inst.get("Password")+":", string.Empty, string.Empty, Texts.inst.get("JOIN"), Texts.inst.get("Cancel"), (responseStr, buttonIndex)=>{
 				// Button index 0 is the JOIN choice; cancel sends nothing.
-				if (buttonindex == 0 && _model.connection != null) {
+				if (buttonIndex == 0 && _model.connection != null) {
 					_model.connection.Send("join table", new JoinTable(room.id, "join", responseStr));
 				}
             });

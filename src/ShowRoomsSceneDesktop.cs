@@ -24,7 +24,7 @@ public class ShowRoomsSceneDesktop : OblalinMonoBehaviour
 
 	bool filterStrategy = false;
 	bool filterAuction = false;
-	bool filterRenInJail = false;
+	bool filterRentInJail = false;
 	bool filterPreboughtLands = false;
 	bool filterFastGame = false;
 	bool filterSpecialDice = false;
@@ -95,8 +95,8 @@ public class ShowRoomsSceneDesktop : OblalinMonoBehaviour
         // "Game rooms" text below.
         titleText.text = Texts.inst.get(titleText.text);
 
-        Text titleText2 = GameObject.Find("TitleText").GetComponent<Text>();
-        titleText2.text = Texts.inst.get("Game rooms").ToUpper();
+        Text gameRoomsTitle = GameObject.Find("TitleText").GetComponent<Text>();
+        gameRoomsTitle.text = Texts.inst.get("Game rooms").ToUpper();
 
         newRoomButton = GameObject.Find("MainNewRoomButton").GetComponent<Button>();
         newRoomButton.GetComponentInChildren<Text>().text = Texts.inst.get("NEW ROOM");
@@ -119,7 +119,7 @@ public class ShowRoomsSceneDesktop : OblalinMonoBehaviour
 
         newRoomButton.onClick.AddListener(() => { onNewRoomClick(); });
         newRoomButton2.onClick.AddListener(() => { onNewRoomClick(); });
-        refreshButton.onClick.AddListener(() => { onRefreshlick(); });
+        refreshButton.onClick.AddListener(() => { onRefreshClick(); });
         resetButton.onClick.AddListener(() => { onResetClick(); });
 
         boardsCombo = populateComboBox("BoardsComboBox", false);
@@ -158,7 +158,7 @@ public class ShowRoomsSceneDesktop : OblalinMonoBehaviour
 	}
 	void onRentSwitch(bool selected)
 	{
-		filterRenInJail = selected;
+		filterRentInJail = selected;
 		Filter();
 	}
 	void onPreboughtSwitch(bool selected)
@@ -233,7 +233,7 @@ public class ShowRoomsSceneDesktop : OblalinMonoBehaviour
 		if (filterAuction && (tbl.auctionMode != true))
 			return false;
 
-		if (filterRenInJail && (tbl.rentInJail != true))
+		if (filterRentInJail && (tbl.rentInJail != true))
 			return false;
 
 		if (filterPreboughtLands && (tbl.preboughtLands != true))
@@ -355,9 +355,9 @@ public class ShowRoomsSceneDesktop : OblalinMonoBehaviour
 		Scenes.Load("CreateRoomScene");
 	}
 
-	void onRefreshlick()
+	void onRefreshClick()
 	{
-		Utils.trace("onRefreshlick");
+		Utils.trace("onRefreshClick");
 
 		if (_model.connection != null)
 		{
@@ -431,13 +431,13 @@ public class ShowRoomsSceneDesktop : OblalinMonoBehaviour
 		int index = 0;
 		foreach (Table tbl in tablesCollection)
 		{
-			GameObject incomeTableObject;
+			GameObject tableItemGameObject;
 
 			try
 			{
 				// A failed prefab load or instantiation skips that room and keeps drawing the
 				// rest.
-				incomeTableObject = (GameObject)Instantiate(Resources.Load("Prefabs/TableItemDesktop"));
+				tableItemGameObject = (GameObject)Instantiate(Resources.Load("Prefabs/TableItemDesktop"));
 			}
 			catch (System.Exception e)
 			{
@@ -447,43 +447,43 @@ public class ShowRoomsSceneDesktop : OblalinMonoBehaviour
 
 			// Rows alternate tint: even rows get full alpha, odd rows get alpha 0. Index counts
 			// only rows that were instantiated, so a failed load does not break the pattern.
-			byte a = (byte)((index % 2) != 0 ? 0 : 255);
-			incomeTableObject.GetComponent<Image>().color = new Color32(0xff, 0xce, 0x49, a);
+			byte alpha = (byte)((index % 2) != 0 ? 0 : 255);
+			tableItemGameObject.GetComponent<Image>().color = new Color32(0xff, 0xce, 0x49, alpha);
 
-			var gameName = incomeTableObject.transform.Find("GameNameText").GetComponent<Text>();
+			var gameName = tableItemGameObject.transform.Find("GameNameText").GetComponent<Text>();
 			gameName.text = tbl.creatorUsername;
 
-			var numberPlayers = incomeTableObject.transform.Find("PlayersText").GetComponent<Text>();
-			numberPlayers.text = tbl.numPlayers + " / " + tbl.maxPlayers;
+			var playersText = tableItemGameObject.transform.Find("PlayersText").GetComponent<Text>();
+			playersText.text = tbl.numPlayers + " / " + tbl.maxPlayers;
 
-			var numberBoardNum = incomeTableObject.transform.Find("BoardNum").GetComponent<Text>();
-			numberBoardNum.text = Texts.inst.get(tbl.roomGameTypeID);
+			var boardText = tableItemGameObject.transform.Find("BoardNum").GetComponent<Text>();
+			boardText.text = Texts.inst.get(tbl.roomGameTypeID);
 
-			var numberMoney = incomeTableObject.transform.Find("MoneyText").GetComponent<Text>();
-			numberMoney.text = tbl.startMoney + string.Empty;
+			var moneyText = tableItemGameObject.transform.Find("MoneyText").GetComponent<Text>();
+			moneyText.text = tbl.startMoney + string.Empty;
 
-			GameObject lockedImage = incomeTableObject.transform.Find("LockedImage").gameObject;
+			GameObject lockedImage = tableItemGameObject.transform.Find("LockedImage").gameObject;
 			lockedImage.SetActive(tbl.hasPassword);
 
-			GameObject preboughtLandsImage = incomeTableObject.transform.Find("PreboughtLandsImage").gameObject;
+			GameObject preboughtLandsImage = tableItemGameObject.transform.Find("PreboughtLandsImage").gameObject;
 			preboughtLandsImage.SetActive(tbl.preboughtLands);
 
-			GameObject fastGameImage = incomeTableObject.transform.Find("FastGameImage").gameObject;
+			GameObject fastGameImage = tableItemGameObject.transform.Find("FastGameImage").gameObject;
 			fastGameImage.SetActive(tbl.isFastGame);
 
-			GameObject speedDiceImage = incomeTableObject.transform.Find("SpeedDiceImage").gameObject;
+			GameObject speedDiceImage = tableItemGameObject.transform.Find("SpeedDiceImage").gameObject;
 			speedDiceImage.SetActive(tbl.speedDice);
 
-			GameObject jailRentImage = incomeTableObject.transform.Find("JailRentImage").gameObject;
+			GameObject jailRentImage = tableItemGameObject.transform.Find("JailRentImage").gameObject;
 			jailRentImage.SetActive(tbl.rentInJail);
 
-			GameObject auctionModeImage = incomeTableObject.transform.Find("AuctionModeImage").gameObject;
+			GameObject auctionModeImage = tableItemGameObject.transform.Find("AuctionModeImage").gameObject;
 			auctionModeImage.SetActive(tbl.auctionMode);
 
-			GameObject strategyCardsImage = incomeTableObject.transform.Find("StrategyCardsImage").gameObject;
+			GameObject strategyCardsImage = tableItemGameObject.transform.Find("StrategyCardsImage").gameObject;
 			strategyCardsImage.SetActive(tbl.strategyCards);
 
-			GameObject capitalWin = incomeTableObject.transform.Find("capitalWin").gameObject;
+			GameObject capitalWin = tableItemGameObject.transform.Find("capitalWin").gameObject;
 			// Win targets are shown only when above zero, with a "$" prefix.
 			capitalWin.SetActive(tbl.capitalWin > 0);
 			if (tbl.capitalWin > 0)
@@ -491,29 +491,29 @@ public class ShowRoomsSceneDesktop : OblalinMonoBehaviour
 				capitalWin.GetComponentInChildren<Text>().text = "$" + tbl.capitalWin;
 			}
 
-			GameObject rentalWin = incomeTableObject.transform.Find("rentalWin").gameObject;
+			GameObject rentalWin = tableItemGameObject.transform.Find("rentalWin").gameObject;
 			rentalWin.SetActive(tbl.rentalWin > 0);
 			if (tbl.rentalWin > 0)
 			{
 				rentalWin.GetComponentInChildren<Text>().text = "$" + tbl.rentalWin;
 			}
 
-			var boardImage = incomeTableObject.transform.Find("BoardImage").GetComponent<Image>();
+			var boardImage = tableItemGameObject.transform.Find("BoardImage").GetComponent<Image>();
 			boardImage.sprite = Resources.Load<Sprite>("Images/boards/" + tbl.roomGameTypeID);
 
 			// This uses the same participant test as Filter. It decides whether the button rejoins
 			// a running game or sends a join request.
 			bool rejoin = tbl.participantUsernames != null && System.Array.IndexOf(tbl.participantUsernames, _model.selfPlayerInfo.nickname) > -1;
-			var joinButton = incomeTableObject.transform.Find("JoinButton").GetComponent<Button>();
+			var joinButton = tableItemGameObject.transform.Find("JoinButton").GetComponent<Button>();
 			joinButton.GetComponentInChildren<Text>().text = rejoin == false ? Texts.inst.get("JOIN") : Texts.inst.get("REJOIN");
 
 			if (rejoin) joinButton.onClick.AddListener(() => { onReJoinClick(); });
 			else joinButton.onClick.AddListener(() => { onJoinClick(); });
 
-			TableMono table = incomeTableObject.GetComponent<TableMono>();
-			table.table = tbl;
+			TableMono tableItem = tableItemGameObject.GetComponent<TableMono>();
+			tableItem.table = tbl;
 
-			incomeTableObject.transform.SetParent(tablesCanvas.transform, true);
+			tableItemGameObject.transform.SetParent(tablesCanvas.transform, true);
 			index++;
 		}
 		// Drawing the list always hides the waiting canvas, even when no rows were created.
@@ -534,15 +534,15 @@ public class ShowRoomsSceneDesktop : OblalinMonoBehaviour
 		if (senderObject == null || senderObject.transform == null || senderObject.transform.parent == null)
 			return;
 
-		GameObject incomeTableObject = senderObject.transform.parent.gameObject;
-		if (incomeTableObject == null)
+		GameObject tableItemGameObject = senderObject.transform.parent.gameObject;
+		if (tableItemGameObject == null)
 			return;
 
-		TableMono table1 = incomeTableObject.GetComponent<TableMono>();
-		if (table1 == null)
+		TableMono tableItem = tableItemGameObject.GetComponent<TableMono>();
+		if (tableItem == null)
 			return;
 
-		Table room = table1.table;
+		Table room = tableItem.table;
 
 		if (room == null)
 			return;
@@ -573,9 +573,9 @@ public class ShowRoomsSceneDesktop : OblalinMonoBehaviour
 		}
 		else
 		{
-            ElnovexSingleton<PopupManager>.instance.ShowInputPopup2(Texts.inst.get("This room is password protected. If you dont know the password, please join another room") + "\n\n" + Texts.inst.get("Password") + ":", string.Empty, string.Empty, Texts.inst.get("JOIN"), Texts.inst.get("Cancel"), (string responseStr, int buttonindex) => {
+            ElnovexSingleton<PopupManager>.instance.ShowInputPopup2(Texts.inst.get("This room is password protected. If you dont know the password, please join another room") + "\n\n" + Texts.inst.get("Password") + ":", string.Empty, string.Empty, Texts.inst.get("JOIN"), Texts.inst.get("Cancel"), (string responseStr, int buttonIndex) => {
 				// Button index 0 is the JOIN button. Cancel sends nothing.
-				if (buttonindex == 0)
+				if (buttonIndex == 0)
                 {
                     if (_model.connection != null)
                     {
@@ -593,14 +593,14 @@ public class ShowRoomsSceneDesktop : OblalinMonoBehaviour
 		if (senderObject == null)
 			return;
 
-		var incomeTableObject = senderObject.transform.parent.gameObject;
+		var tableItemGameObject = senderObject.transform.parent.gameObject;
 
-		if (incomeTableObject == null)
+		if (tableItemGameObject == null)
 			return;
 
-		var table = incomeTableObject.GetComponent<TableMono>();
+		var tableItem = tableItemGameObject.GetComponent<TableMono>();
 
-		var room = table.table;
+		var room = tableItem.table;
 		if (room == null)
 			return;
 
