@@ -50,7 +50,7 @@ public class WaitingOpenScene : OblalinMonoBehaviour
     private GameObject capitalWin;
     private GameObject rentalWin;
     private Image boardImage;
-    private Button joinBtn;
+    private Button exitBtn;
     private Button addRobot;
     private Button inviteFriends;
 
@@ -114,11 +114,11 @@ public class WaitingOpenScene : OblalinMonoBehaviour
         rentalWin = GameObject.Find("rentalWinImage");
         boardImage = GameObject.Find("BoardImage").GetComponent<Image>();
 
-        joinBtn = GameObject.Find("ExitButton").GetComponent<Button>();
+        exitBtn = GameObject.Find("ExitButton").GetComponent<Button>();
         addRobot = GameObject.Find("AddRobotButton").GetComponent<Button>();
         inviteFriends = GameObject.Find("InviteFriendsButton").GetComponent<Button>();
 
-        joinBtn.onClick.AddListener(() =>
+        exitBtn.onClick.AddListener(() =>
         {
             onExitClick();
         });
@@ -233,12 +233,12 @@ public class WaitingOpenScene : OblalinMonoBehaviour
         // The board sprite is looked up by game type id; Resources.Load returns null when no such
         // sprite exists.
         boardImage.sprite = Resources.Load<Sprite>("Images/boards/" + tbl.roomGameTypeID);
-        var boardNum = GameObject.Find("BoardNum").GetComponent<Text>();
+        var boardText = GameObject.Find("BoardNum").GetComponent<Text>();
 
         // Board number 0, or a type missing from boardNumbers, blanks the label; number 3 shows
         // "B3".
-        int num = (_model.boardNumbers.ContainsKey(tbl.roomGameTypeID)) ? (int)_model.boardNumbers[tbl.roomGameTypeID] : 0;
-        boardNum.text = (num != 0) ? "B" + num : string.Empty;
+        int boardNum = (_model.boardNumbers.ContainsKey(tbl.roomGameTypeID)) ? _model.boardNumbers[tbl.roomGameTypeID] : 0;
+        boardText.text = (boardNum != 0) ? "B" + boardNum : string.Empty;
 
         // Only the table creator sees the add-robot button.
         this.addRobot.gameObject.SetActive(tbl.creatorUsername == _model.selfPlayerInfo.nickname);
@@ -263,9 +263,9 @@ public class WaitingOpenScene : OblalinMonoBehaviour
             // Waiting indicators start at seat 2; each is shown only while its seat is empty.
             if (i > 0)
             {
-                GameObject obj = Utils.FindInactiveGameObject(uiCanvas, "Waiting" + (i + 1));
-                if (obj != null)
-                    obj.SetActive(isEmpty);
+                GameObject waitingIndicator = Utils.FindInactiveGameObject(uiCanvas, "Waiting" + (i + 1));
+                if (waitingIndicator != null)
+                    waitingIndicator.SetActive(isEmpty);
             }
         }
      
@@ -275,9 +275,9 @@ public class WaitingOpenScene : OblalinMonoBehaviour
             var playerText = GameObject.Find("Player" + (i + 1) + "Text");
             if (playerText != null)
                 playerText.SetActive(false);
-            GameObject obj = GameObject.Find("Waiting" + (i + 1));
-            if (obj != null)
-                obj.SetActive(false);
+            GameObject waitingIndicator = GameObject.Find("Waiting" + (i + 1));
+            if (waitingIndicator != null)
+                waitingIndicator.SetActive(false);
         }
 
 
