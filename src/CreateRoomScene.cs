@@ -33,8 +33,8 @@ public class CreateRoomScene : OblalinMonoBehaviour
 
 		for (int i = 2; i <= 6; i++)
 		{
-			int num = i;
-			GameObject.Find(i + "Players").GetComponent<Button>().onClick.AddListener(() => { selectedNumPlayers = num; });
+			int numPlayers = i;
+			GameObject.Find(i + "Players").GetComponent<Button>().onClick.AddListener(() => { selectedNumPlayers = numPlayers; });
 		}
 
 		moneySlider = GameObject.Find("MoneySlider").GetComponent<Slider>();

@@ -72,7 +72,7 @@ public class RegisterScene : OblalinMonoBehaviour {
 		Application.OpenURL(Config.TERMS_URL);
 	}
 
-    private void onConsentClick(Text terms) {
+    private void onConsentClick(Text privacyPolicy) {
         Application.OpenURL(Config.PRIVACY_POLICY_URL);
     }
 
