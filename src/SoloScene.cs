@@ -215,8 +215,8 @@ public class SoloScene : OblalinMonoBehaviour {
 	/// round(2099, 100) is 2100.
 	/// </summary>
 	float round(int num, int places) {
-		float numf = (float)num / places;
-		float rounded = Mathf.Round (numf);
+		float quotient = (float)num / places;
+		float rounded = Mathf.Round (quotient);
 		return rounded * places;
 	}
 
@@ -261,15 +261,15 @@ public class SoloScene : OblalinMonoBehaviour {
 
 	void populateRentalsComboBox()
 	{
-		GameObject capitalComboBoxBackground = GameObject.Find ("WinRentalsComboBox/ComboboxIconsBackground");
-		GameObject comboboxIcons = Utils.FindInactiveGameObject(capitalComboBoxBackground, "ListViewIcons");
+		GameObject rentalsComboBoxBackground = GameObject.Find ("WinRentalsComboBox/ComboboxIconsBackground");
+		GameObject comboboxIcons = Utils.FindInactiveGameObject(rentalsComboBoxBackground, "ListViewIcons");
 
 		ListViewIcons listViewIcons = comboboxIcons.GetComponent<ListViewIcons>();
 		ObservableList<ListViewIconsItemDescription> dataSource = listViewIcons.DataSource;
 
-		ListViewIconsItemDescription name = dataSource[0];
+		ListViewIconsItemDescription item = dataSource[0];
 
-		name.Name = Texts.inst.get (name.Name).ToUpper ();
+		item.Name = Texts.inst.get (item.Name).ToUpper ();
 	}
 
 	ListViewIcons populateCapitalsComboBox()
@@ -282,13 +282,13 @@ public class SoloScene : OblalinMonoBehaviour {
 
 		for (int i = 0; i < dataSource.Count; i++) {
 
-			ListViewIconsItemDescription name = dataSource [i];
+			ListViewIconsItemDescription item = dataSource [i];
 			int money =  (int)round((int)moneySlider.value, 100);
-			int sum = money + name.Value;
+			int sum = money + item.Value;
 			// Only the first entry is a translated word. Every other entry shows the start money
 			// plus that entry's Value as a number, so the labels must be rebuilt whenever the
 			// money slider moves.
-			name.Name = i == 0 ? Texts.inst.get (name.Name).ToUpper () : sum + "";
+			item.Name = i == 0 ? Texts.inst.get (item.Name).ToUpper () : sum + "";
 		}
 
 		// Resetting to index 0 means any money change drops a previously chosen capital target.
@@ -412,11 +412,11 @@ public class SoloScene : OblalinMonoBehaviour {
 		string savedGame = PlayerPrefs.GetString ("savedGame1", string.Empty);
 		// An empty save starts nothing, so the click is ignored.
 		if (savedGame.Length > 0) {
-			Dictionary<string, string> list = new Dictionary<string, string> ();
-			list.Add ("isSinglePlayer", "true");
-			list.Add ("restoreGame", savedGame);
-			list.Add ("isRobots", ("true").ToString ());
-			Scenes.Load ("MonopolyScene", list);
+			Dictionary<string, string> scenesManagerParameters = new Dictionary<string, string> ();
+			scenesManagerParameters.Add ("isSinglePlayer", "true");
+			scenesManagerParameters.Add ("restoreGame", savedGame);
+			scenesManagerParameters.Add ("isRobots", "true");
+			Scenes.Load ("MonopolyScene", scenesManagerParameters);
 		}
 	}
 
