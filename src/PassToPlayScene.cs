@@ -68,7 +68,7 @@ public class PassToPlayScene : OblalinMonoBehaviour
 		select( PlayerPrefs.GetInt("ptpNumPlayers", 2) );
 
 
-		moneySlider.value = (float)PlayerPrefs.GetInt("ptpMoney", 2000);
+		moneySlider.value = PlayerPrefs.GetInt("ptpMoney", 2000);
 		MoneySliderChange(moneySlider.value);
 
 		player1.GetComponent<InputField>().text = PlayerPrefs.GetString("ptpPlrName1",  Texts.inst.get("Player") + " 1");
@@ -91,7 +91,7 @@ public class PassToPlayScene : OblalinMonoBehaviour
 		// saved value above that max is clamped by the slider, so the value read back into
 		// addNumRobots can be lower than the stored one.
 		addNumRobots = PlayerPrefs.GetInt("ptpNumRobots", 0);
-		numRobotsSlider.value = (float)addNumRobots;
+		numRobotsSlider.value = addNumRobots;
 		// Overwrites name fields 3 and 4 with robot labels, so saved names for those seats are
 		// replaced whenever robots are restored.
 		NumRobotsSliderChange(numRobotsSlider.value);
@@ -165,13 +165,13 @@ public class PassToPlayScene : OblalinMonoBehaviour
 		
 
 		Text playersText = GameObject.Find("PlayersText").GetComponent<Text>();
-		Text SettingsText = GameObject.Find("SettingsText").GetComponent<Text>();
+		Text settingsText = GameObject.Find("SettingsText").GetComponent<Text>();
 		Text titleText = GameObject.Find("TitleText").GetComponent<Text>();
 
 		this.title = GameObject.Find("TitleText").GetComponent<Text>();
 		this.title.text = Texts.inst.get("New game").ToUpper ();
 		playersText.text = Texts.inst.get ("Players").ToUpper();
-		SettingsText.text = Texts.inst.get (SettingsText.text);
+		settingsText.text = Texts.inst.get (settingsText.text);
 		titleText.text = Texts.inst.get (titleText.text);
 		startBtn.GetComponentInChildren<Text> ().text = Texts.inst.get (startBtn.GetComponentInChildren<Text> ().text);
 		resumeBtn.GetComponentInChildren<Text> ().text = Texts.inst.get (resumeBtn.GetComponentInChildren<Text> ().text);
@@ -281,9 +281,9 @@ public class PassToPlayScene : OblalinMonoBehaviour
 	/// 2250 also gives 2200.
 	/// </summary>
 	float round(int num, int places){
-		float intNum = (float)num / places;
-		float roundedNumber = Mathf.Round(intNum);
-		return roundedNumber*places;
+		float quotient = (float)num / places;
+		float rounded = Mathf.Round(quotient);
+		return rounded*places;
 	}
 
 
@@ -316,8 +316,8 @@ public class PassToPlayScene : OblalinMonoBehaviour
 	public void MoneySliderChange(float newValue)
 	{
 		// Index 0 of the slider's texts is the label set in setupUI, index 1 the value readout.
-		Text money = this.moneySlider.GetComponentsInChildren<Text>()[1];
-		money.text = "$ " + this.round((int)newValue, 100);
+		Text moneyText = this.moneySlider.GetComponentsInChildren<Text>()[1];
+		moneyText.text = "$ " + this.round((int)newValue, 100);
 		// Capital targets depend on the starting money, so the list is rebuilt on every slider
 		// change.
 		populateCapitalsComboBox ();
@@ -332,8 +332,8 @@ public class PassToPlayScene : OblalinMonoBehaviour
 		ObservableList<ListViewIconsItemDescription> rentalsList = rentalsListView.DataSource;
 
 		// Only the first entry is localised; the others keep their own names.
-		ListViewIconsItemDescription pingurce = rentalsList[0];
-		pingurce.Name = Texts.inst.get (pingurce.Name).ToUpper ();
+		ListViewIconsItemDescription item = rentalsList[0];
+		item.Name = Texts.inst.get (item.Name).ToUpper ();
 	}
 
 	private ListViewIcons populateCapitalsComboBox(){
@@ -348,9 +348,9 @@ public class PassToPlayScene : OblalinMonoBehaviour
 			// Each target is the rounded starting money plus the entry's offset, e.g. money 1980
 			// rounds to 2000 and an offset of 1000 shows 3000; entry 0 keeps a localised label
 			// instead of a number.
-			int base_value = (int)this.round((int)moneySlider.value, 100);
-			int val = base_value + capital.Value;
-			capital.Name = i == 0 ? Texts.inst.get(capital.Name).ToUpper () : val + "";
+			int startMoney = (int)this.round((int)moneySlider.value, 100);
+			int target = startMoney + capital.Value;
+			capital.Name = i == 0 ? Texts.inst.get(capital.Name).ToUpper () : target + "";
 		}
 
 		// Resetting to entry 0 means changing the money discards any chosen capital target.
