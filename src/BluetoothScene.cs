@@ -52,16 +52,16 @@ public class BluetoothScene : OblalinMonoBehaviour
     {
         setupUI();
         // Toggles are stored as 0 or 1 and read back into sliders, where value 1 means on.
-        moneySlider.value = (float)PlayerPrefs.GetInt("btMoney", 2000);
+        moneySlider.value = PlayerPrefs.GetInt("btMoney", 2000);
         // This replaces the localized default name set in setupUI; with no saved name the field
         // ends up empty and Start or Join will ask for one.
         nameInput.text = PlayerPrefs.GetString("btPlayerNameSaved", string.Empty);
-        rentToggle.value = (float)PlayerPrefs.GetInt("btRentInJail", 0);
-        preboughtToggle.value = (float)PlayerPrefs.GetInt("btPreboughtLands", 0);
-        fastToggle.value = (float)PlayerPrefs.GetInt("btFastMode", 0);
-        speedDiceToggle.value = (float)PlayerPrefs.GetInt("btSpeedDice", 0);
-        strategyCardsToggle.value = (float)PlayerPrefs.GetInt("btStrategyCards", 0);
-        auctionToggle.value = (float)PlayerPrefs.GetInt("btAuctionMode", 0);
+        rentToggle.value = PlayerPrefs.GetInt("btRentInJail", 0);
+        preboughtToggle.value = PlayerPrefs.GetInt("btPreboughtLands", 0);
+        fastToggle.value = PlayerPrefs.GetInt("btFastMode", 0);
+        speedDiceToggle.value = PlayerPrefs.GetInt("btSpeedDice", 0);
+        strategyCardsToggle.value = PlayerPrefs.GetInt("btStrategyCards", 0);
+        auctionToggle.value = PlayerPrefs.GetInt("btAuctionMode", 0);
 
         // A saved game counts only when the stored string is longer than 3 characters; this
         // decides whether Resume can be pressed.
@@ -231,9 +231,9 @@ public class BluetoothScene : OblalinMonoBehaviour
     /// </summary>
     private float round(int num, int places)
     {
-        float temp = num / (float)(places);
-        float tempround = Mathf.Round (temp);
-        return tempround * (places);
+        float quotient = num / (float)(places);
+        float rounded = Mathf.Round (quotient);
+        return rounded * (places);
     }
 
     void onPawnClick()
@@ -261,10 +261,10 @@ public class BluetoothScene : OblalinMonoBehaviour
 	{
 		GameObject comboBoxBg = GameObject.Find ("WinRentalsComboBox/ComboboxIconsBackground");
 		GameObject listViewIcons = Utils.FindInactiveGameObject( comboBoxBg, "ListViewIcons" );
-		ListViewIcons cb = listViewIcons.GetComponent<ListViewIcons> ();
-		ObservableList<ListViewIconsItemDescription> remoteStarsInfo = cb.DataSource;
+		ListViewIcons listView = listViewIcons.GetComponent<ListViewIcons> ();
+		ObservableList<ListViewIconsItemDescription> dataSource = listView.DataSource;
         // Only the first rental item has a text label to localize; the rest keep their own names.
-        ListViewIconsItemDescription item = remoteStarsInfo[0];
+        ListViewIconsItemDescription item = dataSource[0];
         item.Name = Texts.inst.get(item.Name).ToUpper();
     }
 
@@ -272,12 +272,12 @@ public class BluetoothScene : OblalinMonoBehaviour
 	{
 		GameObject comboBoxBg = GameObject.Find ("CapitalsComboBox/ComboboxIconsBackground");
         GameObject listViewIcons = Utils.FindInactiveGameObject(comboBoxBg, "ListViewIcons");
-        ListViewIcons cb = listViewIcons.GetComponent<ListViewIcons> ();
-		ObservableList<ListViewIconsItemDescription> remoteStarsInfo = cb.DataSource;
+        ListViewIcons listView = listViewIcons.GetComponent<ListViewIcons> ();
+		ObservableList<ListViewIconsItemDescription> dataSource = listView.DataSource;
 
-		for (int i = 0; i < remoteStarsInfo.Count; i++)
+		for (int i = 0; i < dataSource.Count; i++)
 		{
-			ListViewIconsItemDescription item = remoteStarsInfo[i];
+			ListViewIconsItemDescription item = dataSource[i];
 
 			int startMoney = (int)round ((int)moneySlider.value, 100);
 			int startMoneyPlus = startMoney + item.Value;
@@ -288,11 +288,11 @@ public class BluetoothScene : OblalinMonoBehaviour
 
 		// Every money change rebuilds the labels and resets the selection to index 0, so any
 		// capital goal picked earlier is cleared.
-		cb.SelectedIndex = 0;
+		listView.SelectedIndex = 0;
         GameObject selectedItem = Utils.FindInactiveGameObject(comboBoxBg, "ComboboxIcons");
         selectedItem.GetComponent<UIWidgets.ComboboxIcons>().OnCustomDeselect(null);
 
-        return cb;
+        return listView;
     }
 
     public void NumRobotsSliderChange(float newValue)
@@ -377,14 +377,14 @@ public class BluetoothScene : OblalinMonoBehaviour
             _model.gameType = gameType;
         }
 
-        string serializedObj = PlayerPrefs.GetString("savedBTGame1", string.Empty);
+        string savedGame = PlayerPrefs.GetString("savedBTGame1", string.Empty);
 
         if (isResume)
         {
             GameState gameState = null;
             try
             {
-                gameState = (GameState)WrapSerializer.DeserializeObject(serializedObj, typeof(GameState));
+                gameState = (GameState)WrapSerializer.DeserializeObject(savedGame, typeof(GameState));
             }
             catch (Exception e)
             {
@@ -398,8 +398,8 @@ public class BluetoothScene : OblalinMonoBehaviour
                 return;
             }
 
-            Dictionary<int, BTDevice> devices = _model.bluetoothManager.getAllDevices(false);
-            if (checkPlayers(devices, gameState.players) == false)
+            Dictionary<int, BTDevice> allDevices = _model.bluetoothManager.getAllDevices(false);
+            if (checkPlayers(allDevices, gameState.players) == false)
             {
                 ElnovexSingleton<PopupManager>.instance.ShowPopup(Texts.inst.get("Error") + "\n" + Texts.inst.get("Players are not the same"));
                 return;
@@ -430,9 +430,9 @@ public class BluetoothScene : OblalinMonoBehaviour
 
         // The saved state is attached only when resuming and the string is longer than 5
         // characters.
-        if (isResume && serializedObj.Length > 5)
+        if (isResume && savedGame.Length > 5)
         {
-            dataToBackendMenu.Add("restoreGame", serializedObj);
+            dataToBackendMenu.Add("restoreGame", savedGame);
         }
 
         Scenes.Load("MonopolyScene", dataToBackendMenu);
