@@ -58,8 +58,8 @@ public class CastScene : OblalinMonoBehaviour {
         watchPanel = Utils.FindInactiveGameObject(uiCanvas, "WatchPanel");
 
         // Activated before Connect is called, so the failure popup can appear.
-        GameObject puObj = Utils.FindInactiveGameObject(uiCanvas, "PopupManager");
-        puObj.SetActive(true);
+        GameObject popupManagerObject = Utils.FindInactiveGameObject(uiCanvas, "PopupManager");
+        popupManagerObject.SetActive(true);
         backButton = GameObject.Find("BackButton").GetComponent<Button>();
         backButton.onClick.AddListener(() => { onBackClick(); });
 
@@ -138,23 +138,23 @@ public class CastScene : OblalinMonoBehaviour {
             return;
         }
 
-        string gametypestr = codeFull.Substring(0, 1);
+        string gameTypeDigit = codeFull.Substring(0, 1);
         // The first digit is one-based, so "2451" gives index 1 and room "451".
-        int gamecode = Utils.parseInt(gametypestr) - 1;
+        int gameTypeIndex = Utils.parseInt(gameTypeDigit) - 1;
 
-        // A one-digit code leaves roomstr empty.
-        string roomstr = codeFull.Substring(1);
+        // A one-digit code leaves roomID empty.
+        string roomID = codeFull.Substring(1);
         
         // Keeps the index inside model.gameTypes before it is read below, and a code needs a room.
-        if (gamecode < 0 || gamecode >= model.gameTypes.Length || roomstr.Length == 0)
+        if (gameTypeIndex < 0 || gameTypeIndex >= model.gameTypes.Length || roomID.Length == 0)
         {
             PopupManager.instance.ShowPopup(Texts.inst.get("Invalid code or the game room does not exist!"));
             return;
         }
 
-        model.roomID = Utils.parseInt(roomstr);
-        model.gameType = model.gameTypes[gamecode];
-        Scenes.Load("MonopolyScene", "roomID", roomstr, "isWatch", "true");
+        model.roomID = Utils.parseInt(roomID);
+        model.gameType = model.gameTypes[gameTypeIndex];
+        Scenes.Load("MonopolyScene", "roomID", roomID, "isWatch", "true");
     }
 
     public void OnSceneExit()
