@@ -27,7 +27,7 @@ public class ProfileScene : OblalinMonoBehaviour {
 	
 	// Use this for initialization
 	void Start () {
-		GameObject UICanvasObject = GameObject.Find ("UI Canvas");
+		GameObject uiCanvas = GameObject.Find ("UI Canvas");
 		GameObject.Find("UI Canvas/ProfilePicTitle").GetComponent<Text>().text = Texts.inst.get("PROFILE PICTURE");
 		GameObject.Find("UI Canvas/LastGamesTitle").GetComponent<Text>().text = Texts.inst.get("LAST 10 GAMES");
 		GameObject.Find("UI Canvas/StatsTitle").GetComponent<Text>().text = Texts.inst.get("STATISTICS").ToUpper();
@@ -57,7 +57,7 @@ public class ProfileScene : OblalinMonoBehaviour {
 			avatarImage.load (prefix + _model.selfPlayerInfo.avatar + sign + "r=" + new System.Random ().Next (10000, 99999));
 		}
 		// Popup manager is needed for preloader
-		GameObject popupManagerObject = Utils.FindInactiveGameObject (UICanvasObject, "PopupManager");
+		GameObject popupManagerObject = Utils.FindInactiveGameObject (uiCanvas, "PopupManager");
 		popupManagerObject.SetActive(true);
 
 		GameObject holder = GameObject.Find ("UI Canvas/LastGamesList/HolderImage");
@@ -78,11 +78,10 @@ public class ProfileScene : OblalinMonoBehaviour {
 
 			// Sync: For now we request stats only for Monopoly.
 			Utils.trace("[INFO]ProfileStats: "+ www.text);
-			string data = www.text;
-			JSONNode JSONData = JSON.Parse (data);
+			JSONNode json = JSON.Parse (www.text);
 
 
-			JSONArray statsArray = JSONData ["stats"].AsArray;
+			JSONArray statsArray = json ["stats"].AsArray;
 			for (int i=0, max=statsArray.Count; i<max; i++) {
 				string gameID = statsArray [i] ["game_id"].Value;
 				if (gameID == "monopoli") {
@@ -106,7 +105,7 @@ public class ProfileScene : OblalinMonoBehaviour {
 
 
 			//history
-			JSONArray historyArray = JSONData ["history"].AsArray;
+			JSONArray historyArray = json ["history"].AsArray;
 			for (int i=0, max=historyArray.Count; i<max; i++) {
 				string gameID = historyArray [i] ["game_id"].Value;
 				if (gameID == "monopoli") {

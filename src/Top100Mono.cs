@@ -62,8 +62,7 @@ class Top100Mono : MonoBehaviour {
 
 		weeklyBtn = transform.Find ("TopWeeklyButton").GetComponent<Button>();
 		weeklyBtn.GetComponentInChildren<Text> ().text = Texts.inst.get ("TOP WEEKLY");
-		ToggleButtonMono wb = weeklyBtn.GetComponent<ToggleButtonMono> ();
-		wb.selected = true;
+		weeklyBtn.GetComponent<ToggleButtonMono> ().selected = true;
 		Utils.addEventListener (weeklyBtn, new System.Action<Button>(delegate(Button btn) {
 			onHeaderClick("weekly");
 			if (!btn.GetComponent<ToggleButtonMono> ().selected) {
@@ -143,22 +142,21 @@ class Top100Mono : MonoBehaviour {
 		transform.Find ("Loading").gameObject.SetActive (true);
 		// Time-based tabs append the tab id to the rankings base URL, e.g. RANKINGS_URL + "daily".
 		string url = tab == "top100" ? Config.TOP100_URL : Config.RANKINGS_URL + tab;
-		WWWClient www = new WWWClient (this, url);
-		www.OnDone = delegate (WWW _www) {
+		WWWClient client = new WWWClient (this, url);
+		client.OnDone = delegate (WWW www) {
 			// A response arriving after the panel is hidden, or for a tab no longer selected, is
 			// dropped, and the list stays unloaded.
 			if (!gameObject.activeSelf || tab != this.currentTab)
 				return;
 			
 			transform.Find ("Loading").gameObject.SetActive (false);
-			string data2 = _www.text;
-			JSONNode items3 = JSON.Parse(data2);
-			JSONArray arr = items3.AsArray;
+			JSONNode json = JSON.Parse(www.text);
+			JSONArray arr = json.AsArray;
 			this.invalidateList(arr, tab);
 		};
-		www.Request ();
-		www.OnFail = this.onLoadFailed;
-		www.Timeout = 12f;
+		client.Request ();
+		client.OnFail = this.onLoadFailed;
+		client.Timeout = 12f;
 	}
 
 	void onELOClick(Text target) {
@@ -179,7 +177,7 @@ class Top100Mono : MonoBehaviour {
 		for (int i = 0; i < n; i++) {
 			GameObject item = (GameObject)GameObject.Instantiate(Resources.Load("Prefabs/Top100Item"));
 			string nickname = arr[i]["nickname"].Value;
-			int num = i + 1;
+			int rank = i + 1;
 			string avatar = arr [i] ["avatar_thumb"].Value;
 			// Relative avatar paths are prefixed with WEB_URL; absolute ones are loaded as given,
 			// and an empty one loads nothing.
@@ -189,7 +187,7 @@ class Top100Mono : MonoBehaviour {
 			} else if (avatar.Length > 0 && avatar.IndexOf ("http") > -1) {
 				item.transform.Find ("Avatar").GetComponent<LoadImage> ().load (avatar);
 			}
-			item.transform.Find ("NumText").GetComponent<Text> ().text = "#" + num.ToString ();
+			item.transform.Find ("NumText").GetComponent<Text> ().text = "#" + rank.ToString ();
 			item.transform.Find ("Nickname").GetComponent<Text> ().text = nickname;
 			if (tab == "top100") {
 				item.transform.Find ("ELO Text").GetComponent<Text> ().text = arr [i] ["elo_points"].Value;
