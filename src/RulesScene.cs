@@ -30,15 +30,15 @@ public class RulesScene : OblalinMonoBehaviour {
         Button tutorialButton = GameObject.Find("TutorialButton").GetComponent<Button>();
         tutorialButton.onClick.AddListener(() => onTutorialClick());
 
-        var holderContentTRansform = GameObject.Find("Init Canvas/DesktopView/HolderImage/");
+        var holder = GameObject.Find("Init Canvas/DesktopView/HolderImage/");
 
         // Hide all lang's
-        foreach (string iter in supportedHelpLangs)
+        foreach (string lang in supportedHelpLangs)
         {
-            Debug.Log("Iter" + iter);
-            GameObject trans = Utils.FindInactiveGameObject(holderContentTRansform, "Content_" + iter);
-            if(trans != null)
-                 trans.SetActive(false);
+            Debug.Log("Iter" + lang);
+            GameObject content = Utils.FindInactiveGameObject(holder, "Content_" + lang);
+            if(content != null)
+                 content.SetActive(false);
         }
         
         //setHelpLang
@@ -46,10 +46,10 @@ public class RulesScene : OblalinMonoBehaviour {
             {
                 string currentLang = (System.Array.IndexOf(supportedHelpLangs, Texts.inst.lang) != -1) ? Texts.inst.lang.ToUpper() : "EN";
 
-                GameObject transform = Utils.FindInactiveGameObject(holderContentTRansform, "Content_" + currentLang);
-                transform.SetActive(true);
+                GameObject content = Utils.FindInactiveGameObject(holder, "Content_" + currentLang);
+                content.SetActive(true);
 
-                RectTransform rectTransform = transform.GetComponent<RectTransform>();
+                RectTransform rectTransform = content.GetComponent<RectTransform>();
                 GameObject.Find("Init Canvas/DesktopView/HolderImage/").GetComponent<ScrollRect>().content = rectTransform;
             }
         }
