@@ -18,9 +18,9 @@ class CoinsMenuMono : MonoBehaviour
 
 		int counter=0;
 		var prices=(Config.OS=="android")?Billing.PRICES:Billing.PRICES_IOS;
-		Button bto=transform.Find("Content/ItemCanvas0/BuyButton").GetComponent<Button>();
-		bto.GetComponentInChildren<Text>().text=Texts.inst.get("APPLY PROMO CODE");
-		Utils.addEventListener(bto, onApplyPromoCode , EventTriggerType.PointerUp);
+		Button promoButton=transform.Find("Content/ItemCanvas0/BuyButton").GetComponent<Button>();
+		promoButton.GetComponentInChildren<Text>().text=Texts.inst.get("APPLY PROMO CODE");
+		Utils.addEventListener(promoButton, onApplyPromoCode , EventTriggerType.PointerUp);
 
 		foreach(KeyValuePair<string,IAPItem>k in prices)
 		{

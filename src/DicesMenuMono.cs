@@ -156,9 +156,9 @@ class DicesMenuMono : MonoBehaviour
 		onClose(null);
 	}
 
-	public void selectDice(string pawnID)
+	public void selectDice(string diceID)
 	{	
-		_model.selectedDice=pawnID;
+		_model.selectedDice=diceID;
 		PlayerPrefs.SetString("selectedDice",_model.selectedDice);
 		foreach(Transform t in holder.transform)
 		{

@@ -25,21 +25,20 @@ internal class PawnsMenuMono : MonoBehaviour
 		}
 		base.transform.Find("Text").GetComponent<Text>().text = Texts.inst.get("EXTRAS", null);
 		this.waitingResponse = false;
-		foreach (object obj in this.holder.transform)
+		foreach (Transform child in this.holder.transform)
 		{
-			Transform transform = (Transform)obj;
-			UnityEngine.Object.Destroy(transform.gameObject);
+			UnityEngine.Object.Destroy(child.gameObject);
 		}
 		if (this.numSelectionsAllowed > 1)
 		{
 			this._model.selectedPawn = string.Empty;
 			this._model.selectedPawnsPNP = new List<string>();
 		}
-		using (Dictionary<string, int>.Enumerator enumerator2 = this._model.pawnsPrices.GetEnumerator())
+		using (Dictionary<string, int>.Enumerator enumerator = this._model.pawnsPrices.GetEnumerator())
 		{
-			while (enumerator2.MoveNext())
+			while (enumerator.MoveNext())
 			{
-				KeyValuePair<string, int> keyValuePair = enumerator2.Current;
+				KeyValuePair<string, int> keyValuePair = enumerator.Current;
 				GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefabs/PawnsMenuItem"));
 				if (!(gameObject == null))
 				{
@@ -62,11 +61,11 @@ internal class PawnsMenuMono : MonoBehaviour
 						gameObject.transform.Find("CoinsImage").GetComponent<Image>().sprite = ((keyValuePair.Value != 0) ? Resources.Load<Sprite>("Images/coin" + keyValuePair.Value) : null);
 						gameObject.transform.Find("CoinsImage").GetComponent<Image>().color = ((!(gameObject.name == string.Empty)) ? new Color32(byte.MaxValue, byte.MaxValue, byte.MaxValue, byte.MaxValue) : new Color32(byte.MaxValue, byte.MaxValue, byte.MaxValue, 0));
 					}
-					GameObject gameObject3 = gameObject.transform.Find("GetIcon").gameObject;
-					if (gameObject3 != null)
+					GameObject getIcon = gameObject.transform.Find("GetIcon").gameObject;
+					if (getIcon != null)
 					{
-						gameObject3.SetActive(gameObject.name != this._model.selectedPawn);
-						Utils.addEventListener(gameObject3.GetComponent<Image>(), new Action<Image>(this.onGetClick), EventTriggerType.PointerClick);
+						getIcon.SetActive(gameObject.name != this._model.selectedPawn);
+						Utils.addEventListener(getIcon.GetComponent<Image>(), new Action<Image>(this.onGetClick), EventTriggerType.PointerClick);
 					}
 					gameObject.transform.SetParent(this.holder.transform, false);
 				}
@@ -176,18 +175,18 @@ internal class PawnsMenuMono : MonoBehaviour
 			{
 				while (enumerator.MoveNext())
 				{
-					Transform transform = (Transform)enumerator.Current;
-					GameObject gameObject = transform.gameObject;
-					GameObject gameObject2 = gameObject.transform.Find("CoinsImage").gameObject;
-					if (gameObject2.activeSelf)
+					Transform child = (Transform)enumerator.Current;
+					GameObject item = child.gameObject;
+					GameObject coinsImage = item.transform.Find("CoinsImage").gameObject;
+					if (coinsImage.activeSelf)
 					{
-						gameObject2.GetComponent<Image>().color = ((!(gameObject.name == string.Empty)) ? new Color32(byte.MaxValue, byte.MaxValue, byte.MaxValue, byte.MaxValue) : new Color32(byte.MaxValue, byte.MaxValue, byte.MaxValue, 0));
+						coinsImage.GetComponent<Image>().color = ((!(item.name == string.Empty)) ? new Color32(byte.MaxValue, byte.MaxValue, byte.MaxValue, byte.MaxValue) : new Color32(byte.MaxValue, byte.MaxValue, byte.MaxValue, 0));
 					}
-					gameObject.GetComponent<Image>().color = ((!(gameObject.name == this._model.selectedPawn)) ? new Color32(byte.MaxValue, byte.MaxValue, byte.MaxValue, 1) : new Color32(0, 203, 68, byte.MaxValue));
-					Transform transform2 = transform.Find("GetIcon");
-					if (transform2 != null)
+					item.GetComponent<Image>().color = ((!(item.name == this._model.selectedPawn)) ? new Color32(byte.MaxValue, byte.MaxValue, byte.MaxValue, 1) : new Color32(0, 203, 68, byte.MaxValue));
+					Transform getIcon = child.Find("GetIcon");
+					if (getIcon != null)
 					{
-						transform2.gameObject.SetActive(gameObject.name != this._model.selectedPawn);
+						getIcon.gameObject.SetActive(item.name != this._model.selectedPawn);
 					}
 				}
 				return;
@@ -209,18 +208,18 @@ internal class PawnsMenuMono : MonoBehaviour
 		{
 			while (enumerator2.MoveNext())
 			{
-				Transform transform3 = (Transform)enumerator2.Current;
-				GameObject gameObject3 = transform3.gameObject;
-				GameObject gameObject4 = gameObject3.transform.Find("CoinsImage").gameObject;
-				if (gameObject4.activeSelf)
+				Transform child = (Transform)enumerator2.Current;
+				GameObject item = child.gameObject;
+				GameObject coinsImage = item.transform.Find("CoinsImage").gameObject;
+				if (coinsImage.activeSelf)
 				{
-					gameObject4.GetComponent<Image>().color = ((!(gameObject3.name == string.Empty)) ? new Color32(byte.MaxValue, byte.MaxValue, byte.MaxValue, byte.MaxValue) : new Color32(byte.MaxValue, byte.MaxValue, byte.MaxValue, 0));
+					coinsImage.GetComponent<Image>().color = ((!(item.name == string.Empty)) ? new Color32(byte.MaxValue, byte.MaxValue, byte.MaxValue, byte.MaxValue) : new Color32(byte.MaxValue, byte.MaxValue, byte.MaxValue, 0));
 				}
-				gameObject3.GetComponent<Image>().color = ((this._model.selectedPawnsPNP.IndexOf(gameObject3.name) != -1) ? new Color32(0, 203, 68, byte.MaxValue) : new Color32(byte.MaxValue, byte.MaxValue, byte.MaxValue, 1));
-				Transform transform4 = transform3.Find("GetIcon");
-				if (transform4 != null)
+				item.GetComponent<Image>().color = ((this._model.selectedPawnsPNP.IndexOf(item.name) != -1) ? new Color32(0, 203, 68, byte.MaxValue) : new Color32(byte.MaxValue, byte.MaxValue, byte.MaxValue, 1));
+				Transform getIcon = child.Find("GetIcon");
+				if (getIcon != null)
 				{
-					transform4.gameObject.SetActive(this._model.selectedPawnsPNP.IndexOf(gameObject3.name) == -1);
+					getIcon.gameObject.SetActive(this._model.selectedPawnsPNP.IndexOf(item.name) == -1);
 				}
 			}
 		}
