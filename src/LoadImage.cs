@@ -11,10 +11,10 @@ public class LoadImage : Image
 
     public void load(String url)
     {
-        WWWClient clients = new WWWClient(this, url);
-        clients.OnDone = onLoadComplete;
-        clients.Request();
-        clients.Timeout = 8;
+        WWWClient client = new WWWClient(this, url);
+        client.OnDone = onLoadComplete;
+        client.Request();
+        client.Timeout = 8;
     }
 
     void onLoadComplete(WWW www)

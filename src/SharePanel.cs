@@ -82,17 +82,17 @@ class SharePanel : MonoBehaviour{
 		foreach (Transform child in holder.transform) {
 			GameObject.Destroy(child.gameObject);
 		}
-		GameObject tmp = null;
+		GameObject item = null;
 		int counter = 0;
 		foreach (string t in activeTargets) {
-			tmp = (GameObject)GameObject.Instantiate(Resources.Load("Prefabs/SharePlatform"));
-			tmp.name = t;
-			SharePlatformMono spm = tmp.GetComponent<SharePlatformMono>();
-			spm.itemID = tmp.name;
-			spm.onItemClick =  onItemClick;
-			tmp.transform.Find ("IconImage").GetComponent<Image> ().sprite = Resources.Load<Sprite> ("Images/invite/" + t);
-			tmp.transform.Find ("Text").GetComponent<Text> ().text = Texts.inst.get (t);
-			tmp.transform.SetParent (holder.transform, false);
+			item = (GameObject)GameObject.Instantiate(Resources.Load("Prefabs/SharePlatform"));
+			item.name = t;
+			SharePlatformMono platform = item.GetComponent<SharePlatformMono>();
+			platform.itemID = item.name;
+			platform.onItemClick =  onItemClick;
+			item.transform.Find ("IconImage").GetComponent<Image> ().sprite = Resources.Load<Sprite> ("Images/invite/" + t);
+			item.transform.Find ("Text").GetComponent<Text> ().text = Texts.inst.get (t);
+			item.transform.SetParent (holder.transform, false);
 			counter++;
 		}
 	}
@@ -105,8 +105,8 @@ class SharePanel : MonoBehaviour{
 			string hash = "room" + _roomID + "";
 			// Room 0 means no room, so the link ends without a code.
 			string encoded = _roomID != 0 ? SimpleCrypto.Crypt(hash) : string.Empty;
-			string shareText2 = shareSubject + " https://game.example/inv/" + encoded;
-			ns.SetText (shareText2);
+			string message = shareSubject + " https://game.example/inv/" + encoded;
+			ns.SetText (message);
 			if(packageName != string.Empty)
 				ns.SetTarget(packageName);
 			ns.Share ();

@@ -40,9 +40,9 @@ class ThemedBoardPanelMono : MonoBehaviour{
 			return false;
 		}
 		gameObject.transform.parent.gameObject.SetActive (true);
-		Dictionary <string, string > dicti = new Dictionary<string, string>();
-		dicti.Add("board", this.promoID);
-		transform.Find ("MessageText").GetComponent<Text> ().text = Texts.inst.get ("Check out our new [board] themed game board. It is awesome", dicti);
+		Dictionary <string, string > replacements = new Dictionary<string, string>();
+		replacements.Add("board", this.promoID);
+		transform.Find ("MessageText").GetComponent<Text> ().text = Texts.inst.get ("Check out our new [board] themed game board. It is awesome", replacements);
 		// A missing board sprite loads as null rather than throwing, so the image is then cleared.
 		try{
 			transform.Find ("Image").GetComponent<Image>().sprite = Resources.Load<Sprite> ("Images/boards/"+this.promoID+"Board");
