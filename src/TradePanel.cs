@@ -367,8 +367,8 @@ public class TradePanel : MonoBehaviour {
 
                     GameObject nameObj = cardObj.transform.Find("NameText").gameObject;
                     Text nameText = nameObj.GetComponent<Text>();
-                    string header1 = (System.Array.IndexOf(MonopolyScene.boardConsts, card.name) == -1 && MonopolyScene.getNameType() != String.Empty)? MonopolyScene.getNameType() + "_" : string.Empty;
-                    string textToSet = Texts.inst.get(header1 + card.name);
+                    string namePrefix = (System.Array.IndexOf(MonopolyScene.boardConsts, card.name) == -1 && MonopolyScene.getNameType() != String.Empty)? MonopolyScene.getNameType() + "_" : string.Empty;
+                    string textToSet = Texts.inst.get(namePrefix + card.name);
 
                     // Land cards show only the first letter of the name, in upper case. This
                     // throws if the translated text is empty.
@@ -389,15 +389,15 @@ public class TradePanel : MonoBehaviour {
                 else if (card.type == "station") 
                 {
                     GameObject nameObj = cardObj.transform.Find("NameText").gameObject;
-                    string header1 = (System.Array.IndexOf(MonopolyScene.boardConsts, card.name) == -1 && MonopolyScene.getNameType() != String.Empty)? MonopolyScene.getNameType() + "_" : string.Empty;
-                    string textToSet = Texts.inst.get(header1 + card.name);
+                    string namePrefix = (System.Array.IndexOf(MonopolyScene.boardConsts, card.name) == -1 && MonopolyScene.getNameType() != String.Empty)? MonopolyScene.getNameType() + "_" : string.Empty;
+                    string textToSet = Texts.inst.get(namePrefix + card.name);
                     Text nameText = nameObj.GetComponent<Text>();
-                    int ix = textToSet.IndexOf(" ");
+                    int spaceIndex = textToSet.IndexOf(" ");
                     // A station whose name has a space after its first character shows the two
                     // characters after that space, in upper case; otherwise it shows the first
                     // letter. Substring throws if only one character follows the space.
-                    if (ix != -1 && ix > 0 && ix < Mathf.Clamp(textToSet.Length - 1, 0, 50)) {
-                        nameText.text = string.Empty + textToSet.Substring(ix + 1, 2);
+                    if (spaceIndex != -1 && spaceIndex > 0 && spaceIndex < Mathf.Clamp(textToSet.Length - 1, 0, 50)) {
+                        nameText.text = string.Empty + textToSet.Substring(spaceIndex + 1, 2);
                     } else {
                         nameText.text = string.Empty + textToSet[0];
                     }
@@ -482,13 +482,13 @@ public class TradePanel : MonoBehaviour {
         int leftTotalAmount = getSelectedTotalAmount(offererPlayer);
         int rightTotalAmount = getSelectedTotalAmount(offeredPlayer);
         
-		List<int> landIds = getTradeSelectedProps(offererPlayer);
-		List<int> landIds2 = getTradeSelectedProps(offeredPlayer);
+		List<int> giveLandIds = getTradeSelectedProps(offererPlayer);
+		List<int> getLandIds = getTradeSelectedProps(offeredPlayer);
 		// A request that asks for cash or properties from the other player while offering nothing
 		// in return.
-		bool nonFinishOffer = ((rightTradeSlider.value > 0 || landIds2.Count > 0) && landIds.Count == 0 && leftTradeSlider.value == 0);
+		bool nonFinishOffer = ((rightTradeSlider.value > 0 || getLandIds.Count > 0) && giveLandIds.Count == 0 && leftTradeSlider.value == 0);
 
-		if (landIds.Count == 0 && landIds2.Count == 0 && leftTradeSlider.value == 0 && rightTradeSlider.value == 0) return; //allowed to not trade anything
+		if (giveLandIds.Count == 0 && getLandIds.Count == 0 && leftTradeSlider.value == 0 && rightTradeSlider.value == 0) return; //allowed to not trade anything
 
         // Refused when the right side's cards plus cash are worth less than a twentieth of the
         // left side's; for example a left side worth 2000 needs at least 100 in return. The
@@ -513,10 +513,10 @@ public class TradePanel : MonoBehaviour {
 		}
 
 		// In tutorial mode the tutorial decides whether this request may be sent.
-		if (_model.view != null && _model.view.tutorial != null && _model.view.tutorialMode && !_model.view.tutorial.allowOfferSend(landIds2)) {
+		if (_model.view != null && _model.view.tutorial != null && _model.view.tutorialMode && !_model.view.tutorial.allowOfferSend(getLandIds)) {
 			return;
 		}
-		sendGameCallback("offer_trade", new TradeOfferRequestCmd(offeredPlayer.playerID, (int)leftTradeSlider.value, (int)rightTradeSlider.value, landIds.ToArray(), landIds2.ToArray()));
+		sendGameCallback("offer_trade", new TradeOfferRequestCmd(offeredPlayer.playerID, (int)leftTradeSlider.value, (int)rightTradeSlider.value, giveLandIds.ToArray(), getLandIds.ToArray()));
 		// Controls stay locked and the spinner runs until show() is called again with the reply.
 		disableControls();
 	}
