@@ -79,8 +79,8 @@ public class Tutorial : MonoBehaviour {
             }
         }
 
-        GameObject mortgage = Utils.FindInactiveGameObject(gameObject, "MortgageHelp");
-        if (mortgage.activeSelf) {
+        GameObject mortgageHelp = Utils.FindInactiveGameObject(gameObject, "MortgageHelp");
+        if (mortgageHelp.activeSelf) {
             hideHelp("MortgageHelp");
         }
     }
@@ -115,8 +115,8 @@ public class Tutorial : MonoBehaviour {
             }
         }
 
-        GameObject mortgage = Utils.FindInactiveGameObject(gameObject, "MortgageHelp");
-        if (mortgage.activeSelf) {
+        GameObject mortgageHelp = Utils.FindInactiveGameObject(gameObject, "MortgageHelp");
+        if (mortgageHelp.activeSelf) {
             hideHelp("MortgageHelp");
         }
     }
@@ -139,8 +139,8 @@ public class Tutorial : MonoBehaviour {
             tradeRobot2Btn.GetComponent<Button>().interactable = true;
         }
 
-        GameObject mortgage = Utils.FindInactiveGameObject(gameObject, "MortgageHelp");
-        if (mortgage.activeSelf) {
+        GameObject mortgageHelp = Utils.FindInactiveGameObject(gameObject, "MortgageHelp");
+        if (mortgageHelp.activeSelf) {
             hideHelp("MortgageHelp");
         }
     }
@@ -216,8 +216,8 @@ public class Tutorial : MonoBehaviour {
         // Kept so houseBuilt can re-enable closing on the same panel; houseBuilt before any
         // onBuild hits a null panel.
         buildSellPanel = panel;
-        var mortgage = Utils.FindInactiveGameObject(gameObject, "BuildPlease");
-        if (mortgage.activeSelf) {
+        var buildPlease = Utils.FindInactiveGameObject(gameObject, "BuildPlease");
+        if (buildPlease.activeSelf) {
             hideHelp("BuildPlease");
             model.view.tutorialEnabledBuild = false;
         }
@@ -228,8 +228,8 @@ public class Tutorial : MonoBehaviour {
             panel.transform.Find("Panel/CloseImage").gameObject.SetActive(false);
         }
 
-        GameObject mortgageDone = Utils.FindInactiveGameObject(gameObject, "MortgageHelp");
-        if (mortgageDone.activeSelf) {
+        GameObject mortgageHelp = Utils.FindInactiveGameObject(gameObject, "MortgageHelp");
+        if (mortgageHelp.activeSelf) {
             hideHelp("MortgageHelp");
         }
     }
@@ -268,8 +268,8 @@ public class Tutorial : MonoBehaviour {
     }
 
     public void onSellMortRedeemClick() {
-        GameObject mortgageDone = Utils.FindInactiveGameObject(gameObject, "MortgageHelp");
-        if (mortgageDone.activeSelf) {
+        GameObject mortgageHelp = Utils.FindInactiveGameObject(gameObject, "MortgageHelp");
+        if (mortgageHelp.activeSelf) {
             hideHelp("MortgageHelp");
         }
     }
@@ -283,8 +283,8 @@ public class Tutorial : MonoBehaviour {
     }
 
     public void onAuctionAction() {
-        GameObject mortgageDone = Utils.FindInactiveGameObject(gameObject, "AuctionHelp");
-        if (mortgageDone.activeSelf) {
+        GameObject auctionHelp = Utils.FindInactiveGameObject(gameObject, "AuctionHelp");
+        if (auctionHelp.activeSelf) {
             hideHelp("AuctionHelp");
         }
     }
@@ -324,8 +324,8 @@ public class Tutorial : MonoBehaviour {
     }
 
     private void hideHelp(string id, float delaySecs = 0f) {
-        GameObject game = Utils.FindInactiveGameObject(gameObject, id);
-        TutorialFadeMono mono = game.GetComponent<TutorialFadeMono>();
+        GameObject panel = Utils.FindInactiveGameObject(gameObject, id);
+        TutorialFadeMono mono = panel.GetComponent<TutorialFadeMono>();
         // Stops any running fade first, so a fade-in still in progress cannot finish after the
         // fade-out starts.
         mono.Cancel();
