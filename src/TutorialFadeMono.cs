@@ -28,14 +28,14 @@ class TutorialFadeMono : MonoBehaviour {
     }
 
     public void setAlpha(float newAlpha) {
-        var objs = GetComponentsInChildren<Image>();
-        foreach (var obj in objs) {
-            obj.color = new Color(obj.color.r, obj.color.g, obj.color.b, newAlpha);
+        var images = GetComponentsInChildren<Image>();
+        foreach (var image in images) {
+            image.color = new Color(image.color.r, image.color.g, image.color.b, newAlpha);
         }
 
         var texts = GetComponentsInChildren<Text>();
-        foreach (var obj in texts) {
-            obj.color = new Color(obj.color.r, obj.color.g, obj.color.b, newAlpha);
+        foreach (var text in texts) {
+            text.color = new Color(text.color.r, text.color.g, text.color.b, newAlpha);
         }
     }
 
