@@ -29,70 +29,70 @@ public class InventoryMono: MonoBehaviour
 			pawnImage.sprite=Resources.Load<Sprite>("Images/pawns/"+player.pawnID);
 		}
 		
-		GameObject prefab;
+		GameObject cardObj;
 		GameObject list=transform.Find("List/ContentImage").gameObject;
-		foreach(Transform t in list.transform)
+		foreach(Transform child in list.transform)
 		{
-			Destroy(t.gameObject);
+			Destroy(child.gameObject);
 		}
-		foreach(CardVO cvo in propertyCards)
+		foreach(CardVO card in propertyCards)
 		{
-			string prefabName=(cvo.type=="land")?"TradeLandCard":((cvo.type=="station")?"TradeStationCard":"TradeCompanyCard");
-			prefab=((GameObject)Instantiate(Resources.Load("Prefabs/"+prefabName)));
-			Destroy(prefab.GetComponent<PropertyMono>());
-			Image cardImg=prefab.GetComponent<Image>();
+			string prefabName=(card.type=="land")?"TradeLandCard":((card.type=="station")?"TradeStationCard":"TradeCompanyCard");
+			cardObj=((GameObject)Instantiate(Resources.Load("Prefabs/"+prefabName)));
+			Destroy(cardObj.GetComponent<PropertyMono>());
+			Image cardImg=cardObj.GetComponent<Image>();
 			
-			if(cvo.isMortaged)
+			if(card.isMortaged)
 			{
 				cardImg.sprite=Resources.Load<Sprite>("Images/panels/card_bg_small_mortgaged");
 			}
 			
-			GameObject cardSelectedImage=prefab.transform.Find("SelectedImage").gameObject;
+			GameObject cardSelectedImage=cardObj.transform.Find("SelectedImage").gameObject;
 			cardSelectedImage.SetActive(false);
-			if(cvo.type=="land")
+			if(card.type=="land")
 			{
-				LandVO lvo=(LandVO) cvo;
-				GameObject houseImage=prefab.transform.Find("HousesImage").gameObject;
-				Image housesImage=houseImage.GetComponent<Image>();
+				LandVO landCard=(LandVO) card;
+				GameObject housesObj=cardObj.transform.Find("HousesImage").gameObject;
+				Image housesImage=housesObj.GetComponent<Image>();
 				
-				houseImage.SetActive(lvo.numHouses>0 || lvo.hasHotel);
-				if(lvo.numHouses>0)
+				housesObj.SetActive(landCard.numHouses>0 || landCard.hasHotel);
+				if(landCard.numHouses>0)
 				{
-					housesImage.sprite=Resources.Load<Sprite>("Images/panels/houses"+lvo.numHouses);
+					housesImage.sprite=Resources.Load<Sprite>("Images/panels/houses"+landCard.numHouses);
 				}
-				if(lvo.hasHotel)
+				if(landCard.hasHotel)
 				{
 					housesImage.sprite=Resources.Load<Sprite>("Images/panels/hotel");
 				}
 				
-				Text cardPrice=prefab.transform.Find("PriceText").GetComponent<Text>();
-				cardPrice.text="$"+cvo.mortage*2;
-				cardPrice.color=(lvo.colorID=="yellow")?new Color32(0,0,0,255):new Color32(255,255,255,255);
+				Text cardPrice=cardObj.transform.Find("PriceText").GetComponent<Text>();
+				cardPrice.text="$"+card.mortage*2;
+				cardPrice.color=(landCard.colorID=="yellow")?new Color32(0,0,0,255):new Color32(255,255,255,255);
 				
-				Image cardColor=prefab.transform.Find("ColorImage").GetComponent<Image>();
-				if(!_model.colors.ContainsKey(lvo.colorID))
+				Image cardColor=cardObj.transform.Find("ColorImage").GetComponent<Image>();
+				if(!_model.colors.ContainsKey(landCard.colorID))
 				{
-					Utils.trace("[ERROR] color not exist "+lvo.colorID);
+					Utils.trace("[ERROR] color not exist "+landCard.colorID);
 				}
-				cardColor.color=(_model.colors.ContainsKey(lvo.colorID))?_model.colors[lvo.colorID]:new Color32();
+				cardColor.color=(_model.colors.ContainsKey(landCard.colorID))?_model.colors[landCard.colorID]:new Color32();
 				
-				GameObject cardName=prefab.transform.Find("NameText").gameObject;
+				GameObject cardName=cardObj.transform.Find("NameText").gameObject;
 				Text cardText=cardName.GetComponent<Text>();
-				var nameType=(System.Array.IndexOf(MonopolyScene.boardConsts,cvo.name)==-1 && MonopolyScene.getNameType()!=string.Empty)?MonopolyScene.getNameType()+"_":string.Empty;
-				var cardNameStr=Texts.inst.get(nameType+cvo.name);
+				var namePrefix=(System.Array.IndexOf(MonopolyScene.boardConsts,card.name)==-1 && MonopolyScene.getNameType()!=string.Empty)?MonopolyScene.getNameType()+"_":string.Empty;
+				var cardNameStr=Texts.inst.get(namePrefix+card.name);
 				cardText.text=string.Empty+cardNameStr[0];
 				cardText.text=cardText.text.ToUpper();
-				cardName.SetActive(lvo.numHouses==0 && !lvo.hasHotel);
-			}else if(cvo.type=="company")
+				cardName.SetActive(landCard.numHouses==0 && !landCard.hasHotel);
+			}else if(card.type=="company")
 			{
-				CompanyVO cvo1=(CompanyVO) cvo;
-				Image cardIcon=prefab.transform.Find("IconImage").GetComponent<Image>();
-				cardIcon.sprite=(cvo1.isLamp)?Resources.Load<Sprite>("Images/panels/lamp"):Resources.Load<Sprite>("Images/panels/water");
-			}else if(cvo.type=="station")
+				CompanyVO companyCard=(CompanyVO) card;
+				Image cardIcon=cardObj.transform.Find("IconImage").GetComponent<Image>();
+				cardIcon.sprite=(companyCard.isLamp)?Resources.Load<Sprite>("Images/panels/lamp"):Resources.Load<Sprite>("Images/panels/water");
+			}else if(card.type=="station")
 			{
-				GameObject cardName=prefab.transform.Find("NameText").gameObject;
-				var nameType=(System.Array.IndexOf(MonopolyScene.boardConsts,cvo.name)==-1 && MonopolyScene.getNameType()!=string.Empty)?MonopolyScene.getNameType()+"_":string.Empty;
-				var cardNameStr=Texts.inst.get(nameType+cvo.name);
+				GameObject cardName=cardObj.transform.Find("NameText").gameObject;
+				var namePrefix=(System.Array.IndexOf(MonopolyScene.boardConsts,card.name)==-1 && MonopolyScene.getNameType()!=string.Empty)?MonopolyScene.getNameType()+"_":string.Empty;
+				var cardNameStr=Texts.inst.get(namePrefix+card.name);
 				Text cardText=cardName.GetComponent<Text>();
 				var spaceIndex=cardNameStr.IndexOf(" ");
 				if(spaceIndex!=-1 && spaceIndex>0 && spaceIndex<Mathf.Clamp(cardNameStr.Length-1,0,50))
@@ -103,7 +103,7 @@ public class InventoryMono: MonoBehaviour
 				}
 				cardText.text=cardText.text.ToUpper();
 			}
-			prefab.transform.SetParent(list.transform, false);
+			cardObj.transform.SetParent(list.transform, false);
 		}
 	}
 	
