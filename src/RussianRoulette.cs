@@ -75,11 +75,11 @@ public class RussianRoulette : MonoBehaviour {
 	/// <summary>
 	/// Toggles the bullet in one of chambers 1 to 5; chamber 0 is never clickable.
 	/// </summary>
-	void barrelClicked(int digit){
+	void barrelClicked(int chamber){
 		if (shootingNow)
 			return;
 		
-		Image iconImage = transform.Find ("Barrel/Barrel" + digit).GetComponent<Image> ();
+		Image iconImage = transform.Find ("Barrel/Barrel" + chamber).GetComponent<Image> ();
 		int n = getNumEnabled ();
 		// Caps the count at five: with slot 0 plus four picks, a fifth click is allowed, but once
 		// five are set only unloading is accepted.
@@ -87,16 +87,16 @@ public class RussianRoulette : MonoBehaviour {
 			return;
 
 		iconImage.enabled = !iconImage.enabled;
-		selections [digit] = iconImage.enabled;
+		selections [chamber] = iconImage.enabled;
 		if (iconImage.enabled)
 			SoundUtils.instance.playSound (SoundUtils.SHOT_IN);
 		n = getNumEnabled ();
 		// n is at least 1 because slot 0 is always set, so n-1 never goes below zero; n is at most
 		// 5, e.g. 3 bullets shows winAmounts[2], 400.
 		winText.text = Texts.inst.get("Win Amount") + ": $" + winAmounts[(n-1)];
-		Color c;
-		ColorUtility.TryParseHtmlString ( shootColors[(n-1)], out c );
-		shootButton.GetComponent<Image> ().color = c;
+		Color color;
+		ColorUtility.TryParseHtmlString ( shootColors[(n-1)], out color );
+		shootButton.GetComponent<Image> ().color = color;
 	}
 
 	int getNumEnabled () {
@@ -113,11 +113,11 @@ public class RussianRoulette : MonoBehaviour {
 	/// and 3.
 	/// </summary>
 	string getEnabled () {
-		StringBuilder str = new StringBuilder ("000000");
+		StringBuilder mask = new StringBuilder ("000000");
 		for (int i = 0; i < selections.Length; i++) {
-			str[i] = selections[i] ? '1' : '0';
+			mask[i] = selections[i] ? '1' : '0';
 		}
-		return str.ToString();
+		return mask.ToString();
 	}
 
 	/// <summary>
