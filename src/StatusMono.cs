@@ -14,14 +14,12 @@ class StatusMono : MonoBehaviour{
 	/// The onupdate callback feeds each tweened value into setAlpha.
 	/// </summary>
 	public void FadeOut () {
-		Hashtable param = iTween.Hash ("from", 1f, "to", 0f, "oncomplete", "FadeOutComplete", "delay", 2f, "time", .5f, "easetype", iTween.EaseType.linear, "onupdate", "setAlpha");
-		iTween.ValueTo (gameObject, param);
+		iTween.ValueTo (gameObject, iTween.Hash ("from", 1f, "to", 0f, "oncomplete", "FadeOutComplete", "delay", 2f, "time", .5f, "easetype", iTween.EaseType.linear, "onupdate", "setAlpha"));
 	}
 	public void FadeIn () {
 		gameObject.SetActive (true);
 		setAlpha (0);
-		Hashtable param = iTween.Hash ("from", 0f, "to", 1f, "oncomplete", "FadeInComplete", "time", .5f, "onupdate", "setAlpha");
-		iTween.ValueTo (gameObject, param);
+		iTween.ValueTo (gameObject, iTween.Hash ("from", 0f, "to", 1f, "oncomplete", "FadeInComplete", "time", .5f, "onupdate", "setAlpha"));
 	}
 	public void FadeInComplete () {
 		FadeOut ();
@@ -37,8 +35,8 @@ class StatusMono : MonoBehaviour{
 	public void setAlpha(float newAlpha) {
 		Image img = this.GetComponentInChildren<Image> ();
 		img.color = new Color (img.color.r, img.color.g, img.color.b, newAlpha);
-		Text tx = this.GetComponentInChildren<Text> ();
-		tx.color = new Color (tx.color.r, tx.color.g, tx.color.b, newAlpha);
+		Text text = this.GetComponentInChildren<Text> ();
+		text.color = new Color (text.color.r, text.color.g, text.color.b, newAlpha);
 
 	}
 
