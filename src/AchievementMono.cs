@@ -16,19 +16,19 @@ public class AchievementMono : MonoBehaviour {
 	/// <summary>
 	/// Counts and XP are read at call time, so call this after the achievement is recorded.
 	/// </summary>
-	public void setData(Achievement a) {
+	public void setData(Achievement achievement) {
 		transform.Find("TitleText").GetComponent<Text>().text = Texts.inst.get("achievement");
 		transform.Find("SubTitleText").GetComponent<Text>().text = Texts.inst.get("achievement_unlocked");
-		transform.Find("Text").GetComponent<Text>().text = Texts.inst.get(a.id);
+		transform.Find("Text").GetComponent<Text>().text = Texts.inst.get(achievement.id);
 		int total = AchievementsManager.getInstance().numTotalAchievements;
 		int completed = AchievementsManager.getInstance().numCompletedAchievements;
 		transform.Find("TotalProgressText").GetComponent<Text>().text =  Texts.inst.get("completed")+" "+completed+"/"+total ;
 		transform.Find("XPTotalProgressText").GetComponent<Text>().text =  Texts.inst.get("XP")+" "+PlayerPrefs.GetInt("xp", 0);
 		// Icon sprite must exist under Resources/Images/Achievements named after the achievement
 		// id.
-		transform.Find("IconImage").GetComponent<Image>().sprite = Resources.Load<Sprite>("Images/Achievements/"+a.id);
-		transform.Find("XPText").GetComponent<Text>().text = "+ "+a.xp;
-		transform.Find("CashIconText").GetComponent<Text>().text = "+ "+a.coinsGive;
+		transform.Find("IconImage").GetComponent<Image>().sprite = Resources.Load<Sprite>("Images/Achievements/"+achievement.id);
+		transform.Find("XPText").GetComponent<Text>().text = "+ "+achievement.xp;
+		transform.Find("CashIconText").GetComponent<Text>().text = "+ "+achievement.coinsGive;
 	}
 
 	void onClose(Image img = null) {

@@ -41,9 +41,9 @@ public class Blink : MonoBehaviour {
 	}
 
 	void Update() {
-		float t = Time.time - timeStarted;
+		float elapsed = Time.time - timeStarted;
 		// Leaves the image off when the blink ends, whatever defaultState is.
-		if (blinking && duration != 0 && t >= duration) {
+		if (blinking && duration != 0 && elapsed >= duration) {
 			GetComponent<Image>().enabled = false;
 			CancelInvoke();
 			blinking = false;

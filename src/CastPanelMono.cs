@@ -18,9 +18,9 @@ internal class CastPanelMono : MonoBehaviour
             transform.Find("Step2Text").GetComponent<Text>().text = Texts.inst.get("Connect your PC to your TV and open Oblalin in your TV screen");
             transform.Find("Step3Text").GetComponent<Text>().text = Texts.inst.get("On the first Oblalin screen, tap the 'TV Cast' icon and enter the following code") + ":";
 
-            Button b = transform.Find("DownloadButton").GetComponent<Button>();
-            b.GetComponentInChildren<Text>().text = Texts.inst.get("DOWNLOAD");
-            b.onClick.AddListener( () => { onDownload(); });
+            Button downloadButton = transform.Find("DownloadButton").GetComponent<Button>();
+            downloadButton.GetComponentInChildren<Text>().text = Texts.inst.get("DOWNLOAD");
+            downloadButton.onClick.AddListener( () => { onDownload(); });
             transform.Find("CodeText").GetComponentInChildren<Text>().text = GetCode();
         }catch(System.Exception){}
     }
