@@ -1,12 +1,12 @@
 using UnityEngine;
 public class Oblalin2DCamera : MonoBehaviour {
 
-	private float initialScreenWidth;
+	private float lastScreenWidth;
 	private float defaultCameraSize;
 	private Vector3 defaultCameraPos;
 
 	void Start () {
-		initialScreenWidth = Screen.width;
+		lastScreenWidth = Screen.width;
 		Camera mainCamera = GetComponent<Camera>();
 		defaultCameraSize = mainCamera.orthographicSize;	
 		defaultCameraPos = mainCamera.transform.position;
@@ -64,9 +64,9 @@ public class Oblalin2DCamera : MonoBehaviour {
 	void Update () {
 
 		// Screen.width changed
-		if (initialScreenWidth != Screen.width)
+		if (lastScreenWidth != Screen.width)
 		{
-			initialScreenWidth = Screen.width;
+			lastScreenWidth = Screen.width;
 			Utils.trace("Game resized");
 			updateGame();
 			

@@ -2,15 +2,15 @@ using UnityEngine;
 
 public class Oblalin3DCamera : MonoBehaviour {
 	
-	private float initialScreenWidth;
-	private float defaultCameraSize;
+	private float lastScreenWidth;
+	private float defaultFieldOfView;
 	private Vector3 defaultCameraPos;
 	
 	void Start () {
-		initialScreenWidth = Screen.width;
+		lastScreenWidth = Screen.width;
 		
 		Camera mainCamera = GetComponent<Camera>();
-		defaultCameraSize = mainCamera.fieldOfView;
+		defaultFieldOfView = mainCamera.fieldOfView;
 		defaultCameraPos = mainCamera.transform.position;
 		
 		double aspectRatio = (double)Screen.width / (double)Screen.height;
@@ -50,12 +50,12 @@ public class Oblalin3DCamera : MonoBehaviour {
 		else if(aspectRatio > 1.65f && aspectRatio < 1.68f) // 800x480 ; S3 Mini, Nexus 4, ...
 		{
 			Debug.Log("ASPECT 1.666..67 (S3 Mini, Nexus 4, ..)");
-			mainCamera.fieldOfView = defaultCameraSize;
+			mainCamera.fieldOfView = defaultFieldOfView;
 			mainCamera.transform.position = new Vector3(defaultCameraPos.x + 0.3f, defaultCameraPos.y, defaultCameraPos.z);
 		}
 		else 
 		{
-			mainCamera.fieldOfView = defaultCameraSize;
+			mainCamera.fieldOfView = defaultFieldOfView;
 			mainCamera.transform.position = defaultCameraPos;	
 		}
 		
@@ -64,9 +64,9 @@ public class Oblalin3DCamera : MonoBehaviour {
 	void Update () {
 		
 		// Screen.width changed
-		if (initialScreenWidth != Screen.width)
+		if (lastScreenWidth != Screen.width)
 		{
-			initialScreenWidth = Screen.width;
+			lastScreenWidth = Screen.width;
 			Utils.trace("Game resized");
 			updateGame();
 			

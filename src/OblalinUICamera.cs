@@ -2,10 +2,10 @@ using UnityEngine;
 public class
 	OblalinUICamera : MonoBehaviour {
 	
-	private float initialScreenWidth;
+	private float lastScreenWidth;
 	
 	void Start () {
-		initialScreenWidth = Screen.width;
+		lastScreenWidth = Screen.width;
 		Camera mainCamera = GetComponent<Camera>();
 		
 		double aspectRatio = (double)Screen.width / (double)Screen.height;
@@ -51,9 +51,9 @@ public class
 
 	void Update () {
 				// Screen.width changed
-				if (initialScreenWidth != Screen.width)
+				if (lastScreenWidth != Screen.width)
 				{
-						initialScreenWidth = Screen.width;
+						lastScreenWidth = Screen.width;
 						Utils.trace("Game UI resized");
 						updateGame();
 						
