@@ -57,10 +57,10 @@ public class WheelOfFortuneRotor : MonoBehaviour {
 		
 		// Hold time as a percent of 3.43 s, e.g. 1.715 s gives 50; floored and raised to at least
 		// 1, and it can exceed 100.
-		int adjustTime = (int) Mathf.Floor ((time / maxTime) * 100);
-		adjustTime = Mathf.Max( 1,adjustTime);
+		int holdPercent = (int) Mathf.Floor ((time / maxTime) * 100);
+		holdPercent = Mathf.Max( 1,holdPercent);
 		spinButton.gameObject.SetActive (false);
-		spinRequest (adjustTime);
+		spinRequest (holdPercent);
 	}
 
 	public void reset(bool isMe){
