@@ -297,8 +297,8 @@ public partial class MonopolyScene : OblalinMonoBehaviour
         // build/sell panel
         buildSellPanel = Utils.FindInactiveGameObject(UICanvas, "BuildSellPanel");
         buildSellPanelContent = Utils.FindInactiveGameObject(buildSellPanel, "Panel");
-        Image buildSellClosebtn = buildSellPanel.transform.Find("Panel/CloseImage").GetComponent<Image>();
-        Utils.addEventListener(buildSellClosebtn, onBuildSellCloseClick, EventTriggerType.PointerClick);
+        Image buildSellCloseBtn = buildSellPanel.transform.Find("Panel/CloseImage").GetComponent<Image>();
+        Utils.addEventListener(buildSellCloseBtn, onBuildSellCloseClick, EventTriggerType.PointerClick);
         buildSellPanel.SetActive(false);
 
         // mortgage/redeem panel
@@ -392,7 +392,7 @@ public partial class MonopolyScene : OblalinMonoBehaviour
 
         // The Christmas board has no canvas of its own and reuses the regular board's canvas;
         // every other game type maps to "BoardCanvas_" plus its own name.
-        string gt = _model.gameType == "ChristmasBoard" ? "regular" : _model.gameType;
+        string canvasGameType = _model.gameType == "ChristmasBoard" ? "regular" : _model.gameType;
 
         // Hides every purchasable board canvas first, so that only the canvas for the current game
         // type is left active below. The Christmas entry is skipped because no
@@ -401,11 +401,11 @@ public partial class MonopolyScene : OblalinMonoBehaviour
         {
             if (item.Key == "ChristmasBoard") continue;
 
-            GameObject active = Utils.FindInactiveGameObject(board, "BoardCanvas_" + item.Key).gameObject;
-            active.SetActive(false);
+            GameObject boardCanvasToHide = Utils.FindInactiveGameObject(board, "BoardCanvas_" + item.Key).gameObject;
+            boardCanvasToHide.SetActive(false);
         }
 
-        boardCanvas = Utils.FindInactiveGameObject(board, "BoardCanvas_" + gt);
+        boardCanvas = Utils.FindInactiveGameObject(board, "BoardCanvas_" + canvasGameType);
         boardCanvas.SetActive(true);
 
 
@@ -528,20 +528,18 @@ public partial class MonopolyScene : OblalinMonoBehaviour
         olympics = GameObject.Find("/Board/OlympicsTabela");
         olympics.SetActive(false);
 
-        GameObject board1 = GameObject.Find("/Board");
-
         // These effect prefabs are created once, parented to the board with local transforms kept,
         // and hidden until an event shows them.
         lighting = (GameObject)(Instantiate(Resources.Load("Prefabs/Lighting")));
-        lighting.transform.SetParent(board1.transform, false);
+        lighting.transform.SetParent(board.transform, false);
         lighting.SetActive(false);
 
         trap = (GameObject)(Instantiate(Resources.Load("Prefabs/Trap")));
-        trap.transform.SetParent(board1.transform, false);
+        trap.transform.SetParent(board.transform, false);
         trap.SetActive(false);
 
         bed = (GameObject)(Instantiate(Resources.Load("Prefabs/Bed1")));
-        bed.transform.SetParent(board1.transform, false);
+        bed.transform.SetParent(board.transform, false);
         bed.SetActive(false);
 
         cashParticle = GameObject.Find("/Board/PawnsGO/CashParticleSystem");
