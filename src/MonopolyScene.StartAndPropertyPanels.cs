@@ -126,12 +126,12 @@ public partial class MonopolyScene: OblalinMonoBehaviour {
 				Utils.toIntArray(Scenes.getParam("robotLevels").Split(new char[] { '|' })) : null;
 			int numPlayers 		= Utils.parseInt(Scenes.getParam("numPlayers"));
 			int startMoney 		= Utils.parseInt(Scenes.getParam("startMoney"));
-			GameState gameObj = null;
+			GameState savedGame = null;
 
 			if (restore) {
 				try {
 					String savedGameText = Scenes.getParam("restoreGame");
-					gameObj = (GameState)WrapSerializer.DeserializeObject(savedGameText, typeof(GameState)) ;
+					savedGame = (GameState)WrapSerializer.DeserializeObject(savedGameText, typeof(GameState)) ;
 				} catch (Exception e) {
 					Utils.trace("Parse exception " + e.Message);
 					restore = false;
@@ -167,9 +167,9 @@ public partial class MonopolyScene: OblalinMonoBehaviour {
 					!isRobots,
 					false,
 					_commandHandler,
-					gameObj.players.Length,
-					gameObj.numRobots,
-					gameObj.startMoney,
+					savedGame.players.Length,
+					savedGame.numRobots,
+					savedGame.startMoney,
 					false,
 					false,
 					false,
@@ -191,7 +191,7 @@ public partial class MonopolyScene: OblalinMonoBehaviour {
 			
 
 				_model.selfPlayerInfo.id = SinglePlayerServer.PLAYER_ID;
-				StartCoroutine(RestoreTheGame(gameObj));
+				StartCoroutine(RestoreTheGame(savedGame));
 
 			} else {
 
@@ -238,13 +238,13 @@ public partial class MonopolyScene: OblalinMonoBehaviour {
 			int capitalWin 		= Utils.parseInt(Scenes.getParam("capitalWin")) <= 0 ? 0 : Utils.parseInt(Scenes.getParam("capitalWin"));
 			int rentalWin 		= Utils.parseInt(Scenes.getParam("rentalWin")) <= 0 ? 0 : Utils.parseInt(Scenes.getParam("rentalWin"));
 			int startMoney 		= Utils.parseInt(Scenes.getParam("startMoney"));
-			int ptpAddRobots 	= Utils.parseInt(Scenes.getParam("btAddRobots"));
-			GameState gameObj = null;
+			int btAddRobots 	= Utils.parseInt(Scenes.getParam("btAddRobots"));
+			GameState savedGame = null;
 
 			if (restore) {
 				try {
 					String savedGameText = Scenes.getParam("restoreGame");
-					gameObj = (GameState)WrapSerializer.DeserializeObject(savedGameText, typeof(GameState)) ;
+					savedGame = (GameState)WrapSerializer.DeserializeObject(savedGameText, typeof(GameState)) ;
 				} catch (Exception e) {
 					Utils.trace("[BT] Parse exception " + e.Message);
 					restore = false;
@@ -252,20 +252,20 @@ public partial class MonopolyScene: OblalinMonoBehaviour {
 			} 
                 
 			// ADD THE ROBOTS
-			if (ptpAddRobots > 0) {
-				if (ptpAddRobots == 1) {
+			if (btAddRobots > 0) {
+				if (btAddRobots == 1) {
 					SinglePlayerServer.robotLevels = new int[] {2};
 				} 
 
-				if (ptpAddRobots == 2) {
+				if (btAddRobots == 2) {
 					SinglePlayerServer.robotLevels = new int[] {2,2};
 				} 
 
-				if (ptpAddRobots == 3) {
+				if (btAddRobots == 3) {
 					SinglePlayerServer.robotLevels = new int[] {2,2,2};
 				} 
 
-				if (ptpAddRobots == 4) {
+				if (btAddRobots == 4) {
 					SinglePlayerServer.robotLevels = new int[] {2,2,2,2};
 				}
 			}
@@ -287,7 +287,7 @@ public partial class MonopolyScene: OblalinMonoBehaviour {
 
 					if (readyDevices == devices.Count) {
 						if (restore) {
-							StartCoroutine(RestoreTheGame(gameObj));
+							StartCoroutine(RestoreTheGame(savedGame));
 						} else {
 							_singlePlayerController.startGame();
 						}
@@ -332,7 +332,7 @@ public partial class MonopolyScene: OblalinMonoBehaviour {
 					devices[SinglePlayerServer.PLAYER_ID].name = _model.selfPlayerInfo.nickname;
 
 					_singlePlayerController = new SinglePlayerController(false, true, _commandHandler, 
-						0, gameObj.numRobots, 0,
+						0, savedGame.numRobots, 0,
 						false, false, false, 
 						false, false, false, false,
 						0, 0);
@@ -354,7 +354,7 @@ public partial class MonopolyScene: OblalinMonoBehaviour {
 					devices[SinglePlayerServer.PLAYER_ID].name = _model.selfPlayerInfo.nickname;
 
 					_singlePlayerController = new SinglePlayerController(false, true, 
-						_commandHandler, devices.Count, ptpAddRobots, startMoney,
+						_commandHandler, devices.Count, btAddRobots, startMoney,
 						rentInJail, parkingPays, preboughtLands, 
 						fastMode, speedDice, auctionMode, useStratCards,
 						capitalWin, rentalWin);
@@ -381,9 +381,9 @@ public partial class MonopolyScene: OblalinMonoBehaviour {
 
 			if (Scenes.getParam("isWatch") == "true") {
 				_model.watchConnection.RegisterPacketHandler(Commands.GAME, onGameCommand);
-				Ready readyPCKT = new Ready(_model.roomID, new Oblalin.Server.Extras());
-				readyPCKT.roomID = _model.roomID;
-				_model.watchConnection.Send("add_watcher", readyPCKT);
+				Ready watcherReady = new Ready(_model.roomID, new Oblalin.Server.Extras());
+				watcherReady.roomID = _model.roomID;
+				_model.watchConnection.Send("add_watcher", watcherReady);
 				gameInited = true;
 				return;
 			}
@@ -668,9 +668,9 @@ public partial class MonopolyScene: OblalinMonoBehaviour {
 
 	private void disableLands() {
 		Color32 darkFlat = new Color32(0x50, 0x50, 0x50, 255);
-		Color32 greyFlat = new Color32(0xFF, 0xFF, 0xFF, 255);
+		Color32 whiteFlat = new Color32(0xFF, 0xFF, 0xFF, 255);
 
-		boardCenter.GetComponent<Renderer>().material.color = _model.gameType == "HelloweenBoard" ? greyFlat : darkFlat;
+		boardCenter.GetComponent<Renderer>().material.color = _model.gameType == "HelloweenBoard" ? whiteFlat : darkFlat;
 
 		for(int i = 0; i < boxes.Length; ++i ) {
             GameObject box = boxes[i];
@@ -778,8 +778,8 @@ public partial class MonopolyScene: OblalinMonoBehaviour {
 	public void animateMoney(PlayerVO player, int differenceMoney) {
 		string assetsName = differenceMoney >= 0 ? "MoneyPlus" : "MoneyMinus";
 		GameObject moneyObject = (GameObject) Instantiate(Resources.Load ("Prefabs/" + assetsName));
-		int mon = System.Math.Abs(differenceMoney);
-		moneyObject.GetComponentInChildren<Text>().text = differenceMoney >= 0 ? "+ $" + mon : "- $" + mon;
+		int amount = System.Math.Abs(differenceMoney);
+		moneyObject.GetComponentInChildren<Text>().text = differenceMoney >= 0 ? "+ $" + amount : "- $" + amount;
 		moneyObject.transform.position = new Vector3(0, 0, 0);
 
 		if (!playerViews.ContainsKey(player.viewID)) {
@@ -810,10 +810,10 @@ public partial class MonopolyScene: OblalinMonoBehaviour {
 
 		/// SET THE RENTS
 		GameObject rentTextContainer = Utils.FindInactiveGameObject(playerView, "RentalsText");
-		GameObject rentImageConatainer= Utils.FindInactiveGameObject(playerView, "RentalImage");
+		GameObject rentImageContainer= Utils.FindInactiveGameObject(playerView, "RentalImage");
 
 		rentTextContainer.SetActive (rentalWin > 0);
-		rentImageConatainer.SetActive (rentalWin > 0);
+		rentImageContainer.SetActive (rentalWin > 0);
 
 		if(rentalWin > 0) {
 			Text rentText = playerView.transform.Find("RentalsText").GetComponent<Text>();
@@ -848,13 +848,13 @@ public partial class MonopolyScene: OblalinMonoBehaviour {
 	public void setOlympics(int landID) {
 		if(cells != null && cells[landID] != null) {
 			Vector3 pos = cells[landID].transform.position;
-			Vector3 posIfCorner = new Vector3(pos.x, pos.y, pos.z);
+			Vector3 olympicsPos = new Vector3(pos.x, pos.y, pos.z);
 
 			if(landID >= 20 && landID <= 30) {
-                posIfCorner.y -= 1.6f;
+                olympicsPos.y -= 1.6f;
 			}
 
-			olympics.transform.position = posIfCorner ;
+			olympics.transform.position = olympicsPos ;
 			olympics.SetActive(true);
 
 			SoundUtils.instance.playSound(SoundUtils.OLYMPICS, 0, -1);
