@@ -620,7 +620,7 @@ public class InitScene : OblalinMonoBehaviour {
 		bool fs = !Screen.fullScreen;
 		Screen.SetResolution(1280, 720, fs);
 		// The requested state, since Screen.fullScreen changes only on the next frame.
-		MonopolyScene.isDesktopFullsScreen = fs;
+		MonopolyScene.isDesktopFullScreen = fs;
 
 	}
 	private void onCastClick() {

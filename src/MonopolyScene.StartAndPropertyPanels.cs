@@ -86,7 +86,7 @@ public partial class MonopolyScene: OblalinMonoBehaviour {
 		if(Utils.isDesktop())
         {
 			if(Config.OS == "mac") {
-				Screen.SetResolution(1024, 576, isDesktopFullsScreen);
+				Screen.SetResolution(1024, 576, isDesktopFullScreen);
 			} else {
 				if(Config.OS != "steam")
 					Screen.SetResolution(1280, 720, false);

@@ -18,7 +18,7 @@ using Oblalin.Client;
 public partial class MonopolyScene : OblalinMonoBehaviour
 {
 	private static String lastAddedPacket = string.Empty;
-	public static bool isDesktopFullsScreen = false;
+	public static bool isDesktopFullScreen = false;
 	public static bool seatOutPending = false;
 	public static bool pendingOverride = false;
 	public static int pendingWatchResult = 0;
