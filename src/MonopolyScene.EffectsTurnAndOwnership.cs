@@ -192,7 +192,7 @@ public partial class MonopolyScene : OblalinMonoBehaviour
 	/// </summary>
 	public void setParkingMoney(int parkingMoney)
 	{
-		RotateTabelaMono tm = tabela.GetComponent<RotateTabelaMono>();
+		RotateTabelaMono rotateTabela = tabela.GetComponent<RotateTabelaMono>();
 		if (tabelaShown && parkingMoney > 0)
 		{
 			tabela.GetComponentInChildren<TextMesh>().text = "$"+parkingMoney;
@@ -201,13 +201,13 @@ public partial class MonopolyScene : OblalinMonoBehaviour
 		{
 			tabelaShown = false;
 			tabela.GetComponentInChildren<TextMesh>().text = string.Empty;
-			tm.hide();
+			rotateTabela.hide();
 		}
 		else if (!tabelaShown && parkingMoney > 0)
 		{
 			tabelaShown = true;
 
-			tm.show();
+			rotateTabela.show();
 
 			tabela.GetComponentInChildren<TextMesh>().text = "$"+parkingMoney;
 		}
@@ -220,8 +220,8 @@ public partial class MonopolyScene : OblalinMonoBehaviour
 
 		// Six-player games use separate panel sprites with a "_6players" suffix.
 		string p6 = _model.view.players.Count == 6 ? "_6players" : string.Empty;
-		Sprite s0 = Resources.Load<Sprite>("Images/player/panel_bankrupt"+p6);
-		playerViews[player.viewID].GetComponent<Image>().sprite = s0;
+		Sprite bankruptSprite = Resources.Load<Sprite>("Images/player/panel_bankrupt"+p6);
+		playerViews[player.viewID].GetComponent<Image>().sprite = bankruptSprite;
 		GameObject playerMoneyText = playerViews[player.viewID].transform.Find("MoneyText").gameObject;
 
 		string pawnID = player.pawnID != string.Empty ? player.pawnID : player.colorID;
@@ -236,8 +236,8 @@ public partial class MonopolyScene : OblalinMonoBehaviour
 		// pawn.
 		if (pawn != null && _model.player != player)
 		{
-			BankruptMono bm = pawn.AddComponent<BankruptMono>();
-			bm.Bankrupt();
+			BankruptMono bankruptMono = pawn.AddComponent<BankruptMono>();
+			bankruptMono.Bankrupt();
 		}
 	}
 	
@@ -356,9 +356,9 @@ public partial class MonopolyScene : OblalinMonoBehaviour
 		string cardName = targetCard.transform.parent.name;
 		Utils.trace("CLICKED CARD: "+cardName);
 
-		StrategyCard sc = getStrategyCardByID(cardName);
+		StrategyCard strategyCard = getStrategyCardByID(cardName);
 		
-		if (sc == null)
+		if (strategyCard == null)
 		{
 			Utils.trace("[ERROR] Strategy card is NULL: "+cardName);
 			return;
@@ -366,9 +366,9 @@ public partial class MonopolyScene : OblalinMonoBehaviour
 
 		cancelFastPlay();
 
-		int[] options = sc.options;
+		int[] options = strategyCard.options;
 		
-		playingStrategyCard = sc;
+		playingStrategyCard = strategyCard;
 
 		// Rounds down, then adds one. For example, Time.time 12.7 gives 13.
 		strategyCardClickedTime = Mathf.FloorToInt(Time.time) + 1;
@@ -447,9 +447,9 @@ public partial class MonopolyScene : OblalinMonoBehaviour
 	private void onPlayDice(int which)
 	{
 		GameObject greenBarImage = chooseDicePanel.transform.Find("Panel/GreenBarImage").gameObject;
-		GreenBarMono gb = greenBarImage.GetComponent<GreenBarMono>();
+		GreenBarMono greenBar = greenBarImage.GetComponent<GreenBarMono>();
 		// The green bar is reset before the panel is hidden.
-		gb.clear();
+		greenBar.clear();
 		
 		chooseDicePanel.SetActive(false);
 
@@ -487,18 +487,18 @@ public partial class MonopolyScene : OblalinMonoBehaviour
 	{
 		// Build, trade, redeem and travel use hasActivePanels(true). Sell and mortgage use
 		// hasActivePanels(false).
-		bool hasPanels0 = hasActivePanels(true);
-		bool hasPanels1 = hasActivePanels(false);
+		bool anyPanelOpen = hasActivePanels(true);
+		bool nonSalePanelOpen = hasActivePanels(false);
 	
 		// A currentPlayerID of 0 means no one has the turn. Otherwise _model.player must be set,
 		// because it is dereferenced.
-		buildButton2D.interactable = buildButton.interactable = tutorialEnabledBuild && currentPlayerID != 0 && _model.player.playerID == currentPlayerID && !hasPanels0 && canBuild;
-		tradeButton2D.interactable = tradeButton.interactable = tutorialEnabledTrade && currentPlayerID != 0 && _model.player.playerID == currentPlayerID && !hasPanels0;
-		sellButton2D.interactable = sellButton.interactable = tutorialEnabledSell && currentPlayerID != 0 && _model.player.playerID == currentPlayerID && !hasPanels1 && canSell;
-		mortgageButton2D.interactable = mortgageButton.interactable = tutorialEnabledMortgage && currentPlayerID != 0 && _model.player.playerID == currentPlayerID && !hasPanels1 && canMortage;
-		redeemButton2D.interactable = redeemButton.interactable = tutorialEnabledRedeem && currentPlayerID != 0 && _model.player.playerID == currentPlayerID && !hasPanels0 && canUnmortage;
+		buildButton2D.interactable = buildButton.interactable = tutorialEnabledBuild && currentPlayerID != 0 && _model.player.playerID == currentPlayerID && !anyPanelOpen && canBuild;
+		tradeButton2D.interactable = tradeButton.interactable = tutorialEnabledTrade && currentPlayerID != 0 && _model.player.playerID == currentPlayerID && !anyPanelOpen;
+		sellButton2D.interactable = sellButton.interactable = tutorialEnabledSell && currentPlayerID != 0 && _model.player.playerID == currentPlayerID && !nonSalePanelOpen && canSell;
+		mortgageButton2D.interactable = mortgageButton.interactable = tutorialEnabledMortgage && currentPlayerID != 0 && _model.player.playerID == currentPlayerID && !nonSalePanelOpen && canMortage;
+		redeemButton2D.interactable = redeemButton.interactable = tutorialEnabledRedeem && currentPlayerID != 0 && _model.player.playerID == currentPlayerID && !anyPanelOpen && canUnmortage;
 		
-		travelButton.SetActive(currentPlayerID != 0 && _model.player.playerID == currentPlayerID && !hasPanels0 && canTravel);
+		travelButton.SetActive(currentPlayerID != 0 && _model.player.playerID == currentPlayerID && !anyPanelOpen && canTravel);
 		
 		// Closes the open trade menu once trading is no longer allowed.
 		if (tradeButtons.activeSelf && !tradeButton.interactable)
@@ -646,8 +646,8 @@ public partial class MonopolyScene : OblalinMonoBehaviour
 			stationCard.SetActive(card.type == "station");
 
 			// Any type other than land or company selects stationCard.
-			GameObject cardPile = card.type == "land" ? landCard : card.type == "company" ? companyCard : stationCard;
-			setCardTexts(cardPile, card);
+			GameObject activeCard = card.type == "land" ? landCard : card.type == "company" ? companyCard : stationCard;
+			setCardTexts(activeCard, card);
 		}
 		else
 		{
