@@ -308,12 +308,12 @@ public partial class MonopolyScene : OblalinMonoBehaviour {
 			return;
 		}
 		Utils.trace("[INFO]OpeningChat");
-		Text youChatArea = chatPanel.transform.Find("YellowPanel/AreaInputField/Text").GetComponent<Text>();
+		Text chatArea = chatPanel.transform.Find("YellowPanel/AreaInputField/Text").GetComponent<Text>();
 		// The history is rebuilt from chatMessages on every open, so messages are never appended
 		// twice. It shows one message per line.
-		youChatArea.text = string.Empty;
+		chatArea.text = string.Empty;
 		foreach (string message in chatMessages) {
-			youChatArea.text += message + "\n";
+			chatArea.text += message + "\n";
 		}
 	}
 
