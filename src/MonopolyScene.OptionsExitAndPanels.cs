@@ -318,15 +318,15 @@ public partial class MonopolyScene : OblalinMonoBehaviour {
 		Text actionTXT = playerMortgagedPanel.transform.Find("Panel/ActionText").GetComponent<Text>();
 		actionTXT.text = Texts.inst.get(isMortgage?"mortgaged":"unmortgaged");
 
-		Text orangeTXT = playerMortgagedPanel.transform.Find("Panel/OwnerText").GetComponentInChildren<Text>();
-		orangeTXT.text = owner.username;
+		Text ownerTXT = playerMortgagedPanel.transform.Find("Panel/OwnerText").GetComponentInChildren<Text>();
+		ownerTXT.text = owner.username;
 
-		Image rightPawnIMG = playerMortgagedPanel.transform.Find("Panel/PawnImage").GetComponentInChildren<Image>();
+		Image pawnIMG = playerMortgagedPanel.transform.Find("Panel/PawnImage").GetComponentInChildren<Image>();
 		// An empty pawnID falls back to the default sprite for the owner's colour.
 		if (owner.pawnID == string.Empty) {
-			rightPawnIMG.sprite = Resources.Load<Sprite>("Images/pawns/default_" + owner.colorID);
+			pawnIMG.sprite = Resources.Load<Sprite>("Images/pawns/default_" + owner.colorID);
 		} else {
-			rightPawnIMG.sprite = Resources.Load<Sprite>("Images/pawns/" + owner.pawnID);
+			pawnIMG.sprite = Resources.Load<Sprite>("Images/pawns/" + owner.pawnID);
 		}
 
 		GameObject landCardGO = playerMortgagedPanel.transform.Find("Panel/LandCard").gameObject;
@@ -599,13 +599,13 @@ public partial class MonopolyScene : OblalinMonoBehaviour {
 						}
 
 						Button btn = playerButtonGO.GetComponent<Button>();
-						TradeButtonMono trade_btn_mono = playerButtonGO.GetComponent<TradeButtonMono>();
-						trade_btn_mono.player = player;
+						TradeButtonMono tradeButtonMono = playerButtonGO.GetComponent<TradeButtonMono>();
+						tradeButtonMono.player = player;
 						// The listener is attached only once per button. On later openings only
 						// the stored player is refreshed, which keeps a click from firing the
 						// handler more than once.
-						if (!trade_btn_mono.hasListener) {
-							trade_btn_mono.hasListener = true;
+						if (!tradeButtonMono.hasListener) {
+							tradeButtonMono.hasListener = true;
 							Utils.addEventListener(btn, onTradePlayerSelected, EventTriggerType.PointerClick);
 						}
 
@@ -628,7 +628,7 @@ public partial class MonopolyScene : OblalinMonoBehaviour {
 	}
 
 	void onTradePlayerSelected (Button btn) {
-		TradeButtonMono trade_btn = btn.GetComponent<TradeButtonMono>();
+		TradeButtonMono tradeButtonMono = btn.GetComponent<TradeButtonMono>();
 		// A trade cannot open over another panel. In the tutorial, buttons the tutorial has made
 		// non-interactive are ignored as well.
 		if (hasActivePanels(true)) return;
@@ -638,21 +638,21 @@ public partial class MonopolyScene : OblalinMonoBehaviour {
 		if (strategyCards) {
 			strategyCardsHolder.SetActive(false);
 		}
-		showTradePanel(_model.player, trade_btn.player, false, false);
+		showTradePanel(_model.player, tradeButtonMono.player, false, false);
 		tradeButtons.SetActive(false);
-		sendGame("room_message", new ChatRoomRequestCmd("***" + Texts.inst.get("starts trading with") + " " + trade_btn.player.username + "***"));
+		sendGame("room_message", new ChatRoomRequestCmd("***" + Texts.inst.get("starts trading with") + " " + tradeButtonMono.player.username + "***"));
 	}
 
 	/// <summary>
 	/// includeAll adds the for-sale and auction panels to the check.
 	/// </summary>
 	private bool hasActivePanels(bool includeAll = true) {
-		var hasActively = tradePanel.activeSelf || rentPanel.activeSelf || chatPanel.activeSelf || coinsPanelCanvas.activeSelf || landBoughtPanel.activeSelf || strategyPanel.activeSelf || jailPanel.activeSelf || extrasPanel.activeSelf || buildSellPanel.activeSelf || playerMortgagedPanel.activeSelf || mortgageRedeemPanel.activeSelf || gameOverPanel.activeSelf || travelPanel.activeSelf;
+		var nonSalePanelOpen = tradePanel.activeSelf || rentPanel.activeSelf || chatPanel.activeSelf || coinsPanelCanvas.activeSelf || landBoughtPanel.activeSelf || strategyPanel.activeSelf || jailPanel.activeSelf || extrasPanel.activeSelf || buildSellPanel.activeSelf || playerMortgagedPanel.activeSelf || mortgageRedeemPanel.activeSelf || gameOverPanel.activeSelf || travelPanel.activeSelf;
 
 		if (includeAll) {
-			return hasActively || forSalePanel.activeSelf || auctionPanel.activeSelf;
+			return nonSalePanelOpen || forSalePanel.activeSelf || auctionPanel.activeSelf;
 		}
-		return hasActively;
+		return nonSalePanelOpen;
 	}
 	void onBuyClick () {
 		closeForSalePanel();
