@@ -41,8 +41,8 @@ public partial class MonopolyScene : OblalinMonoBehaviour {
         {
             if (_model.mode == ModelLocator.MULTIPLAYER)
             {
-                GreenBarMono gb = forSalePanel.transform.Find("Panel/GreenBarImage").GetComponent<GreenBarMono>();
-                gb.clear();
+                GreenBarMono greenBar = forSalePanel.transform.Find("Panel/GreenBarImage").GetComponent<GreenBarMono>();
+                greenBar.clear();
             }
             Utils.trace("[INFO]closeForSalePanel -> removePanels()");
             removePanels();
@@ -68,9 +68,9 @@ public partial class MonopolyScene : OblalinMonoBehaviour {
 			tutorial.onAuctionAction();	
 		}
 
-		GameObject gbg= this.auctionPanel.transform.Find("Panel/GreenBarImage").gameObject;
-		GreenBarMono gb = gbg.GetComponent<GreenBarMono>();
-		gb.clear();						
+		GameObject greenBarImage= this.auctionPanel.transform.Find("Panel/GreenBarImage").gameObject;
+		GreenBarMono greenBar = greenBarImage.GetComponent<GreenBarMono>();
+		greenBar.clear();						
 		// The player is marked as highest bidder before the server answers. The bid button checks
 		// highestBidderID, so it turns off at once and a second bid cannot be sent.
 		highestBidderID = _model.player.playerID;
@@ -85,9 +85,9 @@ public partial class MonopolyScene : OblalinMonoBehaviour {
 			return;
 		}
 		
-		GameObject gbg= this.auctionPanel.transform.Find("Panel/GreenBarImage").gameObject;
-		GreenBarMono gb = gbg.GetComponent<GreenBarMono>();
-		gb.clear();			
+		GameObject greenBarImage= this.auctionPanel.transform.Find("Panel/GreenBarImage").gameObject;
+		GreenBarMono greenBar = greenBarImage.GetComponent<GreenBarMono>();
+		greenBar.clear();			
 		// Same local marking as in onBidClick. It makes the bid button check fail until the server
 		// sends new auction state.
 		highestBidderID = _model.player.playerID;
@@ -214,8 +214,8 @@ public partial class MonopolyScene : OblalinMonoBehaviour {
 		// The countdown bar runs only in multiplayer. In other modes it is hidden.
 		if(_model.mode == ModelLocator.MULTIPLAYER){
 			greenBarImage.SetActive(true);
-			GreenBarMono gb = greenBarImage.GetComponent<GreenBarMono>();
-			gb.start(Config.FOR_SALE_PANEL_TIMEOUT);			
+			GreenBarMono greenBar = greenBarImage.GetComponent<GreenBarMono>();
+			greenBar.start(Config.FOR_SALE_PANEL_TIMEOUT);			
 		}else{
 			greenBarImage.SetActive(false);
 		}
@@ -270,9 +270,9 @@ public partial class MonopolyScene : OblalinMonoBehaviour {
 			// Mortgaged lands use a different card background.
 			previewImage.sprite = !card.isMortaged ? Resources.Load<Sprite>("Images/panels/card_bg") : Resources.Load<Sprite>("Images/panels/card_bg_mort");
 		}
-		GameObject card2Use = (card.type == "land") ? landCard : (card.type == "company") ? companyCard : stationCard;
+		GameObject activeCard = (card.type == "land") ? landCard : (card.type == "company") ? companyCard : stationCard;
 
-		setCardTexts(card2Use, card);
+		setCardTexts(activeCard, card);
 
 	}
 
@@ -282,8 +282,8 @@ public partial class MonopolyScene : OblalinMonoBehaviour {
         // The text key gets the name-type prefix plus "_" unless the card name is in boardConsts
         // or there is no name type. For example, name type "a" and name "b" give the key "a_b".
         // The translated result is then passed through Texts once more.
-        String landType = (Array.IndexOf(boardConsts, card.name) != -1 || getNameType() == String.Empty) ? String.Empty : getNameType() + "_";
-        String nameText = Texts.inst.get(landType + card.name);
+        String namePrefix = (Array.IndexOf(boardConsts, card.name) != -1 || getNameType() == String.Empty) ? String.Empty : getNameType() + "_";
+        String nameText = Texts.inst.get(namePrefix + card.name);
         cardNameText.text = Texts.inst.get(nameText);
         cardNameText.color = new Color(0f, 0f, 0f);
 
@@ -367,18 +367,18 @@ public partial class MonopolyScene : OblalinMonoBehaviour {
 		
 		
 		//Greenbar image
-		GameObject gbg= this.auctionPanel.transform.Find("Panel/GreenBarImage").gameObject;
+		GameObject greenBarImage= this.auctionPanel.transform.Find("Panel/GreenBarImage").gameObject;
 		
-		GreenBarMono gb = gbg.GetComponent<GreenBarMono>();
+		GreenBarMono greenBar = greenBarImage.GetComponent<GreenBarMono>();
 		
 		// This can be called again while the panel is open, to refresh it after each bid.
 		if(!auctionPanel.activeSelf)
 			auctionPanel.SetActive(true);
 		
-		gbg.SetActive(_model.mode == ModelLocator.MULTIPLAYER);
+		greenBarImage.SetActive(_model.mode == ModelLocator.MULTIPLAYER);
 		// The auction timer starts only for the player whose turn it is to bid, in multiplayer.
 		if(_model.player != null && currentBidderID == _model.player.playerID && _model.mode == ModelLocator.MULTIPLAYER) {
-			gb.start(Config.AUCTION_TIMEOUT_SECONDS);			
+			greenBar.start(Config.AUCTION_TIMEOUT_SECONDS);			
 		}
 	
 		Text BidText = this.auctionPanel.transform.Find("Panel/BidButton").GetComponentInChildren<Text>();
@@ -428,9 +428,9 @@ public partial class MonopolyScene : OblalinMonoBehaviour {
 		landCard.SetActive(card.type == "land");
 		companyCard.SetActive(card.type == "company");
 		stationCard.SetActive(card.type == "station");
-        GameObject card2Use = (card.type == "land") ? landCard : (card.type == "company") ? companyCard : stationCard;
+        GameObject activeCard = (card.type == "land") ? landCard : (card.type == "company") ? companyCard : stationCard;
 		
-		setCardTexts(card2Use, card);
+		setCardTexts(activeCard, card);
 		
 		//Sliders
 		
@@ -452,25 +452,25 @@ public partial class MonopolyScene : OblalinMonoBehaviour {
 		listItem = listContainer.transform.Find("BidListItem3").gameObject;
 		listItem.SetActive(false);
 				
-		GameObject bidPlayerNextTo = this.auctionPanel.transform.Find("Panel/BiddingPlayerItem/LabelText").gameObject;
-		bidPlayerNextTo.GetComponent<Text>().text = (currentBidderUsername + " " + Texts.inst.get("is bidding"));
+		GameObject bidderLabel = this.auctionPanel.transform.Find("Panel/BiddingPlayerItem/LabelText").gameObject;
+		bidderLabel.GetComponent<Text>().text = (currentBidderUsername + " " + Texts.inst.get("is bidding"));
 				
 		// At most three history entries are shown. Unused rows stay hidden from the reset above.
 		int len = Math.Min(3, bidHistory.Count);
 		
 		for(int i = 0; i < len; i++){
-			BidItem bi =  bidHistory[i];
+			BidItem bidItem =  bidHistory[i];
 			
 			GameObject item = listContainer.transform.Find("BidListItem" + (i + 1)).gameObject;
 			item.SetActive(true);
 			Text LabelText = item.transform.Find("LabelText").GetComponent<Text>();
-			LabelText.text = (bi.username +" - " + (bi.bid == -1 ? Texts.inst.get("Give up") : "$" + bi.bid));
+			LabelText.text = (bidItem.username +" - " + (bidItem.bid == -1 ? Texts.inst.get("Give up") : "$" + bidItem.bid));
 			
 			Image image = item.GetComponent<Image>();									
 			image.color = new Color();
 			// A bid of -1 means the player gave up and is shown in red. The last bid is shown in
 			// green and all others in white.
-			image.color = bi.bid == -1 ? new Color32(255,0,0,255) : bi.isLast ? new Color32(1,234,108,255) : new Color32(255,255,255,255);			
+			image.color = bidItem.bid == -1 ? new Color32(255,0,0,255) : bidItem.isLast ? new Color32(1,234,108,255) : new Color32(255,255,255,255);			
 		}
 		
 		if(tutorialMode && tutorial != null){
@@ -632,19 +632,19 @@ public partial class MonopolyScene : OblalinMonoBehaviour {
 	public void onGameCommand(Packet packet) {
 		// The cast throws if the packet is not a GamePacket. The null check only catches a null
 		// packet.
-		GamePacket data= (GamePacket)packet;
+		GamePacket gamePacket= (GamePacket)packet;
 
-		if(data == null) {
+		if(gamePacket == null) {
 			Utils.trace("[ERROR] avoiding null packet to be added. Raw Packet? " + packet);
 			return;
 		}
 
 		// This is recorded for diagnostics before the packet is queued for handling later.
-		lastAddedPacket = ((data == null) ? "PACK NULL" : data.gamename + " ")  + (data == null || data.message == null ? "PACK NULL 2": data.message.ToString());
+		lastAddedPacket = ((gamePacket == null) ? "PACK NULL" : gamePacket.gamename + " ")  + (gamePacket == null || gamePacket.message == null ? "PACK NULL 2": gamePacket.message.ToString());
 
 		// Packets are queued rather than handled here. Processing happens in order from
 		// _commandsQueue.
-		_commandsQueue.Add(data);
+		_commandsQueue.Add(gamePacket);
 	}
 	
 	public void sendGame(string cmdName, OutPacketMessage dataMsg = null){
