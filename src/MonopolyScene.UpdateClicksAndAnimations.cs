@@ -40,17 +40,17 @@ public partial class MonopolyScene : OblalinMonoBehaviour
 		// Only one queued packet is handled per frame, and none before gameInited, so earlier
 		// packets wait in order until the board exists.
 		if(_commandsQueue != null && _commandsQueue.Count > 0 && gameInited) {
-			GamePacket gp = null;
+			GamePacket gamePacket = null;
 			try {
-				gp = _commandsQueue[0];
+				gamePacket = _commandsQueue[0];
 				_commandsQueue.RemoveAt(0);
 			} catch (Exception) {
 				Utils.trace("[ERROR] Can't handle command - unable to remove packet. ArrLen: " + _commandsQueue.Count);
 			}
-			if(gp == null) {
+			if(gamePacket == null) {
 				Utils.trace("[ERROR] game packet is null. LastAdded:" + lastAddedPacket);
 			} else {
-				_commandHandler.handleCommand(gp.gamename, gp.message, gp.toRoomID);
+				_commandHandler.handleCommand(gamePacket.gamename, gamePacket.message, gamePacket.toRoomID);
 			}
 		}
 
@@ -91,10 +91,10 @@ public partial class MonopolyScene : OblalinMonoBehaviour
 		// Any nonzero result other than WATCH_FAIL_NO_ROOM is shown as "not playing yet". Both
 		// cases leave the game and return to InitScene on OK.
 		if(pendingWatchResult != 0) {
-			string txt = pendingWatchResult == BaseErrorCodes.WATCH_FAIL_NO_ROOM ? "Invalid code or the game room does not exist" : "The room is not playing yet";
+			string messageKey = pendingWatchResult == BaseErrorCodes.WATCH_FAIL_NO_ROOM ? "Invalid code or the game room does not exist" : "The room is not playing yet";
 			pendingWatchResult = 0;
 			PopupManager.instance.ShowPopup(
-				Texts.inst.get(txt),
+				Texts.inst.get(messageKey),
 				Texts.inst.get("OK"),
 				new UnityEngine.Events.UnityAction<int>((int buttonIndex) => {
 					leaveGame();
@@ -109,9 +109,9 @@ public partial class MonopolyScene : OblalinMonoBehaviour
 
 		// Only one achievement is dequeued per frame. Each appears 2 seconds after it is dequeued.
 		if(achievementsToShow.Count > 0) {
-			Achievement ach = achievementsToShow[0];
+			Achievement achievement = achievementsToShow[0];
 			achievementsToShow.RemoveAt(0);
-			StartCoroutine(ShowAchievementAfter(2f, ach));
+			StartCoroutine(ShowAchievementAfter(2f, achievement));
 		}
 
 		if (Input.GetKeyDown(KeyCode.Escape)) {
@@ -127,7 +127,7 @@ public partial class MonopolyScene : OblalinMonoBehaviour
 				String name = hit.collider.name;
 				Utils.trace ("CLICK ON: " + name);
 
-				bool hittedSomething = EventSystem.current.IsPointerOverGameObject();
+				bool pointerOverUI = EventSystem.current.IsPointerOverGameObject();
 				int landClicked = -1;
 				if (name.IndexOf ("Box") > -1)
 				{
@@ -174,13 +174,13 @@ public partial class MonopolyScene : OblalinMonoBehaviour
 		}
 	}
 
-	public IEnumerator ShowAchievementAfter(float delaySeconds, Achievement ach)
+	public IEnumerator ShowAchievementAfter(float delaySeconds, Achievement achievement)
 	{
 		yield return new WaitForSeconds(delaySeconds);
-		GameObject achPrefab = (GameObject)Instantiate(Resources.Load ("Prefabs/AchievementItem"));
-		AchievementMono amono = achPrefab.transform.Find("AchievementItem").GetComponent<AchievementMono> ();
-		amono.setData (ach);
-		achPrefab.transform.SetParent (achievementsHolder.transform, false);
+		GameObject achievementItem = (GameObject)Instantiate(Resources.Load ("Prefabs/AchievementItem"));
+		AchievementMono achievementMono = achievementItem.transform.Find("AchievementItem").GetComponent<AchievementMono> ();
+		achievementMono.setData (achievement);
+		achievementItem.transform.SetParent (achievementsHolder.transform, false);
 		SoundUtils.instance.playSound (SoundUtils.ACHIEVEMENT);
 	}
 
@@ -439,8 +439,8 @@ public partial class MonopolyScene : OblalinMonoBehaviour
 	public void SetStatus(string text)
 	{
 		statusImage.GetComponentInChildren<Text>().text = text;
-		StatusMono stmono = statusImage.GetComponent<StatusMono>();
-		stmono.FadeIn();
+		StatusMono statusMono = statusImage.GetComponent<StatusMono>();
+		statusMono.FadeIn();
 	}
 
 	public IEnumerator PawnMovement(PlayerVO player, int currentIndex, int moveToIndex, bool isBackward = false, bool isJail = false, float delaySecs = 0) {
@@ -579,10 +579,10 @@ public partial class MonopolyScene : OblalinMonoBehaviour
 
 	public void playLuckCard(string text) {
 		Debug.Log ("#playLuckCard");
-		Text textMesh = luckCardAnimator.transform.Find("TextCanvas/Text").GetComponent<Text>();
-		textMesh.text = text;
+		Text cardText = luckCardAnimator.transform.Find("TextCanvas/Text").GetComponent<Text>();
+		cardText.text = text;
 		// Best-fit text sizing is turned off for ZH and JA.
-		textMesh.resizeTextForBestFit = Texts.inst.lang != "ZH" && Texts.inst.lang != "JA";
+		cardText.resizeTextForBestFit = Texts.inst.lang != "ZH" && Texts.inst.lang != "JA";
 		// The controller is cleared first so the card animation replays.
 		luckCardAnimator.runtimeAnimatorController = null;
 		luckCardAnimator.runtimeAnimatorController = !is3DView ? luckCardController2D : luckCardController;
@@ -590,9 +590,9 @@ public partial class MonopolyScene : OblalinMonoBehaviour
 
 	public void playChestCard(string text) {
 		Debug.Log ("#playChestCard");
-		Text textMesh = chestCardAnimator.transform.Find("TextCanvas/Text").GetComponent<Text>();
-		textMesh.text = text;
-		textMesh.resizeTextForBestFit = Texts.inst.lang != "ZH" && Texts.inst.lang != "JA";
+		Text cardText = chestCardAnimator.transform.Find("TextCanvas/Text").GetComponent<Text>();
+		cardText.text = text;
+		cardText.resizeTextForBestFit = Texts.inst.lang != "ZH" && Texts.inst.lang != "JA";
 		chestCardAnimator.runtimeAnimatorController = null;
 		chestCardAnimator.runtimeAnimatorController = !is3DView ? chestCardController2D : chestCardController;
 	}
