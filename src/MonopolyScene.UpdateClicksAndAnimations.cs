@@ -224,7 +224,7 @@ public partial class MonopolyScene : OblalinMonoBehaviour
 					continue;
 				}
 				pawn = playerPawns[player.pawnID];
-				Material mat = ((Renderer)pawn.GetComponentInChildren<Renderer>()).materials[0];
+				Material mat = pawn.GetComponentInChildren<Renderer>().materials[0];
 				pawn.GetComponentInChildren<Renderer>().materials = new Material[]{mat};
 			}
 		}
