@@ -43,7 +43,7 @@ namespace FireSocket.Packets
         public static string CHAT_ROOM_MESSAGE = "chat room msg";
 
         public static string BLUETOOTH_GAME_JOIN = "join_bt_game";
-        public static string BLUETOOTH_GAME_STARING = "bt_game_starting";
+        public static string BLUETOOTH_GAME_STARTING = "bt_game_starting";
         public static string BLUETOOTH_GAME_READY = "bt_game_ready";
 
         public static string PLAYERS_INFO_RESPONSE = "players_info";
@@ -255,7 +255,7 @@ namespace FireSocket.Packets
 				// requests
 				{ BLUETOOTH_GAME_READY, typeof(BluetoothGameReady) },
 				{ BLUETOOTH_GAME_JOIN, typeof(JoinBluetoothGame) },
-				{ BLUETOOTH_GAME_STARING, typeof(BluetoothGameStarting) },
+				{ BLUETOOTH_GAME_STARTING, typeof(BluetoothGameStarting) },
 				{ "complete_round", typeof(CompleteRoundRequestCmd) },
 				{ "room_message", typeof(ChatRoomRequestCmd) },
 				{ "buy_land", typeof(BuyLandRequestCmd) },
@@ -287,7 +287,7 @@ namespace FireSocket.Packets
         /// not the constants above, so renaming a constant's value needs the same change here or
         /// that command falls to the fallback.
         /// </summary>
-        static System.Collections.Generic.Dictionary<string, int> ov;
+        static System.Collections.Generic.Dictionary<string, int> caseNumbers;
         /// <summary>
         /// Builds the typed message for a server command name by calling that type's own
         /// Deserialize with the JSON node. It never returns null. A null name, or a name with no
@@ -299,8 +299,8 @@ namespace FireSocket.Packets
             // key. It goes straight to the fallback.
             if (cmdName != null)
             {
-                if(ov == null)
-                ov = new Dictionary<string, int>(82)
+                if(caseNumbers == null)
+                caseNumbers = new Dictionary<string, int>(82)
                 {
                     {"players_info", 0},
                     {"start", 1},
@@ -386,17 +386,17 @@ namespace FireSocket.Packets
                     {"overriden", 81}
                 };
                 // Set by TryGetValue. It is read only when the lookup succeeds.
-                int r;
+                int caseNumber;
                 // Matching is exact and case-sensitive. Names such as "chat room msg" and "join
                 // table response" must keep their spaces. Names that appear in OpCodeToPacketType
                 // but not here, such as "welcome", "game" and "testgame", reach the fallback.
-                if(ov.TryGetValue(cmdName, out r)){
+                if(caseNumbers.TryGetValue(cmdName, out caseNumber)){
                     
                 // One case per lookup number. Each case calls the static Deserialize of the type
                 // that OpCodeToPacketType lists for the same name. A type added to that table also
                 // needs an entry in the lookup and a case here, or its messages parse as a plain
                 // Message.
-                switch (r)
+                switch (caseNumber)
                 {
                     case 0:
                         return PlayersInfoCmd.Deserialize(node);
