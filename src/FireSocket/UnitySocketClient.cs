@@ -139,19 +139,19 @@ namespace FireSocket {
 		}
 
 
-		protected override void OnPacketReceived(string packetBytes) {
+		protected override void OnPacketReceived(string packetString) {
 			// Empty frames are ignored.
-			if(packetBytes == string.Empty) {
+			if(packetString == string.Empty) {
 				Utils.trace("[SOCKET] Received nothing");
 				return;
 			}
 
 			try {
-				Packet receivedPacket = ToPacket(packetBytes);
+				Packet receivedPacket = ToPacket(packetString);
 				
 				if (receivedPacket == null)
 				{					
-					Utils.trace("Received unhandable packet: " +packetBytes);
+					Utils.trace("Received unhandable packet: " +packetString);
 					return;
 				}
 
@@ -194,7 +194,7 @@ namespace FireSocket {
 				}
 			}catch(Exception e){
 				Utils.trace("Excep " + e.Message);
-				Debug.Log("Received illegal packet from server: " + packetBytes);
+				Debug.Log("Received illegal packet from server: " + packetString);
 			}
 		}
 
@@ -213,7 +213,6 @@ namespace FireSocket {
 				//Caso seja um packet do jogo, escolha o tipo certo para o jogo
 				if(packetName.Equals(Commands.GAME)){
 					//Get the inner message
-					var outerMessage = parsedPacket["message"]["message"].ToString();
 					var gamePacketName = parsedPacket["message"]["name"].Value;
 					// For game packets the room id is read from inside the inner message.
 					int targetRoomID = parsedPacket["message"]["message"]["targetRoomID"].AsInt;
@@ -230,14 +229,13 @@ namespace FireSocket {
 					}
 	
 					Type messageType = Commands.OpCodeToPacketType [gamePacketName];
-					SimpleLongJSON.JSONNode jsonDeserialized = parsedPacket ["message"] ["message"];
-					Message deserializedinnerMessage = (Message)WrapSerializer.DeserializeCommand (gamePacketName, true, messageType, jsonDeserialized);
-					packet = new GamePacket (packetName, gamePacketName, deserializedinnerMessage, targetRoomID);
+					SimpleLongJSON.JSONNode innerMessageNode = parsedPacket ["message"] ["message"];
+					Message deserializedInnerMessage = (Message)WrapSerializer.DeserializeCommand (gamePacketName, true, messageType, innerMessageNode);
+					packet = new GamePacket (packetName, gamePacketName, deserializedInnerMessage, targetRoomID);
 				}else{
 					// Non-game names must be present in OpCodeToPacketType, or the lookup throws.
 					var messageType = Commands.OpCodeToPacketType[packetName];
 
-					string b = parsedPacket["message"].ToString();
 					Message deserializedMessage = (Message)WrapSerializer.DeserializeCommand (packetName, false, messageType, parsedPacket["message"]);
 					packet = new Packet (packetName, deserializedMessage);
 				}

@@ -68,8 +68,6 @@ namespace FireSocket.Network
 
 		public bool Connect()
 		{
-			bool isConnecting = false;
-
 			try
 			{
 				Utils.trace("[CONN] connect started..");
@@ -79,7 +77,6 @@ namespace FireSocket.Network
 			{
 				OnConnectionFailed();
 				isConnected = false;
-				isConnecting = true;
 				return false;
 			}
 
@@ -102,16 +99,16 @@ namespace FireSocket.Network
 
 		private void ListenToServer() {
 			while (true) {
-				string str = ReadPacket(networkStream);
+				string packet = ReadPacket(networkStream);
 				// An empty string means connection loss; an empty packet between two terminators
 				// also reads as empty and ends the loop.
-				if (str == string.Empty) {
+				if (packet == string.Empty) {
 					if (isConnected) {
 						Disconnect (true);
 					}
 					break;
 				}
-				OnPacketReceived(str);
+				OnPacketReceived(packet);
 			}
 		}
 
@@ -211,7 +208,7 @@ namespace FireSocket.Network
 			Debug.Log("Disconnected from server");
 		}
 
-		protected virtual void OnPacketReceived(string packetBytes)
+		protected virtual void OnPacketReceived(string packetString)
 		{
 		}
 
