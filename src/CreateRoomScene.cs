@@ -78,7 +78,7 @@ public class CreateRoomScene : OblalinMonoBehaviour
 	public void OnSceneExit()
 	{
 		if (_model.connection != null)
-			_model.connection.DEregisterPacketHandler(Commands.NEW_TABLE_RESPONSE);
+			_model.connection.DeregisterPacketHandler(Commands.NEW_TABLE_RESPONSE);
 	}
 
 	protected override void OblalinUpdate()

@@ -165,7 +165,7 @@ public partial class MonopolyScene : OblalinMonoBehaviour {
 			// Spectators only drop the watch connection and return; they never send a leave or
 			// save anything.
 			if (Scenes.getParam("isWatch") == "true" && _model.watchConnection != null) {
-				_model.watchConnection.DEregisterPacketHandler(Commands.GAME);
+				_model.watchConnection.DeregisterPacketHandler(Commands.GAME);
 				_model.watchConnection.onDisconnectCallback = null;
 				_model.watchConnection.Disconnect(false, false);
 				_model.watchConnection = null;

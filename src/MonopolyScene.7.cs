@@ -680,7 +680,7 @@ public partial class MonopolyScene : OblalinMonoBehaviour {
 		Debug.Log("GAME:: ON SCENE EXIT !!!");
 		if(_model.connection != null) {
 			// Unregistering stops game packets from reaching this scene after it exits.
-			_model.connection.DEregisterPacketHandler(Commands.GAME);
+			_model.connection.DeregisterPacketHandler(Commands.GAME);
 		}
 	}	
 	//Multitasking

@@ -150,8 +150,8 @@ public class ShowRoomsScene : OblalinMonoBehaviour
 		// left.
 		if (_model.connection != null)
 		{
-			_model.connection.DEregisterPacketHandler(Commands.TABLES_RESPONSE);
-			_model.connection.DEregisterPacketHandler(Commands.JOIN_TABLE_RESPONSE);
+			_model.connection.DeregisterPacketHandler(Commands.TABLES_RESPONSE);
+			_model.connection.DeregisterPacketHandler(Commands.JOIN_TABLE_RESPONSE);
 		}
 		// Stopping the timer ends the seven-second polling.
 		intervalTimer.Stop();

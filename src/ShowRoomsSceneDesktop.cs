@@ -343,8 +343,8 @@ public class ShowRoomsSceneDesktop : OblalinMonoBehaviour
 
 		if (_model.connection != null)
 		{
-			_model.connection.DEregisterPacketHandler(FireSocket.Packets.Commands.TABLES_RESPONSE);
-			_model.connection.DEregisterPacketHandler(FireSocket.Packets.Commands.JOIN_TABLE_RESPONSE);
+			_model.connection.DeregisterPacketHandler(FireSocket.Packets.Commands.TABLES_RESPONSE);
+			_model.connection.DeregisterPacketHandler(FireSocket.Packets.Commands.JOIN_TABLE_RESPONSE);
 		}
 		
 		intervalTimer.Stop();

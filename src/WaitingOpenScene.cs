@@ -159,7 +159,7 @@ public class WaitingOpenScene : OblalinMonoBehaviour
 
         if (_model.connection != null)
         {
-            _model.connection.DEregisterPacketHandler(Commands.TABLES_RESPONSE);
+            _model.connection.DeregisterPacketHandler(Commands.TABLES_RESPONSE);
         }
 
         intervalTimer.Stop();

@@ -271,7 +271,7 @@ namespace FireSocket {
 			packetHandlers[name].Add(packetHandler);
 		}
 
-		public void DEregisterPacketHandler(string name){
+		public void DeregisterPacketHandler(string name){
 			//Reset the callbacks
 			if(packetHandlers.ContainsKey(name)){
 				// Removes every handler for the name, not a single one.
