@@ -107,31 +107,31 @@ namespace FireSocket.Packets
             int playersCount = playersInfo.Count;
 
             // The array is sized from the JSON count, so an empty list gives a zero-length array.
-            PlayerInfo[] p = new PlayerInfo[playersCount];
+            PlayerInfo[] players = new PlayerInfo[playersCount];
 
             for(int i=0; i < playersCount; i++)
             {
-                p[i] = new PlayerInfo();
+                players[i] = new PlayerInfo();
                 Debug.Log(playersInfo[i]);
                 Debug.Log(playersInfo[i]["id"]);
-                p[i].id = playersInfo[i]["id"].AsInt;
+                players[i].id = playersInfo[i]["id"].AsInt;
 
-                p[i].nickname = playersInfo[i]["nickname"].Value;
-                p[i].avatar = playersInfo[i]["avatar"].Value;
-                p[i].gender = playersInfo[i]["gender"].Value;
-                p[i].vip = playersInfo[i]["vip"].AsBool;
-                p[i].externalID = playersInfo[i]["externalID"].Value;
-                p[i].client = playersInfo[i]["client"].Value;
-                p[i].rank = playersInfo[i]["rank"].AsInt;
-                p[i].language = playersInfo[i]["language"].Value;
+                players[i].nickname = playersInfo[i]["nickname"].Value;
+                players[i].avatar = playersInfo[i]["avatar"].Value;
+                players[i].gender = playersInfo[i]["gender"].Value;
+                players[i].vip = playersInfo[i]["vip"].AsBool;
+                players[i].externalID = playersInfo[i]["externalID"].Value;
+                players[i].client = playersInfo[i]["client"].Value;
+                players[i].rank = playersInfo[i]["rank"].AsInt;
+                players[i].language = playersInfo[i]["language"].Value;
                 // A fresh Extras object is made for each player, so no two players share pawn or
                 // dice settings.
-                p[i].extras = new Oblalin.Server.Extras();
-                p[i].extras.pawn = playersInfo[i]["extras"]["pawn"].Value;
-                p[i].extras.dice = playersInfo[i]["extras"]["dice"].Value;
+                players[i].extras = new Oblalin.Server.Extras();
+                players[i].extras.pawn = playersInfo[i]["extras"]["pawn"].Value;
+                players[i].extras.dice = playersInfo[i]["extras"]["dice"].Value;
             }
 
-            pic.playersInfo = p;
+            pic.playersInfo = players;
 
             return pic;
         }

@@ -27,10 +27,10 @@ namespace FireSocket.Packets.Incoming
         /// </summary>
         public CurrentPlayerCmd clone()
         {
-            CurrentPlayerCmd messages = new CurrentPlayerCmd(currentPlayerID, enableRoll, inJail, hasJailCard);
-            messages.errorCode = errorCode;
-            messages.timeout = timeout;
-            return messages;
+            CurrentPlayerCmd clone = new CurrentPlayerCmd(currentPlayerID, enableRoll, inJail, hasJailCard);
+            clone.errorCode = errorCode;
+            clone.timeout = timeout;
+            return clone;
         }
 
         /// <summary>

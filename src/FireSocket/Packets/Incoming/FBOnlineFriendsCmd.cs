@@ -44,13 +44,13 @@
              msg.timeout  = N["timeout"].AsInt;
 			 msg.errorCode  = N["errorCode"].AsInt;
 			
-			SimpleLongJSON.JSONArray arr_1 = N["friends"].AsArray;
+			SimpleLongJSON.JSONArray friendsJSON = N["friends"].AsArray;
 			
-			int cnt = arr_1.Count;
+			int cnt = friendsJSON.Count;
 			FriendObjectCmd[] arr = new FriendObjectCmd[cnt];
 			for(int i=0; i < cnt; i++)
 			{
-				arr[i] = new FriendObjectCmd(arr_1[i]["id"].AsLong, arr_1[i]["online"].AsInt, arr_1[i]["client"].Value);
+				arr[i] = new FriendObjectCmd(friendsJSON[i]["id"].AsLong, friendsJSON[i]["online"].AsInt, friendsJSON[i]["client"].Value);
 			}
 			
 			msg.friends = arr;

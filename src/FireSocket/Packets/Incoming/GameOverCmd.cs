@@ -94,79 +94,79 @@ namespace FireSocket.Packets.Incoming
             int [] arr = null;
             
             // A missing key is read here as an empty array, which gives a zero-length result.
-            SimpleLongJSON.JSONArray arr_1 = N["gameOverOrder"].AsArray;
+            SimpleLongJSON.JSONArray gameOverOrderJSON = N["gameOverOrder"].AsArray;
             
-            cnt = arr_1.Count;
+            cnt = gameOverOrderJSON.Count;
             arr = new int [cnt];
             for(int i=0; i < cnt; i++)
             {
-                arr[i] = arr_1[i].AsInt;
+                arr[i] = gameOverOrderJSON[i].AsInt;
             }
             
             msg.gameOverOrder = arr;
             
-            SimpleLongJSON.JSONArray arr_2 = N["moneys"].AsArray;
+            SimpleLongJSON.JSONArray moneysJSON = N["moneys"].AsArray;
             
-            cnt = arr_2.Count;
+            cnt = moneysJSON.Count;
             arr = new int [cnt];
             for(int i=0; i < cnt; i++)
             {
-                arr[i] = arr_2[i].AsInt;
+                arr[i] = moneysJSON[i].AsInt;
             }
             
             msg.moneys = arr;
             
-            SimpleLongJSON.JSONArray arr_3 = N["worths"].AsArray;
+            SimpleLongJSON.JSONArray worthsJSON = N["worths"].AsArray;
             
-            cnt = arr_3.Count;
+            cnt = worthsJSON.Count;
             arr = new int [cnt];
             for(int i=0; i < cnt; i++)
             {
-                arr[i] = arr_3[i].AsInt;
+                arr[i] = worthsJSON[i].AsInt;
             }
             
             msg.worths = arr;
             
-            SimpleLongJSON.JSONArray arr_4 = N["doublesrolled"].AsArray;
+            SimpleLongJSON.JSONArray doublesRolledJSON = N["doublesrolled"].AsArray;
             
-            cnt = arr_4.Count;
+            cnt = doublesRolledJSON.Count;
             arr = new int [cnt];
             for(int i=0; i < cnt; i++)
             {
-                arr[i] = arr_4[i].AsInt;
+                arr[i] = doublesRolledJSON[i].AsInt;
             }
             
             msg.doublesrolled = arr;
             
-            SimpleLongJSON.JSONArray arr_5 = N["jailvisits"].AsArray;
+            SimpleLongJSON.JSONArray jailVisitsJSON = N["jailvisits"].AsArray;
             
-            cnt = arr_5.Count;
+            cnt = jailVisitsJSON.Count;
             arr = new int [cnt];
             for(int i=0; i < cnt; i++)
             {
-                arr[i] = arr_5[i].AsInt;
+                arr[i] = jailVisitsJSON[i].AsInt;
             }
             
             msg.jailvisits = arr;
             
-            SimpleLongJSON.JSONArray arr_6 = N["rentspaid"].AsArray;
+            SimpleLongJSON.JSONArray rentsPaidJSON = N["rentspaid"].AsArray;
             
-            cnt = arr_6.Count;
+            cnt = rentsPaidJSON.Count;
             arr = new int [cnt];
             for(int i=0; i < cnt; i++)
             {
-                arr[i] = arr_6[i].AsInt;
+                arr[i] = rentsPaidJSON[i].AsInt;
             }
             
             msg.rentspaid = arr;
             
-            SimpleLongJSON.JSONArray arr_7 = N["rentsreceived"].AsArray;
+            SimpleLongJSON.JSONArray rentsReceivedJSON = N["rentsreceived"].AsArray;
             
-            cnt = arr_7.Count;
+            cnt = rentsReceivedJSON.Count;
             arr = new int [cnt];
             for(int i=0; i < cnt; i++)
             {
-                arr[i] = arr_7[i].AsInt;
+                arr[i] = rentsReceivedJSON[i].AsInt;
             }
             
             msg.rentsreceived = arr;

@@ -28,12 +28,12 @@ namespace FireSocket.Packets.Incoming
             LightingSelectCmd msg = new LightingSelectCmd();
             msg.timeout = N["timeout"].AsInt;
             msg.errorCode = N["errorCode"].AsInt;
-            SimpleLongJSON.JSONArray arr_1 = N["lands"].AsArray;
-            int cnt = arr_1.Count;
+            SimpleLongJSON.JSONArray landsJSON = N["lands"].AsArray;
+            int cnt = landsJSON.Count;
             int[] arr = new int[cnt];
             for (int i = 0; i < cnt; i++)
             {
-                arr[i] = arr_1[i].AsInt;
+                arr[i] = landsJSON[i].AsInt;
             }
 
             msg.lands = arr;

@@ -98,57 +98,57 @@ namespace FireSocket.Packets.Incoming
             //Get the values for the buildOnLands
             JSONArray buildOnLands = N["buildOnLands"].AsArray;
             len = buildOnLands.Count;
-            string[] bl = new string[len];
+            string[] buildLands = new string[len];
             for (int i = 0; i < len; i++)
             {
-                bl[i] = buildOnLands[i].Value;
+                buildLands[i] = buildOnLands[i].Value;
             }
-            poc.buildOnLands = bl;
+            poc.buildOnLands = buildLands;
 
 
             //Get the values for the sellOnLands
             JSONArray sellOnLands = N["sellOnLands"].AsArray;
             len = sellOnLands.Count;
-            string[] sl = new string[len];
+            string[] sellLands = new string[len];
 
             for (int i = 0; i < len; i++)
             {
-                sl[i] = sellOnLands[i].Value;
+                sellLands[i] = sellOnLands[i].Value;
             }
-            poc.sellOnLands = sl;
+            poc.sellOnLands = sellLands;
 
             //Get the values for the mortageAvailableLands
             JSONArray mortageAvailableLands = N["mortageAvailableLands"].AsArray;
             len = mortageAvailableLands.Count;
-            string[] mores = new string[len];
+            string[] mortageLands = new string[len];
 
             for (int i = 0; i < len; i++)
             {
-                mores[i] = mortageAvailableLands[i].Value;
+                mortageLands[i] = mortageAvailableLands[i].Value;
             }
-            poc.mortageAvailableLands = mores;
+            poc.mortageAvailableLands = mortageLands;
 
             //Get the values for the unmortageAvailableLands
             JSONArray unmortageAvailableLands = N["unmortageAvailableLands"].AsArray;
             len = unmortageAvailableLands.Count;
-            string[] unmoreses = new string[len];
+            string[] unmortageLands = new string[len];
 
             for (int i = 0; i < len; i++)
             {
-                unmoreses[i] = unmortageAvailableLands[i].Value;
+                unmortageLands[i] = unmortageAvailableLands[i].Value;
             }
-            poc.unmortageAvailableLands = unmoreses;
+            poc.unmortageAvailableLands = unmortageLands;
 
             //Get the values for the travelAvailableLands
             JSONArray travelAvailableLands = N["travelAvailableLands"].AsArray;
             len = travelAvailableLands.Count;
-            string[] tral = new string[len];
+            string[] travelLands = new string[len];
 
             for (int i = 0; i < len; i++)
             {
-                tral[i] = travelAvailableLands[i].Value;
+                travelLands[i] = travelAvailableLands[i].Value;
             }
-            poc.travelAvailableLands = tral;
+            poc.travelAvailableLands = travelLands;
             return poc;
         }
     }

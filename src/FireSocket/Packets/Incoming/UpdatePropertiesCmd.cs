@@ -224,9 +224,9 @@ namespace FireSocket.Packets.Incoming
 			
 			//bankProperties
 			SimpleLongJSON.JSONArray BankProperties = N["bankProperties"].AsArray;
-			int numployerAwares = BankProperties.Count;
-			PropertyCmd[] bankProperties = new PropertyCmd[numployerAwares];
-			for(int i = 0; i< numployerAwares; i++){
+			int numBankProperties = BankProperties.Count;
+			PropertyCmd[] bankProperties = new PropertyCmd[numBankProperties];
+			for(int i = 0; i< numBankProperties; i++){
 				SimpleLongJSON.JSONNode pr = BankProperties[i];
 				bankProperties[i] = parseProperty(pr, packet.compressed);
 			}
