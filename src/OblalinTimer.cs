@@ -24,7 +24,7 @@ public class OblalinTimer :  IDisposable
 
         // Each call subscribes the handler again, so repeated calls run the callback once per
         // subscription.
-        _oblalinTimer.Elapsed += ElapsedEventHandler;
+        _oblalinTimer.Elapsed += OnElapsed;
         // AutoReset false raises Elapsed once after the delay; true repeats it every delay until
         // stopped.
         _oblalinTimer.AutoReset = !tickOnce;
@@ -33,7 +33,7 @@ public class OblalinTimer :  IDisposable
     /// <summary>
     /// System.Timers raises this on a thread-pool thread, not Unity's main thread.
     /// </summary>
-    private void ElapsedEventHandler(object source, ElapsedEventArgs e)
+    private void OnElapsed(object source, ElapsedEventArgs e)
     {
         _onComplete();
     }
