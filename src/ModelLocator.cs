@@ -61,7 +61,7 @@ public class ModelLocator
     public bool playedAd;
     public double lastAdPlayTime;
     public bool adReady;
-    public bool enableAdsSeverFlag;
+    public bool enableAdsServerFlag;
     public bool enableLoginServerFlag;
     public bool showGenderSelector;
     public bool seatedOut;
@@ -95,7 +95,7 @@ public class ModelLocator
         bluetoothManager = new BluetoothManager();
         bidCurrentTimeString = string.Empty;
         player = new PlayerVO();
-		enableAdsSeverFlag = true;
+		enableAdsServerFlag = true;
 		enableLoginServerFlag = true;
 
 		SPEED_MOVE_AFTER_X = 7;
@@ -468,7 +468,7 @@ public class ModelLocator
         }//do nothing.
     }
 
-    public void logFlorryEvent(string name, System.Object props = null)
+    public void logFlurryEvent(string name, System.Object props = null)
     {
         try
         {
@@ -478,7 +478,7 @@ public class ModelLocator
         }//do nothing.
     }
 
-    public void logFlorryError(string name, string message = null)
+    public void logFlurryError(string name, string message = null)
     {
         try
         {
