@@ -25,8 +25,8 @@ namespace Oblalin.server {
         }
 
         public bool isStorageCompleted() {
-            int state = PlayerPrefs.GetInt(this.id, 0);
-            return state >= completedState;
+            int storedState = PlayerPrefs.GetInt(this.id, 0);
+            return storedState >= completedState;
         }
 
         public void flush() {

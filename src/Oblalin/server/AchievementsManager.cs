@@ -24,8 +24,8 @@ namespace Oblalin.server {
 
         private List<Achievement> allAchievements;
 
-        private static WWWClient.FinishedDelegate ua;
-        private static WWWClient.FinishedDelegate ub;
+        private static WWWClient.FinishedDelegate onCoinsReloaded;
+        private static WWWClient.FinishedDelegate onCoinsReloadFailed;
 
         public AchievementsManager () {
             allAchievements = new List<Achievement>(){ 
@@ -83,18 +83,18 @@ namespace Oblalin.server {
 
         private List<Achievement> getLocalAchievements() {
 
-            int t = 0;
+            int completedXP = 0;
 
             foreach (Achievement a in allAchievements)
             {
                 a.state = PlayerPrefs.GetInt(a.id, a.defaultState);
                 if (a.isStorageCompleted())
                 {
-                    t += a.xp;
+                    completedXP += a.xp;
                 }
             }
 
-            totalXP = t;
+            totalXP = completedXP;
 
             return allAchievements;
         }
@@ -151,9 +151,9 @@ namespace Oblalin.server {
             this.timeStarted = System.DateTime.Now;
 
             isHardRobots = true;
-            foreach (int r in SinglePlayerServer.robotLevels)
+            foreach (int level in SinglePlayerServer.robotLevels)
             {
-                if (r != 2)
+                if (level != 2)
                 {
                     isHardRobots = false;
                 }
@@ -534,9 +534,9 @@ namespace Oblalin.server {
                 }
 
                 bool hasMissingStation = false;
-                foreach (CardVO v in allCards)
+                foreach (CardVO card in allCards)
                 {
-                    if (v != null && v.type == "station" && v.ownerID != ModelLocator.getInstance().selfPlayerInfo.id)
+                    if (card != null && card.type == "station" && card.ownerID != ModelLocator.getInstance().selfPlayerInfo.id)
                     {
                         hasMissingStation = true;
                     }
@@ -634,14 +634,14 @@ namespace Oblalin.server {
                 {
                     if (card != null && card.type == "land" && card.ownerID == ModelLocator.getInstance().selfPlayerInfo.id)
                     {
-                        LandVO _card = (LandVO)card;
+                        LandVO land = (LandVO)card;
 
-                        if (_card.numHouses > 0)
+                        if (land.numHouses > 0)
                         {
-                            numHouses += _card.numHouses;
+                            numHouses += land.numHouses;
                         }
 
-                        if (_card.hasHotel)
+                        if (land.hasHotel)
                         {
                             numHotels++;
                         }
@@ -715,14 +715,14 @@ namespace Oblalin.server {
 
         public void tryGiveCoins() {
 
-            int cts = PlayerPrefs.GetInt("coins_to_give", 0);
-            int uid = PlayerPrefs.GetInt("online_player_id", 0);
-            if (cts > 0 && uid > 0)
+            int coinsToGive = PlayerPrefs.GetInt("coins_to_give", 0);
+            int userID = PlayerPrefs.GetInt("online_player_id", 0);
+            if (coinsToGive > 0 && userID > 0)
             { 
                 WWWClient client = new WWWClient(ModelLocator.getInstance().currentMonoScene, Config.RELOAD_COINS_URL);
-                client.AddData("userID", uid + string.Empty);
-                client.AddData("reload", cts + string.Empty);
-                client.OnDone = ua ?? (ua = (www) => {
+                client.AddData("userID", userID + string.Empty);
+                client.AddData("reload", coinsToGive + string.Empty);
+                client.OnDone = onCoinsReloaded ?? (onCoinsReloaded = (www) => {
 
                     Utils.trace("Achievement Coins Reloaded " + www.text);
                     PlayerPrefs.SetInt("coins_to_give", 0);
@@ -731,7 +731,7 @@ namespace Oblalin.server {
                 });
                 client.Request();
 
-                client.OnFail = ub ?? (ub = (www) => {
+                client.OnFail = onCoinsReloadFailed ?? (onCoinsReloadFailed = (www) => {
                     Utils.trace("Ach Coins Reload fail " + www.text);
                 });
                 client.Timeout = 15f;
@@ -752,7 +752,7 @@ namespace Oblalin.server {
                 , {"pink", 0}
             };
 
-            int wins = 0;
+            int numMonopolies = 0;
 
             for (int i=0;i<props.Length;i++)
             {
@@ -767,11 +767,11 @@ namespace Oblalin.server {
                 {
                     if (n.Value == 3 || (n.Value == 2 && (n.Key == "darkblue" || n.Key == "red")))
                     {
-                        wins++;
+                        numMonopolies++;
                     }
                 }
 
-            return wins;
+            return numMonopolies;
         }
 
 
