@@ -42,8 +42,8 @@ namespace Oblalin.Client
 				Utils.trace("[SCENE] " + pendingScene);
 				// Assumes a root object named "Scripts" exists; Find returns null otherwise and
 				// the next line throws.
-				GameObject o = GameObject.Find("/Scripts");
-				MonoBehaviour scripts = o.GetComponent<MonoBehaviour>();
+				GameObject scriptsObject = GameObject.Find("/Scripts");
+				MonoBehaviour scripts = scriptsObject.GetComponent<MonoBehaviour>();
 				Type scriptsClass = scripts.GetType();
 				// Looked up by reflection so any script type may optionally define a public
 				// OnSceneExit with no parameters.
@@ -71,9 +71,9 @@ namespace Oblalin.Client
 			if (OblalinMonoBehaviour.globalCommandsQueue.Count > 0) {
 				// Dequeued before handling so a handler that throws does not leave the packet to
 				// repeat every frame.
-				Packet p = OblalinMonoBehaviour.globalCommandsQueue[0];
+				Packet packet = OblalinMonoBehaviour.globalCommandsQueue[0];
 				OblalinMonoBehaviour.globalCommandsQueue.RemoveAt(0);
-				handleCommand(p.name, p.message);
+				handleCommand(packet.name, packet.message);
 			}
 		}
 
