@@ -145,10 +145,10 @@ namespace Oblalin.Client
                         p.playerID = PlayersInfo[i].id;
                         // A relative avatar path gets Config.WEB_URL in front of it. An empty,
                         // null or already absolute ("http" anywhere in it) avatar gets no prefix.
-                        string tmpURL = ((PlayersInfo[i].avatar == string.Empty) || (PlayersInfo[i].avatar == null) || PlayersInfo[i].avatar.IndexOf("http") != -1) ? string.Empty : Config.WEB_URL;
+                        string avatarPrefix = ((PlayersInfo[i].avatar == string.Empty) || (PlayersInfo[i].avatar == null) || PlayersInfo[i].avatar.IndexOf("http") != -1) ? string.Empty : Config.WEB_URL;
                         // An empty avatar stays empty, so the start handler will not download
                         // anything for it.
-                        p.avatar = (PlayersInfo[i].avatar != string.Empty) ? tmpURL + PlayersInfo[i].avatar : string.Empty;
+                        p.avatar = (PlayersInfo[i].avatar != string.Empty) ? avatarPrefix + PlayersInfo[i].avatar : string.Empty;
                         p.clientType = PlayersInfo[i].client;
                         p.username = PlayersInfo[i].nickname;
                         p.gender = PlayersInfo[i].gender;
@@ -188,8 +188,8 @@ namespace Oblalin.Client
                             // originally claimed it.
                             if (PlayersInfo[i].id == _model.selfPlayerInfo.id && listKeys.ContainsKey(p.pawnID))
                             {
-                                PlayerVO tmpP = listKeys[p.pawnID];
-                                tmpP.pawnID = string.Empty;
+                                PlayerVO firstOwner = listKeys[p.pawnID];
+                                firstOwner.pawnID = string.Empty;
                             }
                             else if (PlayersInfo[i].id != _model.selfPlayerInfo.id && listKeys.ContainsKey(p.pawnID))
                             {
@@ -211,23 +211,23 @@ namespace Oblalin.Client
                     // Player panels PlayerA..PlayerF are filled in order, so the unused slots at
                     // the end are hidden. With 6 players, or any other count outside 2..5, all
                     // panels stay visible.
-                    int num = PlayersInfo.Length;
-                    if (num == 2) {
+                    int numPlayers = PlayersInfo.Length;
+                    if (numPlayers == 2) {
                         view.playerViews["PlayerC"].SetActive(false);
                         view.playerViews["PlayerD"].SetActive(false);
                         view.playerViews ["PlayerE"].SetActive (false);
                         view.playerViews ["PlayerF"].SetActive (false);
                     }
-                    else if (num == 3) {
+                    else if (numPlayers == 3) {
                         view.playerViews ["PlayerD"].SetActive (false);
                         view.playerViews ["PlayerE"].SetActive (false);
                         view.playerViews ["PlayerF"].SetActive (false);
                     }
-                    else if (num == 4) {
+                    else if (numPlayers == 4) {
                         view.playerViews ["PlayerE"].SetActive (false);
                         view.playerViews ["PlayerF"].SetActive (false);
                     }
-                    else if (num == 5) {
+                    else if (numPlayers == 5) {
                         view.playerViews ["PlayerF"].SetActive (false);
                     }
 
@@ -238,11 +238,11 @@ namespace Oblalin.Client
                     double ratio = (double)((double)Screen.width / (double)Screen.height);
                     if (ratio < 2)
                     {
-                        height = (num == 6) ? 75 : (num == 5) ? 105 : 130;
+                        height = (numPlayers == 6) ? 75 : (numPlayers == 5) ? 105 : 130;
                     }
                     else
                     {
-                        height = (num == 6) ? 75 : (num == 5) ? 90 : 115;
+                        height = (numPlayers == 6) ? 75 : (numPlayers == 5) ? 90 : 115;
                     }
 
                     // Applies the height to all six panels, hidden ones included.
@@ -254,7 +254,7 @@ namespace Oblalin.Client
                         RectTransform rt = kvp.Value.GetComponent<RectTransform>();
                         rt.GetComponent<LayoutElement>().preferredHeight = (float)height;
 
-                        if (num == 6)
+                        if (numPlayers == 6)
                         {
                             kvp.Value.GetComponent<Image>().sprite = Resources.Load<Sprite>("Images/player/panel_6players");
                         }
@@ -297,16 +297,16 @@ namespace Oblalin.Client
                     // loop stops with a popup, and the players after it get no money or colour.
                     foreach (PlayerColorCmd color in colors)
                     {
-						PlayerVO t_player = view.getPlayerByID(color.playerID);
-                        if (t_player == null)
+						PlayerVO player = view.getPlayerByID(color.playerID);
+                        if (player == null)
                         {
                             Utils.trace("CAN NOT FIND PLAYER" + color.playerID);
                             ElnovexSingleton<Elnovex.PopupManager>.instance.ShowPopup("CAN NOT FIND PLAYER" + color.playerID);
                             break;
                         }
                             
-                        t_player.money = cmd.startMoney;
-                        t_player.colorID = color.colorID;
+                        player.money = cmd.startMoney;
+                        player.colorID = color.colorID;
                     }
 
                     // view.places is reversed in place, so the server's last entry is mapped to
@@ -372,9 +372,9 @@ namespace Oblalin.Client
                             // panel captured at this moment. Timeout is set after Request is
                             // called.
                             WWWClient www = new WWWClient(view, p.avatar);
-                            www.OnDone = (WWW hs_get) =>
+                            www.OnDone = (WWW download) =>
                             {
-                                avatarImg.sprite = Sprite.Create(hs_get.texture, new Rect(0, 0, hs_get.texture.width, hs_get.texture.height), new Vector2(0.5f, 0.5f));
+                                avatarImg.sprite = Sprite.Create(download.texture, new Rect(0, 0, download.texture.width, download.texture.height), new Vector2(0.5f, 0.5f));
                             };
                             www.Request();
                             www.Timeout = 8.0f;
@@ -389,10 +389,10 @@ namespace Oblalin.Client
 
                         // hide show rental based on rules
                         GameObject rentalTxt = Utils.FindInactiveGameObject(go, "RentalsText");
-                        GameObject RentalImage = Utils.FindInactiveGameObject(go, "RentalImage");
+                        GameObject rentalImg = Utils.FindInactiveGameObject(go, "RentalImage");
                         // The rental counter is shown only when rentalWin is positive.
                         rentalTxt.SetActive(view.rentalWin > 0);
-                        RentalImage.SetActive(view.rentalWin > 0);
+                        rentalImg.SetActive(view.rentalWin > 0);
 
                         // With no custom pawn, the panel icon falls back to the default sprite for
                         // the player's colour.
@@ -580,21 +580,21 @@ namespace Oblalin.Client
                     // Immunity lasts until the next turn change. Each shielded pawn is cut back to
                     // its first material, which drops the shield material added by the immunity
                     // handler.
-                    foreach (PlayerVO p2 in view.players)
+                    foreach (PlayerVO player in view.players)
                     {
-                        if (p2.immunityActive)
+                        if (player.immunityActive)
                         {
-                            p2.immunityActive = false;
-                            bool noPawn = (p2.pawnID == string.Empty || p2.pawnID == null);
+                            player.immunityActive = false;
+                            bool noPawn = (player.pawnID == string.Empty || player.pawnID == null);
                             if (noPawn)
                             {
-                                GameObject pawnGO = view.playerPawns[p2.colorID];
+                                GameObject pawnGO = view.playerPawns[player.colorID];
                                 Material defaultMat = pawnGO.GetComponent<Renderer>().materials[0];
                                 pawnGO.GetComponent<Renderer>().materials = new Material[] { defaultMat };
                             }
                             else
                             {
-                                GameObject pawnGO = view.playerPawns[p2.pawnID];
+                                GameObject pawnGO = view.playerPawns[player.pawnID];
                                 Material defaultMat = pawnGO.GetComponentInChildren<Renderer>().materials[0];
                                 pawnGO.GetComponentInChildren<Renderer>().materials = new Material[] { defaultMat };
                             }
@@ -617,18 +617,18 @@ namespace Oblalin.Client
                     view.lastDice2Value = playerRolledData.dice2Value;
                     view.lastDice3Value = playerRolledData.dice3Value;
 
-                    PlayerVO p2 = view.getPlayerByID(playerRolledData.playerID);
-                    view.playDices(playerRolledData.dice1Value, playerRolledData.dice2Value, p2 == null ? string.Empty : p2.diceID, playerRolledData.dice3Value);
+                    PlayerVO p = view.getPlayerByID(playerRolledData.playerID);
+                    view.playDices(playerRolledData.dice1Value, playerRolledData.dice2Value, p == null ? string.Empty : p.diceID, playerRolledData.dice3Value);
                     SoundUtils.instance.playSound(SoundUtils.ROLLING_DICES);
 
                     // The move animation starts from the old placeIndex, so the index is updated
                     // only after the coroutine begins.
-                    if (playerRolledData.moveAlso && (p2 != null))
+                    if (playerRolledData.moveAlso && (p != null))
                     {
-                        view.StartCoroutine(view.PawnMovement(p2, p2.placeIndex, playerRolledData.moveTo, false, false, 3f));
-                        p2.placeIndex = playerRolledData.moveTo;
+                        view.StartCoroutine(view.PawnMovement(p, p.placeIndex, playerRolledData.moveTo, false, false, 3f));
+                        p.placeIndex = playerRolledData.moveTo;
                     }
-                    else if (p2 == null)
+                    else if (p == null)
                     {
                         Utils.trace("[ERROR] player_rolled player is null plrID:" + playerRolledData.playerID);
                     }
@@ -707,14 +707,14 @@ namespace Oblalin.Client
                 case "strategy_card_played":
                 {
                         StrategyCardPlayedCmd strategyCardPlayedData = (StrategyCardPlayedCmd)message;
-                        PlayerVO p2 = view.getPlayerByID(strategyCardPlayedData.playerID);
-                        if (p2 == null)
+                        PlayerVO p = view.getPlayerByID(strategyCardPlayedData.playerID);
+                        if (p == null)
                         {
                             Utils.trace("[ERROR]Strategy player not found: " + strategyCardPlayedData.playerID);
                             return;
                         }
 
-                        view.showStrategyCardPlayedPanel(p2, strategyCardPlayedData.cardID);
+                        view.showStrategyCardPlayedPanel(p, strategyCardPlayedData.cardID);
                 } return;
 
                 // --------------------
@@ -1280,8 +1280,8 @@ namespace Oblalin.Client
                 case "player_built":
                 {
                         PlayerBuiltCmd playerBuiltData = (PlayerBuiltCmd)message;
-                        PlayerVO pp = view.getPlayerByID(playerBuiltData.playerID);
-                        string username = ((pp == null)) ? string.Empty : pp.username;
+                        PlayerVO p = view.getPlayerByID(playerBuiltData.playerID);
+                        string username = ((p == null)) ? string.Empty : p.username;
                         SoundUtils.instance.playSound(SoundUtils.BUILD);
                         view.chatMessages.Add("***" + username + ' ' + Texts.inst.get("just build house") + "***");
                 } return;
@@ -1289,8 +1289,8 @@ namespace Oblalin.Client
                 case "player_sold":
                 {
                         PlayerSoldCmd playerSoldData = (PlayerSoldCmd)message;
-                        PlayerVO pp2 = view.getPlayerByID(playerSoldData.playerID);
-                        string username = ((pp2 == null)) ? string.Empty : pp2.username;
+                        PlayerVO p = view.getPlayerByID(playerSoldData.playerID);
+                        string username = ((p == null)) ? string.Empty : p.username;
                         SoundUtils.instance.playSound(SoundUtils.SELL);
                         view.chatMessages.Add("***" + username + ' ' + Texts.inst.get("just sold house") + "***");
                 } return;
@@ -1350,8 +1350,8 @@ namespace Oblalin.Client
                     {
                         if (view.chatPanel.activeSelf && view.chatEnabled)
                         {
-                            Text tTxt = view.chatPanel.transform.Find("YellowPanel/AreaInputField/Text").GetComponent<Text>();
-                            tTxt.text = tTxt.text + m + "\n";
+                            Text chatText = view.chatPanel.transform.Find("YellowPanel/AreaInputField/Text").GetComponent<Text>();
+                            chatText.text = chatText.text + m + "\n";
                             view.updateChatScroll();
                         }
                         else
@@ -1362,9 +1362,9 @@ namespace Oblalin.Client
                             GameObject go = view.playerViews[p.viewID];
                             if ((go != null) && view.chatEnabled)
                             {
-                                GameObject Btx = Utils.FindInactiveGameObject(go, "ChatBaloon").gameObject;
-                                ChatBaloonMono BtxS = Btx.GetComponent<ChatBaloonMono>();
-                                BtxS.FadeIn(msg);
+                                GameObject balloon = Utils.FindInactiveGameObject(go, "ChatBaloon").gameObject;
+                                ChatBaloonMono balloonMono = balloon.GetComponent<ChatBaloonMono>();
+                                balloonMono.FadeIn(msg);
                             }
                         }
                     }
@@ -1638,12 +1638,12 @@ namespace Oblalin.Client
 
                         if (!view.gameOver)
                         {
-                            PlayerVO zz = view.getPlayerByID(userLeftPlrID);
+                            PlayerVO leaver = view.getPlayerByID(userLeftPlrID);
                             // This line also needs _model.player to be set.
-                            if ((zz != null) && (!view.gameOver) && (zz.playerID != _model.player.playerID))
+                            if ((leaver != null) && (!view.gameOver) && (leaver.playerID != _model.player.playerID))
                             {
                                 string tmpReason = (reason == "socket end") ? "was disconnected" : "left";
-                                string txt = zz.username + ' ' + Texts.inst.get(tmpReason);
+                                string txt = leaver.username + ' ' + Texts.inst.get(tmpReason);
                                 view.SetStatus(txt);
                             }
                         }
