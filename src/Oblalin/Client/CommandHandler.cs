@@ -235,7 +235,7 @@ namespace Oblalin.Client
                     // Screens wider than 2:1 get shorter panels for 5 or fewer players. For
                     // example, at 2400x1080 (ratio about 2.22), 4 players get 115 instead of 130.
                     // With 6 players the height is 75 either way.
-                    double ratio = (double)((double)Screen.width / (double)Screen.height);
+                    double ratio = (double)Screen.width / (double)Screen.height;
                     if (ratio < 2)
                     {
                         height = (numPlayers == 6) ? 75 : (numPlayers == 5) ? 105 : 130;
@@ -252,7 +252,7 @@ namespace Oblalin.Client
                     {
                         KeyValuePair<string, GameObject> kvp = view.playerViews.ElementAt(i);
                         RectTransform rt = kvp.Value.GetComponent<RectTransform>();
-                        rt.GetComponent<LayoutElement>().preferredHeight = (float)height;
+                        rt.GetComponent<LayoutElement>().preferredHeight = height;
 
                         if (numPlayers == 6)
                         {
