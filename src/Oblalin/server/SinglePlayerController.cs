@@ -346,21 +346,19 @@ namespace Oblalin.Server
 				bool accept    = landObj.accept;
 				int fromPlayer = currentPlayerOffer.fromPlayer;
 				int toPlayer   = currentPlayerOffer.toPlayer;
-				int plrFrom    = fromPlayer;
-				int plrTo      = toPlayer;
 				PlrData plrFromData = getPlrData ( fromPlayer );
 				PlrData plrToData   = getPlrData ( toPlayer );
 
 				if (!accept) {
 					log ("Rejecting offer..");
-					sendTo(plrFrom, "offer_response", new OfferResponseCmd(false, clientID));
+					sendTo(fromPlayer, "offer_response", new OfferResponseCmd(false, clientID));
 					sendToParticipants("offer_response_others", new OfferOthersCmd(false, fromPlayer, toPlayer));
 					currentPlayerOffer = null;
 					if ( isPassToPlayer )  passToPlayer (currentPlayerID);
 
 				} else {
 					log ("Accepting offer..");
-					sendTo(plrFrom, "offer_response", new OfferResponseCmd(true, clientID));
+					sendTo(fromPlayer, "offer_response", new OfferResponseCmd(true, clientID));
 					sendToParticipants("offer_response_others", new OfferOthersCmd(true, fromPlayer, toPlayer));
 					// change player money
 					if (currentPlayerOffer.pay > 0) {
@@ -400,7 +398,7 @@ namespace Oblalin.Server
 						return;
 
 					if (isPassToPlayer) passToPlayer (currentPlayerID);
-					sendTo (plrFrom, "play_options", getPlayOptions (plrFrom));
+					sendTo (fromPlayer, "play_options", getPlayOptions (fromPlayer));
 				}
 
 				// if plr is a bot
@@ -430,7 +428,7 @@ namespace Oblalin.Server
 				int price = curPropObj.numHouses >= 4 ? curPropObj.hotelCost : curPropObj.houseCost;
 
 				if (strategyCards)
-					price = (int)Math.Floor ((float)price * housePriceMultiplier);
+					price = (int)Math.Floor (price * housePriceMultiplier);
 
 				if (currentPlayerID != clientID) {
 					msgObj.errorCode = ERRCODE_NOT_YOUR_TURN;
@@ -1047,13 +1045,11 @@ namespace Oblalin.Server
 					plrCmd.timeout         = timeout;
 					sendTo ( clientID, "wheel_please", plrCmd );
 				} else if ( cardID == "brown_goback3" ) {
-					int oldPlace               = plrData.placeIndex;
 					plrData.placeIndex         = plrData.placeIndex < 3 ? 40 + (plrData.placeIndex-3) : plrData.placeIndex-3;
-					sendToParticipants("go_back", new GoBackCmd (clientID, (int)plrData.placeIndex, 3, timeout));
+					sendToParticipants("go_back", new GoBackCmd (clientID, plrData.placeIndex, 3, timeout));
 					int delay                  = getDelayByNumMoves( 3 );
 					disposeOldGOTOTimer ();
 					gotoPlaceTimer = EasyTimer.SetTimeout( () => {
-						ServerProperty landProp = getLandByID ( getPropertyNameByIndex (plrData.placeIndex) );
 						sendTo ( clientID, "play_options", getPlayOptions (clientID) );
 						resolveLanding ( clientID, 0 );
 
@@ -1064,23 +1060,18 @@ namespace Oblalin.Server
 					movePlayerOnBoard ( clientID, place, timeout );
 				} else if ( cardID == "brown_gotolocofanotherplayer" ) {
 					PlrData opositePlrData     = getPlrData ( selectedPlr.id );
-					int opositePlrLoc          = opositePlrData.placeIndex;
 					plrData.placeIndex         = opositePlrData.placeIndex;
-					int movePlacePlrData       = opositePlrData.placeIndex;
 
-					movePlayerOnBoard ( clientID, movePlacePlrData, timeout );
+					movePlayerOnBoard ( clientID, opositePlrData.placeIndex, timeout );
 				} else if ( cardID == "brown_swap_place_with_other_player" ) {
 					PlrData opositePlrData     = getPlrData ( selectedPlr.id );
-					int opositePlrLoc          = opositePlrData.placeIndex;
 					int currPlrLoc             = plrData.placeIndex;
 					plrData.placeIndex         = opositePlrData.placeIndex;
-					int movePlacePlrData       = opositePlrData.placeIndex;
 
-					movePlayerOnBoard ( clientID, movePlacePlrData, timeout );
+					movePlayerOnBoard ( clientID, opositePlrData.placeIndex, timeout );
 
-					int movePlacePlrData2      = currPlrLoc;
-					opositePlrData.placeIndex  = movePlacePlrData2;
-					movePlayerOnBoard ( selectedPlr.id, movePlacePlrData2, timeout, false );
+					opositePlrData.placeIndex  = currPlrLoc;
+					movePlayerOnBoard ( selectedPlr.id, currPlrLoc, timeout, false );
 
 
 				} else if ( cardID == "green_house_upgrade_minus50" ) {
