@@ -79,7 +79,7 @@ namespace Oblalin.Server
 				}
 				string curLandID = getPropertyNameByIndex (plrData.placeIndex);
 				ServerProperty landObj = getLandByID (curLandID);
-				int mortage = landObj.mortage * 2;
+				int price = landObj.mortage * 2;
 
 				if (currentPlayerID != clientID) {
 					msgObj.errorCode = ERRCODE_NOT_YOUR_TURN;
@@ -87,7 +87,7 @@ namespace Oblalin.Server
 					return;
 				}
 
-				if (plrData.money < mortage) {
+				if (plrData.money < price) {
 					msgObj.errorCode = ERRCODE_NOT_ENOUGH_MONEY;
 					sendTo(clientID, "buy_land_response", msgObj);
 					return;
@@ -255,25 +255,25 @@ namespace Oblalin.Server
 				}
 
 			} else if (name == "escape_jail") {
-				JailEscapeRequestCmd landObj    = (JailEscapeRequestCmd)cmdData;
+				JailEscapeRequestCmd request    = (JailEscapeRequestCmd)cmdData;
 				PlrData plrData                 = getPlrData (clientID);
 
 				if (currentPlayerID != clientID) {
 					return;
 				}
 
-				if (plrData.money < 100 && landObj.type == "pay") {
+				if (plrData.money < 100 && request.type == "pay") {
 					return;
 				}
 
-				if (!plrData.hasJailCard && landObj.type == "card") {
+				if (!plrData.hasJailCard && request.type == "card") {
 					return;
 				}
 
-				if (landObj.type == "pay") {
+				if (request.type == "pay") {
 					plrData.money -= 100;
 					sendPlayersMoney();
-				} else if ( landObj.type == "card" ) {
+				} else if ( request.type == "card" ) {
 					plrData.hasJailCard = false;
 				}
 
@@ -281,19 +281,19 @@ namespace Oblalin.Server
 
 			} else if (name == "offer_trade") {
 				Message msgObj                 = new Message ();
-				TradeOfferRequestCmd landObj   = (TradeOfferRequestCmd)cmdData;
+				TradeOfferRequestCmd request   = (TradeOfferRequestCmd)cmdData;
 				PlrData plrData                = getPlrData (clientID);
-				PlrData otherPlrData           = getPlrData (landObj.playerID);
+				PlrData otherPlrData           = getPlrData (request.playerID);
 
 				if (plrData == null || otherPlrData == null) {
 					log ("[ERROR] TRADE FAILED - plr is missing: plr:" + plrData + " other: "+ otherPlrData);
 					return; 
 				}
 
-				int socketPlrMoney    = landObj.pay;
-				int otherPlrMoney     = landObj.receive;
-				int[] giveProps       = landObj.give;
-				int[] getProps        = landObj.get;
+				int socketPlrMoney    = request.pay;
+				int otherPlrMoney     = request.receive;
+				int[] giveProps       = request.give;
+				int[] getProps        = request.get;
 
 				if (currentPlayerID != clientID) {
 					msgObj.errorCode = ERRCODE_NOT_YOUR_TURN;
@@ -313,19 +313,19 @@ namespace Oblalin.Server
 					return;
 				}
 
-				currentPlayerOffer = new CurrentPlayerOffer (clientID, landObj.playerID, otherPlrMoney, socketPlrMoney, giveProps, getProps);
+				currentPlayerOffer = new CurrentPlayerOffer (clientID, request.playerID, otherPlrMoney, socketPlrMoney, giveProps, getProps);
 
-				OfferCmd offerCmd = new OfferCmd (clientID, landObj.playerID, otherPlrMoney, socketPlrMoney, giveProps, getProps);
+				OfferCmd offerCmd = new OfferCmd (clientID, request.playerID, otherPlrMoney, socketPlrMoney, giveProps, getProps);
 
-				if ( isPassToPlayer )  passToPlayer (landObj.playerID);
+				if ( isPassToPlayer )  passToPlayer (request.playerID);
 
 				if (isPassToPlayer)
-					sendTo (landObj.playerID, "offer", offerCmd);
+					sendTo (request.playerID, "offer", offerCmd);
 				 else
 					sendToOtherParticipants("offer", clientID, offerCmd.clone());
 
 			} else if (name == "trade_response") {
-				TradeAnswerRequestCmd landObj = (TradeAnswerRequestCmd)cmdData;
+				TradeAnswerRequestCmd request = (TradeAnswerRequestCmd)cmdData;
 
 
 				if (currentPlayerOffer == null) {
@@ -333,7 +333,7 @@ namespace Oblalin.Server
 					return;
 				}
 
-				if (landObj == null) {
+				if (request == null) {
 					log ("[ERROR] no trade data:" + clientID);
 					return;
 				}
@@ -343,7 +343,7 @@ namespace Oblalin.Server
 					return;
 				}
 
-				bool accept    = landObj.accept;
+				bool accept    = request.accept;
 				int fromPlayer = currentPlayerOffer.fromPlayer;
 				int toPlayer   = currentPlayerOffer.toPlayer;
 				PlrData plrFromData = getPlrData ( fromPlayer );
@@ -651,9 +651,9 @@ namespace Oblalin.Server
 				
 			} else if (name == "choose_dice") {
 				ChooseDiceResponseCmd msgObj      = new ChooseDiceResponseCmd ();
-				ChooseDiceRequestCmd landObj      = (ChooseDiceRequestCmd)cmdData;
+				ChooseDiceRequestCmd request      = (ChooseDiceRequestCmd)cmdData;
 				PlrData plrData                   = getPlrData (clientID);
-				int diceIndex                     = landObj.diceIndex;
+				int diceIndex                     = request.diceIndex;
 
 				if (currentPlayerID != clientID) {
 					msgObj.errorCode = ERRCODE_NOT_YOUR_TURN;
@@ -675,7 +675,7 @@ namespace Oblalin.Server
 
 			} else if (name == "wheel") {
 				Message msgObj                   = new Message ();
-				WheelRequest landObj             = (WheelRequest)cmdData;
+				WheelRequest request             = (WheelRequest)cmdData;
 				PlrData plrData                  = getPlrData (clientID);
 
 				if (currentPlayerID != clientID) {
@@ -692,11 +692,11 @@ namespace Oblalin.Server
 					proceedNext ();
 				}, 11000, true);
 				
-				sendToParticipants("player_wheeled", new PlayerWheeled (randWheelIndex, landObj.percents));
+				sendToParticipants("player_wheeled", new PlayerWheeled (randWheelIndex, request.percents));
 
 			} else if (name == "shoot") {
 				Message msgObj                   = new Message ();
-				ShootRequest landObj             = (ShootRequest)cmdData;
+				ShootRequest request             = (ShootRequest)cmdData;
 				PlrData plrData                  = getPlrData (clientID);
 
 				if (currentPlayerID != clientID) {
@@ -708,14 +708,14 @@ namespace Oblalin.Server
 				msgObj.errorCode = 0;
 				sendTo(clientID, "shoot_response", msgObj);
 
-				if (!landObj.isShoot) {
+				if (!request.isShoot) {
 					sendFinishTurnCmd (currentPlayerID, getPlrData( currentPlayerID ).money >= 0);
 					return;
 				}
 
 				int bulletsCount 				 = 0;
 
-				foreach (char bullet in landObj.numBullets.ToCharArray()) {
+				foreach (char bullet in request.numBullets.ToCharArray()) {
 					if (bullet == '1')
 						bulletsCount++;
 				}
@@ -723,7 +723,7 @@ namespace Oblalin.Server
 				int rand 						= Utils.randRange (1, 6);
 				bool winResult 					= bulletsCount > 0 && bulletsCount <= ROULETTE_WIN_AMOUNTS.Count () && rand > bulletsCount;
 
-				sendToParticipants ("player_shooted", new PlayerShooted (winResult, landObj.numBullets));
+				sendToParticipants ("player_shooted", new PlayerShooted (winResult, request.numBullets));
 
 				if (!winResult) {
 
@@ -823,7 +823,7 @@ namespace Oblalin.Server
 				sendTo(clientID, "hit_response", msgObj);	
 				sendToParticipants("tornado", new Tornado (landObj.landID));
 			} else if (name == "immune_request") {
-				ImmuneRequestCmd landObj          = (ImmuneRequestCmd)cmdData;
+				ImmuneRequestCmd request          = (ImmuneRequestCmd)cmdData;
 				PlrData plrData                   = getPlrData (clientID);
 				Message msgObj                    = new Message ();
 
@@ -979,10 +979,10 @@ namespace Oblalin.Server
 
 			} else if (name == "play_strategy_card") {
 
-				PlayStrategyCardRequestCmd landObj     = (PlayStrategyCardRequestCmd)cmdData;
+				PlayStrategyCardRequestCmd request     = (PlayStrategyCardRequestCmd)cmdData;
 				PlrData plrData                        = getPlrData ( clientID );
-				StrategyCardCmd options                = getStrategyCardOptions( landObj.cardID, clientID );
-				int cardIndex                          = Array.IndexOf (plrData.strategyCards, landObj.cardID);
+				StrategyCardCmd options                = getStrategyCardOptions( request.cardID, clientID );
+				int cardIndex                          = Array.IndexOf (plrData.strategyCards, request.cardID);
 				string cardID                          = cardIndex > -1 ? plrData.strategyCards [cardIndex] : null;
 				Message msgObj                   = new Message ();
 
@@ -1002,7 +1002,7 @@ namespace Oblalin.Server
 					sendTo(clientID, "play_strategy_card_response", msgObj);
 				}
 
-				if (options != null && options.selType > 0 && Array.IndexOf(options.options, landObj.selectionID) == -1) {
+				if (options != null && options.selType > 0 && Array.IndexOf(options.options, request.selectionID) == -1) {
 					msgObj.errorCode = ERRCODE_STRATEGY_CARD_WRONG_OPTION;
 					sendTo(clientID, "play_strategy_card_response", msgObj);
 				}
@@ -1014,7 +1014,7 @@ namespace Oblalin.Server
 
 				if (msgObj.errorCode != 0) {
 
-					Utils.trace ("Strategy card not played! errCode: "+ msgObj.errorCode +" card:"+ landObj.cardID +" autoRoll: "+ (currentPlayerID == clientID && !plrData.rolled) );
+					Utils.trace ("Strategy card not played! errCode: "+ msgObj.errorCode +" card:"+ request.cardID +" autoRoll: "+ (currentPlayerID == clientID && !plrData.rolled) );
 
 					if ( currentPlayerID == clientID && !plrData.rolled ) {
 						plrData.rolled = true;
@@ -1025,8 +1025,8 @@ namespace Oblalin.Server
 				}
 
 
-				string selectedLand          = options.selType == 2 ? getPropertyNameByIndex( landObj.selectionID ) : string.Empty;
-				ServerPlayer selectedPlr     = options.selType == 1 ? _getPlayerByID ( landObj.selectionID ) : null;
+				string selectedLand          = options.selType == 2 ? getPropertyNameByIndex( request.selectionID ) : string.Empty;
+				ServerPlayer selectedPlr     = options.selType == 1 ? _getPlayerByID ( request.selectionID ) : null;
 
 				plrData.rolled               = true;
 				sendToParticipants ("strategy_card_played", new StrategyCardPlayedCmd (clientID, cardID));
@@ -1059,18 +1059,18 @@ namespace Oblalin.Server
 					int place                  = (getPlrData(clientID).placeIndex+3) % 40;
 					movePlayerOnBoard ( clientID, place, timeout );
 				} else if ( cardID == "brown_gotolocofanotherplayer" ) {
-					PlrData opositePlrData     = getPlrData ( selectedPlr.id );
-					plrData.placeIndex         = opositePlrData.placeIndex;
+					PlrData selectedPlrData     = getPlrData ( selectedPlr.id );
+					plrData.placeIndex         = selectedPlrData.placeIndex;
 
-					movePlayerOnBoard ( clientID, opositePlrData.placeIndex, timeout );
+					movePlayerOnBoard ( clientID, selectedPlrData.placeIndex, timeout );
 				} else if ( cardID == "brown_swap_place_with_other_player" ) {
-					PlrData opositePlrData     = getPlrData ( selectedPlr.id );
+					PlrData selectedPlrData     = getPlrData ( selectedPlr.id );
 					int currPlrLoc             = plrData.placeIndex;
-					plrData.placeIndex         = opositePlrData.placeIndex;
+					plrData.placeIndex         = selectedPlrData.placeIndex;
 
-					movePlayerOnBoard ( clientID, opositePlrData.placeIndex, timeout );
+					movePlayerOnBoard ( clientID, selectedPlrData.placeIndex, timeout );
 
-					opositePlrData.placeIndex  = currPlrLoc;
+					selectedPlrData.placeIndex  = currPlrLoc;
 					movePlayerOnBoard ( selectedPlr.id, currPlrLoc, timeout, false );
 
 
@@ -1081,7 +1081,7 @@ namespace Oblalin.Server
 					housePriceMultiplier       = 1.5f;
 					sendFinishTurnCmd (clientID, (plrData.money >= 0), timeout);
 				} else if ( cardID == "grey_auction" ) {						
-					biddingForLandID = landObj.selectionID;
+					biddingForLandID = request.selectionID;
 					bidOrder = new List<int>();
 					bidOrder.Add (clientID);
 					for (int i = 0; i < places.Count; i++) {
@@ -1091,10 +1091,10 @@ namespace Oblalin.Server
 					currentBidderID            = getNextBidder();
 					highestBidderID            = clientID;
 					log ("[INFO]next bidder is:" + currentBidderID);
-					if (bids.ContainsKey ("land" + landObj.selectionID)) {					
-						bids ["land" + landObj.selectionID] = 1;
+					if (bids.ContainsKey ("land" + request.selectionID)) {					
+						bids ["land" + request.selectionID] = 1;
 					}
-					sendToParticipants("player_bid", new PlayerBidCmd(landObj.selectionID, 1, clientID, currentBidderID, true ));
+					sendToParticipants("player_bid", new PlayerBidCmd(request.selectionID, 1, clientID, currentBidderID, true ));
 					if ( isPassToPlayer )  passToPlayer (currentBidderID);
 				} else if ( cardID == "purple_100_per_house" ) {
 					for (int i = 0; i < places.Count; i++) {
@@ -1119,31 +1119,31 @@ namespace Oblalin.Server
 					sendFinishTurnCmd ( clientID, (plrData.money >= 0), timeout + 1000 );
 
 				} else if ( cardID == "purple_steal" ) {
-					PlrData stealedFromPlrData       = getPlrData ( selectedPlr.id );
-					stealedFromPlrData.money        -= 250;
+					PlrData selectedPlrData       = getPlrData ( selectedPlr.id );
+					selectedPlrData.money        -= 250;
 					plrData.money                   += 250;
 
 					sendPlayersMoney ( timeout );
 					sendFinishTurnCmd ( clientID, (plrData.money >= 0), timeout );
 				} else if ( cardID == "red_put_plr_in_jail" ) {
-					PlrData stealedFromPlrData       = getPlrData ( selectedPlr.id );
-					int numMovesFromJail             = getLandsDifference (stealedFromPlrData.placeIndex, 10, true);
-					int delayFromJail                = getDelayByNumMoves( numMovesFromJail );
-					stealedFromPlrData.placeIndex    = 10;
-					stealedFromPlrData.jailNumTurnsSkip = 3;
-					stealedFromPlrData.jailEntrances ++;
+					PlrData selectedPlrData       = getPlrData ( selectedPlr.id );
+					int numMoves             = getLandsDifference (selectedPlrData.placeIndex, 10, true);
+					int moveDelay                = getDelayByNumMoves( numMoves );
+					selectedPlrData.placeIndex    = 10;
+					selectedPlrData.jailNumTurnsSkip = 3;
+					selectedPlrData.jailEntrances ++;
 					sendToParticipants("goto_land", new GoToLandCmd(selectedPlr.id, 10, true, timeout));
-					sendFinishTurnCmd ( clientID, (plrData.money >= 0), timeout + delayFromJail );
+					sendFinishTurnCmd ( clientID, (plrData.money >= 0), timeout + moveDelay );
 
 
 				} else if ( cardID == "red_put_plr_start" || cardID == "red_put_plr_in_parking" || cardID == "red_put_plr_toyou" ) {
-					PlrData stealedFromPlrData       = getPlrData ( selectedPlr.id );
-					int oldPlrPlace                  = cardID == "red_put_plr_start" ? 0 : cardID == "red_put_plr_in_parking" ? 20 : plrData.placeIndex;
-					int numMovesFromJail             = getLandsDifference (stealedFromPlrData.placeIndex, oldPlrPlace, false);
-					int delayFromJail                = getDelayByNumMoves( numMovesFromJail );
-					stealedFromPlrData.placeIndex    = oldPlrPlace;
-					movePlayerOnBoard( selectedPlr.id, oldPlrPlace, timeout, false );
-					sendFinishTurnCmd ( clientID, (plrData.money >= 0), timeout + delayFromJail );
+					PlrData selectedPlrData       = getPlrData ( selectedPlr.id );
+					int targetPlace                  = cardID == "red_put_plr_start" ? 0 : cardID == "red_put_plr_in_parking" ? 20 : plrData.placeIndex;
+					int numMoves             = getLandsDifference (selectedPlrData.placeIndex, targetPlace, false);
+					int moveDelay                = getDelayByNumMoves( numMoves );
+					selectedPlrData.placeIndex    = targetPlace;
+					movePlayerOnBoard( selectedPlr.id, targetPlace, timeout, false );
+					sendFinishTurnCmd ( clientID, (plrData.money >= 0), timeout + moveDelay );
 
 				} else if ( cardID == "yellow_immunity" ) {
 					plrData.immunityActive 	= true;
@@ -1156,20 +1156,20 @@ namespace Oblalin.Server
 
 				} else if ( cardID == "yellow_lightning" ) {
 					plrData.lightingSelection = false;
-					lightingLandID = landObj.selectionID;
-					sendToParticipants("lighting", new LightingCmd (landObj.selectionID, timeout));
+					lightingLandID = request.selectionID;
+					sendToParticipants("lighting", new LightingCmd (request.selectionID, timeout));
 					sendFinishTurnCmd (clientID, (plrData.money >= 0), timeout);
 				} else if ( cardID == "yellow_olympics" ) {
 					plrData.olympicSelection = false;
-					olympicsLandID = landObj.selectionID;
-					sendToParticipants("olympics", new OlympicsCmd (landObj.selectionID, timeout));
+					olympicsLandID = request.selectionID;
+					sendToParticipants("olympics", new OlympicsCmd (request.selectionID, timeout));
 					sendFinishTurnCmd (clientID, (plrData.money >= 0), timeout);
 				} else if ( cardID == "yellow_trap" ) {
-					trapLandID = landObj.selectionID;
-					sendToParticipants("trap_bed", new TrapBedCmd (landObj.selectionID, true, timeout+100));
+					trapLandID = request.selectionID;
+					sendToParticipants("trap_bed", new TrapBedCmd (request.selectionID, true, timeout+100));
 					sendFinishTurnCmd (clientID, (plrData.money >= 0), timeout+2000);
 				} else {
-					Utils.trace ("[ERROR] The card is unknown: "+ cardID + "|"+ landObj.cardID);
+					Utils.trace ("[ERROR] The card is unknown: "+ cardID + "|"+ request.cardID);
 				}
 
 			}
