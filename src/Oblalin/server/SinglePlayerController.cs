@@ -1025,7 +1025,6 @@ namespace Oblalin.Server
 				}
 
 
-				string selectedLand          = options.selType == 2 ? getPropertyNameByIndex( request.selectionID ) : string.Empty;
 				ServerPlayer selectedPlr     = options.selType == 1 ? _getPlayerByID ( request.selectionID ) : null;
 
 				plrData.rolled               = true;
