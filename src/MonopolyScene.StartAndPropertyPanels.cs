@@ -21,7 +21,7 @@ using UnityEngine.iOS;
 
 /// <summary>
 /// Monopoly scene manager. Manages scene and handles user interactions.
-/// Also handles server to client command received by _commandHandle (CommandHanlderClient)
+/// Also handles server to client command received by _commandHandler (CommandHandler)
 /// </summary>
 public partial class MonopolyScene: OblalinMonoBehaviour {
 
